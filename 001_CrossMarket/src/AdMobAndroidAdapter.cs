@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty component with no fields, methods or Unity callbacks.
+/// </summary>
+public class AdMobAndroidAdapter : MonoBehaviour {
+}

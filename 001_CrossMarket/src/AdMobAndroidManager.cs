@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty MonoBehaviour that holds no state and runs no code.
+/// </summary>
+public class AdMobAndroidManager : MonoBehaviour {
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class AutoRotationPatch : MonoBehaviour
+{
+    void Awake()
+    {
+    }
+
+    void Start()
+    {
+        Destroy(gameObject);        
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyOnLoadBehavior : MonoBehaviour
+{
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}
