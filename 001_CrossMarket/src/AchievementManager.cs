@@ -5,14 +5,6 @@ using System.Collections.Generic;
 using System.Text;
 
 
-public interface AchievementManagerInstance
-{
-    AchievementSerializer Serializer { get; }
-    void ReportScore(string id, long score);
-    void ReportProgress(string id, float progress);
-    T Get<T>(string id) where T : Achievement;
-}
-
 /// <summary>
 /// Singleton that owns the achievement and leaderboard tables and sends calls to a platform backend
 /// chosen in Awake.

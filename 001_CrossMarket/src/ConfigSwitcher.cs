@@ -50,7 +50,7 @@ public static class ConfigSwitcher
 
     public static bool IsLevelEditor
     {
-        get { return false; }
+        get { if (!mIsInit) { InitCustomConfig(); } return _IsLevelEditor; }
     }
 
     public static bool IsBonusDisabled
@@ -462,6 +462,13 @@ public static class ConfigSwitcher
         /// Default is an alias for FullScreenCenter, not a separate value.
         /// </summary>
         Default = FullScreenCenter,
+
+        // The names FullScreenHandler and CameraDisplayMapper use for the same strategies.
+        WINDOWED = Windowed,
+        CENTER_BY_FULLSCREEN = FullScreenCenter,
+        RESIZE_RESOLUTION = ChangeResolution,
+        STRETCH_SCREEN_TO_FULLSCREEN = Stretch,
+        Center = FullScreenCenter,
     }
 
     public const FullScreenStrategyType FullScreenStrategy = FullScreenStrategyType.Default;
@@ -473,6 +480,8 @@ public static class ConfigSwitcher
 
         public static readonly int LastFreemiumLevel = 8;
         public static readonly int FreemiumRateLevel = 6;
+        // Last level of the first environment playable without the first DLC (LevelEnder and MenuManager end the demo at 11).
+        public static readonly int LastDemoLevelEnv0 = 11;
     }
 
     public static readonly bool IsTranslatedLanguageOnly = true;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Bonus pickup that grants cz food; with AutoUse it applies itself one second after starting,
+/// Bonus pickup that grants mQuantity food; with AutoUse it applies itself one second after starting,
 /// otherwise it waits for a tap.
 /// </summary>
 public class AddGoldConsumable : BaseConsumable
@@ -24,7 +24,7 @@ public class AddGoldConsumable : BaseConsumable
 		// created.
 		if(!Consumed)
 		{
-			SpawnSprite("icon_collect_gold", db, new Vector2(50f, 50f));
+			SpawnSprite("icon_collect_gold", mPosition, new Vector2(50f, 50f));
 			
 			SetAlphaTween(mSprite, 0.75f);
 			InstanciateAnimationEffect("construction_complete", "particles");
@@ -61,10 +61,10 @@ public class AddGoldConsumable : BaseConsumable
 	
 	private void DoEffect()
 	{
-		ResourceManager.Instance().ChangeFoodRessource(cz);
+		ResourceManager.Instance().ChangeFoodRessource(mQuantity);
 		AudioManager.PlayOneShotSFX("018_money_gained");
 		Consumed = true;
-        ResourceAddedFeedback.CreateFeedback(mSprite.GetCenterPosition(), "icon_count_steak", "+"+cz);
+        ResourceAddedFeedback.CreateFeedback(mSprite.GetCenterPosition(), "icon_count_steak", "+"+mQuantity);
         ResourceManager.Instance().StartLevelTimer(true);
 		Destroy();
 	}

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Bonus pickup that grants cz stone, either one second after starting with AutoUse or on tap.
+/// Bonus pickup that grants mQuantity stone, either one second after starting with AutoUse or on tap.
 /// </summary>
 public class AddStoneConsumable : BaseConsumable
 {
@@ -20,7 +20,7 @@ public class AddStoneConsumable : BaseConsumable
 		AudioManager.PlayOneShotSFX("043_bonus_pierre_activation");
 		
 		// Unlike the gold pickup, the sprite is spawned even when Consumed is already set.
-		SpawnSprite("icon_collect_stone", db, new Vector2(50f, 50f));
+		SpawnSprite("icon_collect_stone", mPosition, new Vector2(50f, 50f));
 		
 		SetAlphaTween(mSprite, 0.75f);
 		InstanciateAnimationEffect("construction_complete", "particles");
@@ -63,10 +63,10 @@ public class AddStoneConsumable : BaseConsumable
 	private void DoEffect()
 	{    
         
-        ResourceManager.Instance().ChangeStoneRessource(cz);
+        ResourceManager.Instance().ChangeStoneRessource(mQuantity);
         AudioManager.PlayOneShotSFX("019_stone_gained");
         Consumed = true;
-        ResourceAddedFeedback.CreateFeedback(mSprite.GetCenterPosition(), "icon_count_rock", "+"+cz);
+        ResourceAddedFeedback.CreateFeedback(mSprite.GetCenterPosition(), "icon_count_rock", "+"+mQuantity);
         ResourceManager.Instance().StartLevelTimer(true);
         Destroy();
 	}

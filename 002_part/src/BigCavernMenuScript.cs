@@ -159,7 +159,7 @@ public class BigCavernMenuScript : InGameButtonBase
 
                         // The production line matches the current spruce type; an unrecognised
                         // type shows the cost without any production line.
-                        if(CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_Unknown)
+                        if(CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_None)
                             mMenu.mResourcePopup.SetValue(ResourcePopup.ResourceItem.WorkerProduction, 1);
 						else if(CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_FirstSet)
 							mMenu.mResourcePopup.SetValue(ResourcePopup.ResourceItem.WorkerFirstSpruceUpProduction, 1);

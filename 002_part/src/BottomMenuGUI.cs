@@ -274,7 +274,7 @@ public class BottomMenuGUI : MonoBehaviour , IDisposable
 		// Arrow-style animations get a larger upward offset (-94 instead of -80). The check relies
 		// on the enum order between arrow_top_down and highlight_circle_auto.
 		Vector2 animOffset = new Vector2(0, -80);
-		if(scenarioEvent.AnimType >= TutorialAnimationType.arrow_top_down && scenarioEvent.AnimType <= TutorialAnimationType.highlight_circle_auto)
+		if(scenarioEvent.AnimType >= TutorialAnimationType.arrow_min && scenarioEvent.AnimType <= TutorialAnimationType.arrow_max)
 		{
 			animOffset = new Vector2(0, -94);
 		}

@@ -1187,8 +1187,8 @@ public partial class Building : MonoBehaviour
 	/// </summary>
 	public class MainBuildingTransitionData : TransitionData
 	{
-		public			SpruceType		mySprucingType = SpruceType.None;
-		public			CharacterType	myTrainingCharacter	= CharacterType.None;
+		public			SpruceType		mySprucingType = SpruceType.SpruceType_None;
+		public			CharacterType	myTrainingCharacter	= CharacterType.CharacterType_NotDefined;
 
 		public MainBuildingTransitionData()
 		{

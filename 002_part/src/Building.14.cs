@@ -129,7 +129,7 @@ public partial class Building : MonoBehaviour
 
 			}
 		}
-		public override Sprite GetBuildingInfoDefaultSprite(Building.BuildingInfo Info)
+		public override Sprite GetBuildingInfoDefaultSprite(BuildingInfo Info)
 		{
 			if (mIsCaravan) return SpriteSet.InstanciateSprite("mainbuilding02");
 			else return SpriteSet.InstanciateSprite("mainbuilding_state1");
@@ -142,15 +142,15 @@ public partial class Building : MonoBehaviour
 
 		public bool IsCurrentlyHarvestable () { return true; }
 
-		public override Sprite GetBuildingInfoDefaultSprite(Building.BuildingInfo Info)
+		public override Sprite GetBuildingInfoDefaultSprite(BuildingInfo Info)
 		{
 			Sprite result = null;
 			
-			if (Info.buildingTypeID == Building.BuildingTypeID.Object_Building)
+			if (Info.buildingTypeID == BuildingTypeID.Object_Building)
 			{
 				result = SpriteSet.InstanciateAnimatedSprite("object_building");
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Object_Building_Collected)
+			else if (Info.buildingTypeID == BuildingTypeID.Object_Building_Collected)
 			{
 				result = SpriteSet.InstanciateAnimatedSprite("object_building_collected");
 			}
@@ -314,15 +314,15 @@ public partial class Building : MonoBehaviour
 			}
 		}
 
-		public override Sprite GetBuildingInfoDefaultSprite(Building.BuildingInfo Info)
+		public override Sprite GetBuildingInfoDefaultSprite(BuildingInfo Info)
 		{
-			if (Info.buildingTypeID == Building.BuildingTypeID.Nomad_Obstacle)
+			if (Info.buildingTypeID == BuildingTypeID.Nomad_Obstacle)
 			{
 				Sprite toReturn = SpriteSet.InstanciateAnimatedSprite("nomad");
 				toReturn.PlayAnimRandom("idle_bottom");
 				return toReturn;
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Bridge_Obstacle)
+			else if (Info.buildingTypeID == BuildingTypeID.Bridge_Obstacle)
 			{
 				Sprite toReturn = SpriteSet.InstanciateSprite("bridge_broken_state1", false);
 				toReturn.StepFrame();
@@ -331,17 +331,17 @@ public partial class Building : MonoBehaviour
 				toReturn.SetZ(-mOwner.mBuildingFixPosition.y - BRIDGE_BACK_OFFSET);
 				return toReturn;
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Bridge_Repaired)
+			else if (Info.buildingTypeID == BuildingTypeID.Bridge_Repaired)
 			{
 				Sprite toReturn = SpriteSet.InstanciateSprite("bridge_state1", false);
 				return toReturn;
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Crocodile_Obstacle)
+			else if (Info.buildingTypeID == BuildingTypeID.Crocodile_Obstacle)
 			{
 				Sprite toReturn = SpriteSet.InstanciateAnimatedSprite("crocodile");
 				return toReturn;
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Rock_Obstacle)
+			else if (Info.buildingTypeID == BuildingTypeID.Rock_Obstacle)
 			{
 				Sprite toReturn = SpriteSet.InstanciateAnimatedSprite("fallencomet");
 				return toReturn;
@@ -890,7 +890,7 @@ public partial class Building : MonoBehaviour
 		{
 			// Underwater hideouts always spawn the croco skin and ignore the configured skin
 			// chances.
-			if (mOwner.mBuildingInfo.buildingTypeID == Building.BuildingTypeID.Thief_Hideout_Underwater)
+			if (mOwner.mBuildingInfo.buildingTypeID == BuildingTypeID.Thief_Hideout_Underwater)
 				return ThiefBuildingInfo.ThiefSkin.Croco;
 			
 			// Random.Range(int,int) excludes the upper bound, so this yields 0..100. Normal wins
@@ -926,15 +926,15 @@ public partial class Building : MonoBehaviour
 			return mThiefRandomTimeInSeconds;
 		}
 
-		public override Sprite GetBuildingInfoDefaultSprite(Building.BuildingInfo Info)
+		public override Sprite GetBuildingInfoDefaultSprite(BuildingInfo Info)
 		{
 			Sprite result = null;
 			
-			if (Info.buildingTypeID == Building.BuildingTypeID.Thief_Hideout_Urn)
+			if (Info.buildingTypeID == BuildingTypeID.Thief_Hideout_Urn)
 			{
 				result = SpriteSet.InstanciateAnimatedSprite("thief_hideout1", false);
 			}
-			else if (Info.buildingTypeID == Building.BuildingTypeID.Thief_Hideout_Monolith)
+			else if (Info.buildingTypeID == BuildingTypeID.Thief_Hideout_Monolith)
 			{
 				result = SpriteSet.InstanciateAnimatedSprite("thief_hideout2", false);
 			}
@@ -1126,7 +1126,7 @@ public partial class Building : MonoBehaviour
 		/// <summary>
 		/// Any existing trader sprite is freed first, so repeated calls never leak sprites.
 		/// </summary>
-		public void InstanciateTradeSprite(float alpha)
+		public void InstanciateTradeSprite(float alpha = 1f)
 		{
 			CleanTrader();
 			

@@ -8,7 +8,7 @@ public partial class Building : MonoBehaviour
 	/// initialises it. Those last three steps run for every branch, so each branch must leave
 	/// BuildingFunctionnality non-null.
 	/// </summary>
-	void SetCorrespondingFunctionnality(BuildingTypeID TypeID, Dictionary<string, Node> Element)
+	void SetCorrespondingFunctionnality(BuildingTypeID TypeID, Dictionary<string, Node> Element = null)
 	{		
 		
 		// This name test runs before the switch, so any type whose enum name contains "extractor"

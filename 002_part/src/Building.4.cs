@@ -9,7 +9,7 @@ public partial class Building : MonoBehaviour
         public override void UpdateState()
         {
             mDestroyTimer.Update();
-            if (mDestroyTimer.getTime() > mActionDuration)
+            if (mDestroyTimer.getTime() > myActionDuration)
             {
                 // At completion both sprites go fully opaque before the building info changes, so
                 // the last faded frame is not what remains.
@@ -36,7 +36,7 @@ public partial class Building : MonoBehaviour
 
                 // Alpha follows timer progress over the action duration, so both the constructing
                 // sprite and the bridge front fade in together; half the duration gives alpha 0.5.
-                fAlpha = Mathf.Clamp01(mDestroyTimer.getTime() / mActionDuration);
+                fAlpha = Mathf.Clamp01(mDestroyTimer.getTime() / myActionDuration);
                 mOwner.mConstructingSprite.SetColor(new Color(0f, 0f, 0f, fAlpha));
                 mBridgeFrontPartSprite.SetColor(new Color(0f, 0f, 0f, fAlpha));
             }
@@ -113,7 +113,7 @@ public partial class Building : MonoBehaviour
         public void StartSpruceUpDuringStealing(SpruceType SpruceType)
         {
             // Pending means no choice was made yet, so no state switch happens.
-            if (SpruceType != SpruceType.Pending)
+            if (SpruceType != SpruceType.SpruceType_None)
             {
                 MainBuildingTransitionData transitiondata = new MainBuildingTransitionData();
                 transitiondata.mySprucingType = SpruceType;
@@ -123,7 +123,7 @@ public partial class Building : MonoBehaviour
 
         public void StartTrainingDuringStealing(CharacterType CharacterType)
         {
-            if (CharacterType != CharacterType.Pending)
+            if (CharacterType != CharacterType.CharacterType_NotDefined)
             {
                 MainBuildingTransitionData transitiondata = new MainBuildingTransitionData();
                 transitiondata.myTrainingCharacter = CharacterType;
@@ -212,8 +212,8 @@ public partial class Building : MonoBehaviour
 
         public override float GetProgress()
         {
-            if (mActionDuration != 0)
-                return Mathf.Clamp01(mDiggingTimer.getTime() / mActionDuration);
+            if (myActionDuration != 0)
+                return Mathf.Clamp01(mDiggingTimer.getTime() / myActionDuration);
             else
                 return 0f;
         }
@@ -246,13 +246,13 @@ public partial class Building : MonoBehaviour
         public override void UpdateActionDuration()
         {
             // Duration is the building's build time scaled by the character speedup.
-            mActionDuration = mOwner.GetBuildingInfo().TimeToBuildInSeconds * CharacterManager.Instance().GetCharacterTypeSpeedup();
+            myActionDuration = mOwner.GetBuildingInfo().TimeToBuildInSeconds * CharacterManager.Instance().GetCharacterTypeSpeedup();
         }
 
         public override void UpdateState()
         {
             mDiggingTimer.Update();
-            if (mDiggingTimer.getTime() >= mActionDuration)
+            if (mDiggingTimer.getTime() >= myActionDuration)
             {
                 BuildingStateMachine.SwitchState(BuildingStateID.ObjectBuilding_CollectedState, mOwner, null);
             }
@@ -516,7 +516,7 @@ public partial class Building : MonoBehaviour
                         trans.myTransitionTimerValue = ((MarketBuildingInfo)mOwner.mBuildingInfo).TimeBeforeDeal * 0.9f;
                         BuildingStateMachine.SwitchState(BuildingStateFamilyID.Idle, mOwner, trans);
                     }
-                    else if (mBuildingInfo.IsEmbellish && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.WorkingFlag)
+                    else if (mBuildingInfo.IsEmbellish && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Tree)
                         BuildingStateMachine.SwitchState(BuildingStateID.Wait_EmbellishTreeGrowth, mOwner, null);
                     else
                         BuildingStateMachine.SwitchState(BuildingStateFamilyID.Idle, mOwner, null);
@@ -611,7 +611,7 @@ public partial class Building : MonoBehaviour
 
         public override float GetProgress()
         {
-            return Mathf.Clamp01(mDestroyTimer.getTime() / mActionDuration);
+            return Mathf.Clamp01(mDestroyTimer.getTime() / myActionDuration);
         }
 
         public override void EnterState()
@@ -675,13 +675,13 @@ public partial class Building : MonoBehaviour
         {
             // Demolition time comes from the building being demolished, scaled by the character
             // speedup.
-            mActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.GetBuildingInfo().TimeToBuildInSeconds;
+            myActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.GetBuildingInfo().TimeToBuildInSeconds;
         }
 
         public override void UpdateState()
         {
             mDestroyTimer.Update();
-            if (mDestroyTimer.getTime() > mActionDuration)
+            if (mDestroyTimer.getTime() > myActionDuration)
             {
                 mOwner.mConstructingSprite.SetColor(new Color(0f, 0f, 0f, 1f));
                 mOwner.mCurrentSprite.SetColor(new Color(0f, 0f, 0f, 0f));
@@ -697,7 +697,7 @@ public partial class Building : MonoBehaviour
             {
                 float fAlpha = 0f;
 
-                fAlpha = Mathf.Clamp01(mDestroyTimer.getTime() / mActionDuration);
+                fAlpha = Mathf.Clamp01(mDestroyTimer.getTime() / myActionDuration);
                 mOwner.mConstructingSprite.SetColor(new Color(0f, 0f, 0f, fAlpha));
                 mOwner.mCurrentSprite.SetColor(new Color(0f, 0f, 0f, Mathf.Clamp01(1f - fAlpha + 0.25f)));
             }
@@ -745,7 +745,7 @@ public partial class Building : MonoBehaviour
         public override float GetProgress()
         {
             if (mNextBuildingInfo != null)
-                return Mathf.Clamp01(mUpgradeTimer.getTime() / mActionDuration);
+                return Mathf.Clamp01(mUpgradeTimer.getTime() / myActionDuration);
             else
                 return 0f;
         }
@@ -768,7 +768,7 @@ public partial class Building : MonoBehaviour
                 mNextBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(trans.myPendingBuildingInfos);
                 // Duration is the next level's build time scaled by the character speedup, so a
                 // speedup of 0.5 halves a 120 second upgrade to 60 seconds.
-                mActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mNextBuildingInfo.TimeToBuildInSeconds;
+                myActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mNextBuildingInfo.TimeToBuildInSeconds;
                 if (trans.myTransitionTimerActive)
                 {
                     mContinuousTimer.startTime();
@@ -794,7 +794,7 @@ public partial class Building : MonoBehaviour
         {
             // This recomputes from the current info, not mNextBuildingInfo, so after a call the
             // duration follows the level being upgraded from.
-            mActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.mBuildingInfo.TimeToBuildInSeconds;
+            myActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.mBuildingInfo.TimeToBuildInSeconds;
         }
 
         public override void UpdateState()
@@ -822,7 +822,7 @@ public partial class Building : MonoBehaviour
             }
 
             mUpgradeTimer.Update();
-            if (mUpgradeTimer.getTime() > mActionDuration)
+            if (mUpgradeTimer.getTime() > myActionDuration)
             {
                 mOwner.mConstructingSprite.SetColor(new Color(0f, 0f, 0f, 1f));
                 mOwner.mCurrentSprite.SetColor(new Color(0f, 0f, 0f, 0f));
@@ -847,7 +847,7 @@ public partial class Building : MonoBehaviour
             {
                 float fAlpha = 0f;
 
-                // The fade divides by the next info's raw build time, not mActionDuration, so when
+                // The fade divides by the next info's raw build time, not myActionDuration, so when
                 // the speedup differs from 1 the fade and the completion time do not match.
                 fAlpha = Mathf.Clamp01(mUpgradeTimer.getTime() / mNextBuildingInfo.TimeToBuildInSeconds);
                 mOwner.mConstructingSprite.SetColor(new Color(0f, 0f, 0f, fAlpha));
@@ -913,8 +913,8 @@ public partial class Building : MonoBehaviour
 
         public override float GetProgress()
         {
-            if (mActionDuration != 0)
-                return Mathf.Clamp01(mDiggingTimer.getTime() / mActionDuration);
+            if (myActionDuration != 0)
+                return Mathf.Clamp01(mDiggingTimer.getTime() / myActionDuration);
             else
                 return 0f;
         }
@@ -973,13 +973,13 @@ public partial class Building : MonoBehaviour
 
         public override void UpdateActionDuration()
         {
-            mActionDuration = mOwner.GetBuildingInfo().TimeToBuildInSeconds * CharacterManager.Instance().GetCharacterTypeSpeedup();
+            myActionDuration = mOwner.GetBuildingInfo().TimeToBuildInSeconds * CharacterManager.Instance().GetCharacterTypeSpeedup();
         }
 
         public override void UpdateState()
         {
             mDiggingTimer.Update();
-            if (mDiggingTimer.getTime() >= mActionDuration)
+            if (mDiggingTimer.getTime() >= myActionDuration)
             {
                 // The open sound plays once; this branch runs every frame after the timer expires,
                 // but the check stops repeats while the animation plays.

@@ -216,11 +216,11 @@ public partial class Building : MonoBehaviour {
 						// instead of charging the player.
 						if (tempStone < 0)
 						{
-						 	g.AddComponent<CollectableItem>().SetCollectable((uint)(-tempStone), mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Stone);
+						 	g.AddComponent<CollectableItem>().SetCollectable((int)(-tempStone), mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Stone);
 						}
 						else
 						{
-							AchievementManager.Instance.Get<CountAchievement>("StoneSpent").AddToCount((uint)tempStone);
+							AchievementManager.Instance.Get<CountAchievement>("StoneSpent").AddToCount((int)tempStone);
 							ResourceManager.Instance().ChangeStoneRessource(-tempStone);
 							ResourceAddedFeedback.CreateFeedback(mOwner.GetCenterPositionWithOffset2(), "icon_count_rock", "-" + tempStone);
 						}
@@ -244,11 +244,11 @@ public partial class Building : MonoBehaviour {
 						
 						if (tempGold < 0)
 						{
-							g.AddComponent<CollectableItem>().SetCollectable((uint)(-tempGold), mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Food);
+							g.AddComponent<CollectableItem>().SetCollectable((int)(-tempGold), mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Food);
 						}
 						else
 						{
-							AchievementManager.Instance.Get<CountAchievement>("GoldSpent").AddToCount((uint)tempGold);
+							AchievementManager.Instance.Get<CountAchievement>("GoldSpent").AddToCount((int)tempGold);
 							ResourceManager.Instance().ChangeFoodRessource(-tempGold);
 							ResourceAddedFeedback.CreateFeedback(mOwner.GetCenterPositionWithOffset2(), "icon_count_steak", "-" + tempGold);
 						}
@@ -316,7 +316,7 @@ public partial class Building : MonoBehaviour {
 						{	
 							if (mEaterFunctionnality.IsInversed)
 							{
-								g.AddComponent<CollectableItem>().SetCollectable((uint)tempRemainsStone, mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Stone);
+								g.AddComponent<CollectableItem>().SetCollectable((int)tempRemainsStone, mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Stone);
 							}
 							else 
 							{
@@ -328,7 +328,7 @@ public partial class Building : MonoBehaviour {
 						{
 							if (mEaterFunctionnality.IsInversed)
 							{
-								g.AddComponent<CollectableItem>().SetCollectable((uint)tempRemainsGold, mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Food);
+								g.AddComponent<CollectableItem>().SetCollectable((int)tempRemainsGold, mOwner.GetCenterPositionWithOffset2(), new Vector2(-20.0f, 50.0f), ResourceType.Food);
 							}
 							else
 							{
@@ -416,7 +416,7 @@ public partial class Building : MonoBehaviour {
 				{
 					mEaterFunctionnality.SpecialBuildingFeedback.PlayFeedback(mOwner.mProgressBar.transform.position, ResourceType.SpruceSecondSet);
 				}
-				else if ( mOwner.mBuildingInfo.NeedFirstSet && ( CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_NormalSkin ) )
+				else if ( mOwner.mBuildingInfo.NeedFirstSet && ( CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_None ) )
 				{
 					mEaterFunctionnality.SpecialBuildingFeedback.PlayFeedback(mOwner.mProgressBar.transform.position, ResourceType.SpruceFirstSet);
 				}
@@ -477,7 +477,7 @@ public partial class Building : MonoBehaviour {
 			mTransitionData = TransitionData;
 		}
 
-		protected float						fn;
+		protected float						myActionDuration;
 		
 		protected Building					mOwner;
 	}

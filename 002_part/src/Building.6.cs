@@ -52,7 +52,7 @@ public partial class Building : MonoBehaviour
 						// Priests show outfit-specific icons only when the SpruceUpPriest flag is
 						// on. Otherwise the default woman icon is always shown.
 						if (ConfigSwitcher.FeatureFlags.SpruceUpPriest) {
-							if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_Default) {
+							if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_None) {
 								mOwner.SetProgressBarChip ("icon_mini_create_woman", mOwner.IsAccessible ());
 							} else if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_FirstSet) {
 								mOwner.SetProgressBarChip ("icon_mini_create_white_mamoth", mOwner.IsAccessible ());
@@ -63,7 +63,7 @@ public partial class Building : MonoBehaviour
 							mOwner.SetProgressBarChip ("icon_mini_create_woman", mOwner.IsAccessible ());
 						}
 					} else {
-						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_Default) {
+						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_None) {
 							mOwner.SetProgressBarChip ("icon_mini_create_man", mOwner.IsAccessible ());
 						} else if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_FirstSet) {
 							mOwner.SetProgressBarChip ("icon_mini_create_brown_mamoth", mOwner.IsAccessible ());
@@ -755,7 +755,7 @@ public partial class Building : MonoBehaviour
 				// entry. Any action other than level 1 or 2 falls into the level 3 timings.
 				switch (statetmp.myPendingAction) {
 				case Character.ActionType.CharacterAction.WorkerTrade_Level1 :
-						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_Default) {
+						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_None) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_1_TimeInSecond;
 						} else if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_FirstSet) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_1_FirstSet_TimeInSecond;
@@ -764,7 +764,7 @@ public partial class Building : MonoBehaviour
 						}
 					break;
 				case Character.ActionType.CharacterAction.WorkerTrade_Level2 :
-						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_Default) {
+						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_None) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_2_TimeInSecond;
 						} else if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_FirstSet) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_2_FirstSet_TimeInSecond;
@@ -773,7 +773,7 @@ public partial class Building : MonoBehaviour
 						}
 					break;
 				default :
-						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_Default) {
+						if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_None) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_3_TimeInSecond;
 						} else if (CharacterManager.Instance ().GetCurrentSpruceType () == SpruceType.SpruceType_FirstSet) {
 							mActionDuration = (mOwner.mBuildingInfo as QuarryBuildingInfo).Trade_3_FirstSet_TimeInSecond;

@@ -746,7 +746,7 @@ public partial class Building : MonoBehaviour
 		/// Order matters: the new state is built first, the old state exits, the transition origin
 		/// is recorded, then the new state is installed and entered and the menu refreshed.
 		/// </summary>
-		public static void SwitchState(BuildingStateID ToStateID, Building Building, TransitionData TransitionData)
+		public static void SwitchState(BuildingStateID ToStateID, Building Building, TransitionData TransitionData = null)
 		{
 			// Create new state
 			BaseBuildingState NewState = CreateState( ToStateID, Building);
@@ -806,7 +806,7 @@ public partial class Building : MonoBehaviour
 		/// Same sequence as the ID overload, but the concrete state comes from the family and this
 		/// building's type.
 		/// </summary>
-		public static void SwitchState(BuildingStateFamilyID ToFamily, Building Building, TransitionData TransitionData)
+		public static void SwitchState(BuildingStateFamilyID ToFamily, Building Building, TransitionData TransitionData = null)
 		{
 			// Get state enum for given from, with father's class knowledge
 			BuildingStateID NewStateEnum = GetStateEnumForFamily( Building, ToFamily);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics;
-using Clockstone;
 using UnityEngine;
 using Dbg = System.Diagnostics.Debug;
 using Random = UnityEngine.Random;

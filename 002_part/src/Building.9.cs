@@ -637,7 +637,7 @@ public partial class Building : MonoBehaviour
 		{
 			// SpruceType.None, and CharacterType.Unknown below, act as no-request values and leave
 			// the state unchanged.
-			if(SpruceType != SpruceType.None)
+			if(SpruceType != SpruceType.SpruceType_None)
 			{
 				MainBuildingTransitionData mTransitionData = new MainBuildingTransitionData();
 				mTransitionData.mySprucingType = SpruceType;
@@ -647,7 +647,7 @@ public partial class Building : MonoBehaviour
 		
 		public void StartTraining(CharacterType CharacterType)
 		{
-			if(CharacterType != CharacterType.Unknown)
+			if(CharacterType != CharacterType.CharacterType_NotDefined)
 			{
 				MainBuildingTransitionData mTransitionData = new MainBuildingTransitionData();
 				mTransitionData.myTrainingCharacter = CharacterType;

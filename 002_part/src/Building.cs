@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using RouteEngine;
+using static RouteEngine;
 using CharacterAction = Character.ActionType.CharacterAction;
 
 public partial class Building : MonoBehaviour
@@ -150,7 +150,7 @@ public partial class Building : MonoBehaviour
 		mLocation.Position = pos + Grid.UnshearCoordinate(mCurrentEntryVec);
 		// The route engine keeps its own copy under the key "B_" plus the object name, so the
 		// changed location only takes effect once it is written back here.
-		RouteEngine.RouteEngine.ModifyLocation("B_" + this.name, ref mLocation);
+		RouteEngine.ModifyLocation("B_" + this.name, ref mLocation);
 	}
 
 	/// <summary>

@@ -142,7 +142,7 @@ public partial class Building
 		public override void UpdateActionDuration()
 		{
 			// The build time is scaled by the character speed-up factor.
-			fn = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.GetBuildingInfo().TimeToBuildInSeconds;							
+			myActionDuration = CharacterManager.Instance().GetCharacterTypeSpeedup() * mOwner.GetBuildingInfo().TimeToBuildInSeconds;							
 		}		
 		
 	 

@@ -316,9 +316,9 @@ public class BuildingsInfoLoader : MonoBehaviour, IDisposable
 
                         default:
                             // Embelish01 to Embelish06 get a CivilizationEmbellishInfo only while
-                            // EmbellishFlag is Off; with any other flag value they fall through to
+                            // EmbellishFlag is Civilization; with any other flag value they fall through to
                             // a plain BuildingInfo.
-                            if (ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Off && 
+                            if (ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Civilization && 
                                 ((BuildingTypeID)building_id == BuildingTypeID.Embelish01 || (BuildingTypeID)building_id == BuildingTypeID.Embelish02 
                                 || (BuildingTypeID)building_id == BuildingTypeID.Embelish03 || (BuildingTypeID)building_id == BuildingTypeID.Embelish04 
                                 || (BuildingTypeID)building_id == BuildingTypeID.Embelish05 || (BuildingTypeID)building_id == BuildingTypeID.Embelish06))

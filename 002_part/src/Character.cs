@@ -317,8 +317,8 @@ public abstract partial class Character : MonoBehaviour
         if (mSprite != null)
             mSprite.hidden = true;
 
-        State = new CharacterState.CharacterStateUnavailable();
-        PreviousState = new CharacterState.CharacterStateUnavailable();
+        State = new CharacterStateUnavailable();
+        PreviousState = new CharacterStateUnavailable();
         Action = new CharacterAction_None();
 
         mOriginLocation = BuildingManager.GetMainBuildingLocation();
@@ -349,12 +349,12 @@ public abstract partial class Character : MonoBehaviour
 
     public void Enable()
     {
-        if (!(State is CharacterState.CharacterStateUnavailable))
+        if (!(State is CharacterStateUnavailable))
         {
             UnityEngine.Debug.LogError("Character is already enabled!");
         }
 
-        State = new CharacterState.CharacterStateInvisible();
+        State = new CharacterStateInvisible();
     }
 
     public void SetEater()
@@ -434,14 +434,14 @@ public abstract partial class Character : MonoBehaviour
         mNextControlPoint = 0;
         // A stunned character stays stunned. Only the state it returns to is swapped to running
         // home.
-        if (State is CharacterState.CharacterStunAction)
+        if (State is CharacterStunAction)
         {
-            CharacterState.CharacterStunAction Sstate = State as CharacterState.CharacterStunAction;
-            Sstate.mOldState = new CharacterState.CharacterStateRunning_Backhome();
+            CharacterStunAction Sstate = State as CharacterStunAction;
+            Sstate.mOldState = new CharacterStateRunning_Backhome();
             State = Sstate;
         }
         else
-            State = new CharacterState.CharacterStateRunning_Backhome();
+            State = new CharacterStateRunning_Backhome();
 
         // The looping build sound fades out before the reference is dropped, so the sound does not
         // cut off abruptly.
@@ -585,11 +585,11 @@ public abstract partial class Character : MonoBehaviour
 
         // The in-action state gives back its slot in the limited pool of working sounds before it
         // is replaced.
-        if (State is CharacterState.CharacterStateInAction)
+        if (State is CharacterStateInAction)
             State.UpdateActionSound();
 
         mNextControlPoint = 0;
-        State = new CharacterState.CharacterStateRunning_Backhome();
+        State = new CharacterStateRunning_Backhome();
 
         AudioManager.FadeOutAndDestroySFX(mLoopingBuildSFX, 0.5f);
         mLoopingBuildSFX = null;
@@ -864,7 +864,7 @@ public abstract partial class Character : MonoBehaviour
         // If the previous animation had a different reference offset, the sprite is first moved
         // back onto the old reference point. This keeps the logical centre from jumping when the
         // new offset is applied.
-        if (mSpecificAnimationOffset != mSprite.ReferencePointOffset && !(State is CharacterState.CharacterStateInvisible) && mSpecificAnimationOffset != new Vector2(9999.0f, 9999.0f))
+        if (mSpecificAnimationOffset != mSprite.ReferencePointOffset && !(State is CharacterStateInvisible) && mSpecificAnimationOffset != new Vector2(9999.0f, 9999.0f))
         {
             mSprite.SetCenterPosition(mSprite.GetCenterPosition() - (mSprite.ReferencePointOffset - mSpecificAnimationOffset));
         }
@@ -936,11 +936,11 @@ public abstract partial class Character : MonoBehaviour
 
     protected int GetMovementSpeed()
     {
-        if (State is CharacterState.CharacterStateRunning_Celebrate)
+        if (State is CharacterStateRunning_Celebrate)
             return mCelebrateSpeed;
         
         // The slower loaded speed applies only while carrying goods on the way home.
-        if(CarriesStuff && State is CharacterState.CharacterStateRunning_Backhome)
+        if(CarriesStuff && State is CharacterStateRunning_Backhome)
             return mLoadedSpeed;
 
         return mSpeed;
@@ -1029,7 +1029,7 @@ public abstract partial class Character : MonoBehaviour
             mSpruceAnimationHelper.SetDefaultAnimationAndDirection(mAnimationHelper.DefaultAnimationAction, mAnimationHelper.DefaultAnimationDirection);
             mSpruceAnimationHelper.InitDefaultSprite(ref mPendingSprite);
 
-            if (!(State is CharacterState.CharacterStateInvisible) && !(State is CharacterState.CharacterStateUnavailable))
+            if (!(State is CharacterStateInvisible) && !(State is CharacterStateUnavailable))
             {
                 if (mCurrentAnimationAction != AnimationAction.None && mCurrentAnimationActionDirection != CharacterDirection.Notdefined && !mDestination.GetBuildingInfo().isStoneExtractor && !mDestination.GetBuildingInfo().isGoldExtractor)
                 {
@@ -1046,7 +1046,7 @@ public abstract partial class Character : MonoBehaviour
                     mSprite.hidden = false;
                 }
 
-                if (IsStateNeedIdleAnimal((ActionType.CharacterAction)Action.Type) && State is CharacterState.CharacterStateInAction)
+                if (IsStateNeedIdleAnimal((ActionType.CharacterAction)Action.Type) && State is CharacterStateInAction)
                 {
                     this.RemoveAllIdleAnimals();
 
@@ -1310,7 +1310,7 @@ public abstract partial class Character : MonoBehaviour
 
     private void RestoreIdleAnimalIfNeeded()
     {
-        if (IsStateNeedIdleAnimal((ActionType.CharacterAction)Action.Type) && !mIsSprucingCrossFadeActive && State is CharacterState.CharacterStateInAction)
+        if (IsStateNeedIdleAnimal((ActionType.CharacterAction)Action.Type) && !mIsSprucingCrossFadeActive && State is CharacterStateInAction)
         {
             RestoreIdleAnimal(ref mIdleAnimalSprite);
             if (mIdleAnimalSprite != null)
@@ -1386,7 +1386,7 @@ public abstract partial class Character : MonoBehaviour
 
     public void StunCharacter()
     {
-        State = new CharacterState.CharacterStunAction(this, State);
+        State = new CharacterStunAction(this, State);
         AchievementManager.Instance.Get<CountAchievement>("WorkerStunned").AddToCount(1);
     }
 
@@ -1394,7 +1394,7 @@ public abstract partial class Character : MonoBehaviour
     {
         // Invisible and unavailable characters leave the active list and stop their movement
         // loops.
-        bool bSleeping = State is CharacterState.CharacterStateInvisible || State is CharacterState.CharacterStateUnavailable;
+        bool bSleeping = State is CharacterStateInvisible || State is CharacterStateUnavailable;
         if (bSleeping)
         {
             CharacterManager.RemoveActive(this);
@@ -1595,7 +1595,7 @@ public abstract partial class Character : MonoBehaviour
             // Reaching home hides the character and consumes its payload. A payload that is not an
             // income payload is logged and still dropped.
             sender.StopAnimation();
-            sender.State = new CharacterState.CharacterStateInvisible();
+            sender.State = new CharacterStateInvisible();
             sender.mSprite.hidden = true;
             if (sender.mPendingSprite != null)
                 sender.mPendingSprite.hidden = true;
@@ -1640,7 +1640,7 @@ public abstract partial class Character : MonoBehaviour
 
         public void AddAnimalIfNeeded(Character sender)
         {
-            if (sender.IsStateNeedIdleAnimal((ActionType.CharacterAction)sender.Action.Type) && sender.State is CharacterState.CharacterStateInAction)
+            if (sender.IsStateNeedIdleAnimal((ActionType.CharacterAction)sender.Action.Type) && sender.State is CharacterStateInAction)
             {
                 sender.AddIdleAnimal();
             }

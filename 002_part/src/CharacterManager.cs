@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 
-using XsdMetaData;
 
 public class CharacterManager
 {
@@ -385,7 +384,7 @@ public class CharacterManager
 		}
 		else if (type == CharacterType.CharacterType_Priest)
 		{
-			if (action.Type == Character.ActionType.CharacterAction.Collect)
+			if (action.Type == (int)Character.ActionType.CharacterAction.Collect)
 			{
 				MetricsGathering.RecordAction(MetricsGathering.PlayerActions.Collect);
 			}

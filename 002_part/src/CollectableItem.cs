@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using zalleNo;
 using System.Collections.Generic;
 
 /// <summary>

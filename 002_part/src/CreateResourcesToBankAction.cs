@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using Smart;
-using Consts;
 
 public class EmptyPayload : IPayload
 {

@@ -30,8 +30,8 @@ public class EmbellishMenuScript : InGameButtonBase
             // Under the Clean flag, repair is hidden while the building is in
             // Idle_EmbellishCivillization; under Clean_Tree, it is hidden in every state except
             // Idle_EmbellishTree.
-            if ((building.CurrentState.BuildingStateID == Building.BuildingStateID.Idle_EmbellishCivillization && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Clean) ||
-                (building.CurrentState.BuildingStateID != Building.BuildingStateID.Idle_EmbellishTree && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Clean_Tree))
+            if ((building.CurrentState.BuildingStateID == Building.BuildingStateID.Idle_EmbellishCivillization && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Civilization) ||
+                (building.CurrentState.BuildingStateID != Building.BuildingStateID.Idle_EmbellishTree && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Tree))
             {
                 // Visibility is changed only when it differs, so repeated refreshes make no
                 // redundant SetVisible calls.

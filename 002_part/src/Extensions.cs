@@ -63,4 +63,44 @@ public static class Extensions
 	{
 		return val + (int)(offset3_2 * PlatformConfig.RatioScaleOffsetH);
 	}
+	
+	/// <summary>
+	/// Config lookups: the node under key, or a node of value 0 when the key is missing or holds
+	/// another kind. A float value asked as int is truncated.
+	/// </summary>
+	public static IntNode GetIntNodeSafe<T>(this Dictionary<string, T> dict, string key) where T : Node
+	{
+		T node;
+		dict.TryGetValue(key, out node);
+		FloatNode f = node as FloatNode;
+		return node as IntNode ?? new IntNode(key, f != null ? (int)f.floatValue : 0);
+	}
+	
+	public static FloatNode GetFloatNodeSafe<T>(this Dictionary<string, T> dict, string key) where T : Node
+	{
+		T node;
+		dict.TryGetValue(key, out node);
+		return node as FloatNode ?? new FloatNode(key, 0f);
+	}
+	
+	/// <summary>
+	/// A number is true when nonzero, as IntNode and FloatNode are BoolNodes.
+	/// </summary>
+	public static BoolNode GetBoolNodeSafe<T>(this Dictionary<string, T> dict, string key) where T : Node
+	{
+		T node;
+		dict.TryGetValue(key, out node);
+		return node as BoolNode ?? new BoolNode(key, false);
+	}
+	
+	/// <summary>
+	/// A value the config parser typed as a number or bool comes back as its text.
+	/// </summary>
+	public static StringNode GetStringNodeSafe<T>(this Dictionary<string, T> dict, string key) where T : Node
+	{
+		T node;
+		dict.TryGetValue(key, out node);
+		ValueNode v = node as ValueNode;
+		return node as StringNode ?? new StringNode(key, v != null ? v.value : string.Empty);
+	}
 }

@@ -20,7 +20,7 @@ public class GlobalConfigUpdater : MonoBehaviour {
 			return true;
 		}
 		
-		if((PlatformConfig.CurrentPlatform == Platform.IOSRetina || PlatformConfig.CurrentPlatform == Platform.IOSClassic) && economy.ToLower() == "ios")
+		if((PlatformConfig.CurrentPlatform == Platform.iPhone_HD || PlatformConfig.CurrentPlatform == Platform.iPhone_LD) && economy.ToLower() == "ios")
 		{
 			return true;
 		}

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Datas;
-using RouteEngine;
-using ObjectDefines;
-using Mini_User_Profile;
+using static RouteEngine;
 
 public class LevelElementFactory
 {
@@ -590,7 +587,7 @@ public class LevelElementFactory
 		GameObject waypointObject = new GameObject("Waypoint_" + waypoint_count);
 		waypointObject.transform.parent = subContainer.transform;
 		// The stored position is the screen center of the grid cell, not the raw POSX and POSY.
-		Vector2 position_location = RouteEngine.Grid.Instance().GetScreenCenterPosition(element.GetIntNodeSafe("POSX").intValue, element.GetIntNodeSafe("POSY").intValue);
+		Vector2 position_location = Grid.Instance().GetScreenCenterPosition(element.GetIntNodeSafe("POSX").intValue, element.GetIntNodeSafe("POSY").intValue);
 		waypointObject.transform.position = position_location;
 		
 		// The ID may be stored as a string or an int node. Ints are turned into strings, so ID 7
@@ -602,7 +599,7 @@ public class LevelElementFactory
         if ((newLocation.GridPosX != element.GetIntNodeSafe("POSX").intValue) || (newLocation.GridPosY != element.GetIntNodeSafe("POSY").intValue))
             Debug.LogWarning("GridPos mismatch");
 
-		RouteEngine.RouteEngine.Add(newLocation);
+		RouteEngine.Add(newLocation);
 		waypoint_count++;
 		return newLocation;
 	}
@@ -611,10 +608,10 @@ public class LevelElementFactory
 	{
 		// Location IDs are normalized the same way as in CreateWaypoint, so waypoints must be
 		// created before their connections.
-		Location location_1 = RouteEngine.RouteEngine.FindLocation((element["LOCATION_1"] is StringNode) ? ((StringNode)element["LOCATION_1"]).stringValue : ((IntNode)element["LOCATION_1"]).intValue.ToString());
-		Location location_2 = RouteEngine.RouteEngine.FindLocation((element["LOCATION_2"] is StringNode) ? ((StringNode)element["LOCATION_2"]).stringValue : ((IntNode)element["LOCATION_2"]).intValue.ToString());
+		Location location_1 = RouteEngine.FindLocation((element["LOCATION_1"] is StringNode) ? ((StringNode)element["LOCATION_1"]).stringValue : ((IntNode)element["LOCATION_1"]).intValue.ToString());
+		Location location_2 = RouteEngine.FindLocation((element["LOCATION_2"] is StringNode) ? ((StringNode)element["LOCATION_2"]).stringValue : ((IntNode)element["LOCATION_2"]).intValue.ToString());
 
-        foreach (Connection con in RouteEngine.RouteEngine.Connections)
+        foreach (Connection con in RouteEngine.Connections)
         {
             // Links are undirected. A-B and B-A count as the same connection, and the duplicate is
             // dropped with null.
@@ -628,7 +625,7 @@ public class LevelElementFactory
 		// The connection cost is the straight-line distance between the two positions, truncated
 		// to an int. For example, points 30 and 40 units apart on each axis give 50.
 		RouteEngine.Connection conn = new Connection(location_1, location_2, UnityEngine.Mathf.Abs((int)(location_1.Position - location_2.Position).magnitude));
-		RouteEngine.RouteEngine.Add(conn);
+		RouteEngine.Add(conn);
 		return conn;
 	}
 	

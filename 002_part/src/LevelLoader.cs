@@ -127,7 +127,7 @@ public class LevelLoader : MonoBehaviour, IDisposable
             string svn_error = String.Empty;
             // A failed update is only logged. The level is still read from whatever the folder
             // holds.
-            if(!SVNUtils.UpdateSvnDatas(ref svn_error))
+            if(!SVNUtils.UpdateSvnDatas(out svn_error))
             {
                 if(svn_error != null)
                 {

@@ -148,7 +148,7 @@ public class Market : MonoBehaviour
 		GameObject go = Instantiate(AssetLoader.Load<GameObject>("GUI/Button"))	as GameObject;	
 		go.AddComponent<MarketBackButtonScript>();
 		BackButton = go.GetComponent<Button>();
-		BackButton.Init("market_bouton_back_normal", "market_bouton_back_down", "market_bouton_back_rollover","market_bouton_back_normal", new Vector2(33, 575));
+		BackButton.Init("market_bouton_back_normal", "market_bouton_back_down", "market_bouton_back_rollover","market_bouton_back_normal", new Vector2(33, 575), string.Empty, 0, true, false, false, string.Empty, string.Empty);
 		BackButton.SetZ(-850f);
 		BackButton.DoesItsOwnRaycasting = true;	
 	}
@@ -472,7 +472,7 @@ public class Market : MonoBehaviour
 	{
 		// Matching is case-insensitive; only "android" and "ios" are recognised, so every bundle
 		// is skipped on any other platform.
-		return (PlatformConfig.CurrentPlatform == Platform.AndroidPlayer && bundle.ToLower() == "android") || ((PlatformConfig.CurrentPlatform == Platform.IPhonePlayer || PlatformConfig.CurrentPlatform == Platform.IPadPlayer) && bundle.ToLower() == "ios");
+		return (PlatformConfig.CurrentPlatform == Platform.Android && bundle.ToLower() == "android") || ((PlatformConfig.CurrentPlatform == Platform.iPhone_LD || PlatformConfig.CurrentPlatform == Platform.iPhone_HD) && bundle.ToLower() == "ios");
 	}
 	
 	private static int CompareByPrice(MarketBundle a, MarketBundle b)  {

@@ -122,10 +122,10 @@ public class PauseMenuGUI : MonoBehaviour
 	private void InitPauseButtonTextArray()
 	{
         mPauseButtonTextArray = new string[4];
-        mPauseButtonTextArray[(int)PauseButtonItem.RESUME] = "RESUME";
-        mPauseButtonTextArray[(int)PauseButtonItem.RESTART] = "RESTART";
-        mPauseButtonTextArray[(int)PauseButtonItem.MAINMENU] = "MAIN_MENU";
-        mPauseButtonTextArray[(int)PauseButtonItem.WORLDMAP] = "WORLD_MAP";
+        mPauseButtonTextArray[(int)PauseButtonItem.Resume] = "RESUME";
+        mPauseButtonTextArray[(int)PauseButtonItem.Restart] = "RESTART";
+        mPauseButtonTextArray[(int)PauseButtonItem.Main_Menu] = "MAIN_MENU";
+        mPauseButtonTextArray[(int)PauseButtonItem.World_Map] = "WORLD_MAP";
 	}
 
     static private Button.TextLabel CreateTextLabelForButton()

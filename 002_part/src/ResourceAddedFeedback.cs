@@ -17,7 +17,7 @@ public class ResourceAddedFeedback : MonoBehaviour
     /// Entry point; the component owns its sprite and frees it itself, so callers keep no
     /// reference.
     /// </summary>
-    public static void CreateFeedback(Vector3 position, string spriteName, string text)
+    public static void CreateFeedback(Vector3 position, string spriteName, string text = "")
     {
         GameObject gameObj = new GameObject("ResourceAddedFeedback");
         ResourceAddedFeedback feedback = gameObj.AddComponent<ResourceAddedFeedback>();

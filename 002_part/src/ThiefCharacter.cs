@@ -9,7 +9,7 @@ public class ThiefCharacter : Character
 
     public class CharacterAction_Thief_Steal : ThiefActionType
     {    
-        public override int Type {get {return (int)CharacterActionType.Steal; }}
+        public override int Type {get {return (int)CharacterAction.Thief_Steal; }}
 
         public override void EndOfPathReached(Character sender)
         {   
@@ -679,7 +679,7 @@ public class ThiefCharacter : Character
 	
     protected override bool WaitAtDestination(Building destination)
     {
-        if ((destination.CurrentState.BuildingStateFamilyID != BuildingStateFamilyEnum.MAIN_BUILDING_STATE_FAMILY_NORMAL))
+        if ((destination.CurrentState.BuildingStateFamilyID != Building.BuildingStateFamilyID.Idle))
         {
             PlayAnimRandom(AnimationAction.Thief_Whistle, CharacterDirection.Bottom);
             return true;

@@ -1,7 +1,4 @@
 using UnityEngine;
-using Smart;
-using Smart.Pathfinding;
-using Consts;
 
 /// <summary>
 /// Plain settings holder; the frequencies and the steal time are whole seconds.

@@ -87,7 +87,7 @@ public partial class Building : MonoBehaviour
 				case BuildingAction.Cancel:
 					TransitionData.myTransitionTimerActive = true;
 					TransitionData.myTransitionTimerValue = mOwner.mBuildingInfo.TimeBetweenCollectionInSeconds;
-					BuildingStateMachine.SwitchState(mTransitionData.myTransitionTimerActive?BuildingStateFamilyID.Idle:BuildingStateFamilyID.Idle, mOwner, mTransitionData);
+					BuildingStateMachine.SwitchState(TransitionData.myTransitionTimerActive?BuildingStateFamilyID.Idle:BuildingStateFamilyID.Idle, mOwner, mTransitionData);
 					break;
 				}
 			}

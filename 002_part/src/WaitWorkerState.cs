@@ -180,7 +180,7 @@ public partial class Building : MonoBehaviour
 
 				// If the flag matches neither value, no switch happens and the building stays in
 				// this state.
-				if(ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Civillization)
+				if(ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Civilization)
 					BuildingStateMachine.SwitchState(BuildingStateID.DoAction_CivillizationEmbellish, mOwner, mTransitionData);
 				else if(ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Tree)
 					BuildingStateMachine.SwitchState(BuildingStateID.DoAction_TreeEmbellish, mOwner, mTransitionData);

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using RouteEngine;
+using static RouteEngine;
 
 public class WorkerCharacter : Character
 {
@@ -100,7 +100,7 @@ public class WorkerCharacter : Character
         AnimationHelper.AddAnimationAction(AnimationAction.Generic_EndDance, "enddance", mainSprite, 8);
     }
 
-    public override Character.CharacterType GetCharacterType() { return Character.CharacterType.CharacterType_Worker; }
+    public override CharacterType GetCharacterType() { return CharacterType.CharacterType_Worker; }
 
     #region CharacterActions
     public abstract class WorkerActionType : ActionType
@@ -193,7 +193,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Eater;
+                return (int)CharacterAction.EaterMode;
 			}
 		}
 		
@@ -257,12 +257,12 @@ public class WorkerCharacter : Character
                 worker_sender.PlayAnim(AnimationAction.Worker_PlaceEgg, CharacterDirection.Top, true);
             }
             else
-            if(Type == (int)CharacterAction.Build_Embellish_01 ||
-                Type == (int)CharacterAction.Build_Embellish_02 ||
-                Type == (int)CharacterAction.Build_Embellish_03 ||
-                Type == (int)CharacterAction.Build_Embellish_04 ||
-                Type == (int)CharacterAction.Build_Embellish_05 ||
-                Type == (int)CharacterAction.Build_Embellish_06)
+            if(Type == (int)CharacterAction.Build_Embellish01 ||
+                Type == (int)CharacterAction.Build_Embellish02 ||
+                Type == (int)CharacterAction.Build_Embellish03 ||
+                Type == (int)CharacterAction.Build_Embellish04 ||
+                Type == (int)CharacterAction.Build_Embellish05 ||
+                Type == (int)CharacterAction.Build_Embellish06)
             {
                 worker_sender.PlayAnim(AnimationAction.Worker_OpenTreasure, CharacterDirection.Top, true);
             }
@@ -378,7 +378,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Main_Building;
+                return (int)CharacterAction.Build_MainBuilding;
 			}
 		}
 		
@@ -443,7 +443,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_01;
+                return (int)CharacterAction.Build_Embellish01;
             }
         }
 		
@@ -456,7 +456,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_02;
+                return (int)CharacterAction.Build_Embellish02;
             }
         }
 		
@@ -469,7 +469,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_03;
+                return (int)CharacterAction.Build_Embellish03;
 			}
 		}
 		
@@ -482,7 +482,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_04;
+                return (int)CharacterAction.Build_Embellish04;
 			}
 		}
 		
@@ -495,7 +495,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_05;
+                return (int)CharacterAction.Build_Embellish05;
             }
         }
 		
@@ -508,7 +508,7 @@ public class WorkerCharacter : Character
 		
 		public override int Type {
 			get {
-                return (int)CharacterAction.Build_Embellish_06;
+                return (int)CharacterAction.Build_Embellish06;
 			}
 		}
 		

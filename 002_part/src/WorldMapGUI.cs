@@ -293,7 +293,7 @@ public class WorldMapGUI : MonoBehaviour
 			if(!Directory.Exists(Environment.CurrentDirectory + "/SVN"))
 			{
 				svnError = string.Empty;
-				if (!SVNUtils.CheckoutSvnDatas(ref svnError))
+				if (!SVNUtils.CheckoutSvnDatas(out svnError))
 				{
 					if(svnError != null)
 					{
@@ -306,7 +306,7 @@ public class WorldMapGUI : MonoBehaviour
 			else
 			{
 				svnError = string.Empty;
-				if (!SVNUtils.UpdateSvnDatas(ref svnError))
+				if (!SVNUtils.UpdateSvnDatas(out svnError))
 				{
 					if(svnError != null)
 					{

@@ -1,0 +1,37 @@
+// Stand-in for the Unity engine: Application (scene loading through the host's scene table, paths, platform, log callback).
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		internal static LogCallback sLogCallback;
+
+		public static void RegisterLogCallback(LogCallback handler) { sLogCallback = handler; }
+
+		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
+		public static bool isEditor { get { return false; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
+		// As in a player, a "Data" folder in the program's folder: here the folder holding Resources.
+		public static string dataPath
+		{
+			get { return Path.Combine(Path.GetDirectoryName(EngineHost.ResourcesPath ?? Path.Combine(Directory.GetCurrentDirectory(), "Resources")), "Data"); }
+		}
+
+		public static string loadedLevelName { get; internal set; } = "";
+		public static int loadedLevel { get; internal set; } = -1;
+
+		// Loads happen at the end of the frame (see EngineHost.Step).
+		public static void LoadLevel(string name) { EngineHost.QueueLoad(name, false); }
+		public static void LoadLevel(int index) { EngineHost.QueueLoad(EngineHost.SceneName(index), false); }
+		public static void LoadLevelAdditive(string name) { EngineHost.QueueLoad(name, true); }
+		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineHost.QueueLoad(name, true); }
+
+		public static void Quit() { EngineHost.QuitRequested = true; }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
+	}
+}
