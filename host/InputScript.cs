@@ -1,0 +1,96 @@
+// Plays a script of timed input steps, one per line:  WHEN COMMAND [ARGS]
+//   WHEN     a frame number, or +N for N frames after the previous step
+//   click X Y      left press at (X, Y) then release on the next frame; X, Y in screen pixels from the top-left
+//   press X Y | release X Y | move X Y
+//   key NAME       a KeyCode pressed then released on the next frame (keydown NAME / keyup NAME for one edge)
+//   type TEXT      typed characters
+//   scroll D       mouse wheel notches
+//   wait TEXT      holds the next steps until a log line contains TEXT (their +N then counts from that frame)
+//   quit           ends the run
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+	public class InputScript
+	{
+		private class Step { public bool Relative; public int Frame; public string Command; public string Args; }
+
+		private readonly Queue<Step> mSteps = new Queue<Step>();
+		private int mBase;
+		private bool mWaiting;
+		private bool mReleaseMouse;
+		private readonly List<KeyCode> mReleaseKeys = new List<KeyCode>();
+		public bool QuitRequested { get; private set; }
+
+		public static InputScript Load(string path)
+		{
+			InputScript script = new InputScript();
+			foreach (string raw in File.ReadAllLines(path))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				string[] parts = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
+				Step step = new Step { Relative = parts[0].StartsWith("+"), Frame = int.Parse(parts[0].TrimStart('+')), Command = parts[1], Args = parts.Length > 2 ? parts[2] : "" };
+				script.mSteps.Enqueue(step);
+			}
+			return script;
+		}
+
+		// Called before each frame with that frame's number.
+		public void Apply(int frame, LogWatch log)
+		{
+			if (mReleaseMouse) { Input.SetMouseButton(0, false); mReleaseMouse = false; }
+			foreach (KeyCode key in mReleaseKeys) Input.SetKey(key, false);
+			mReleaseKeys.Clear();
+			if (mWaiting)
+			{
+				if (log.Waiting != null) return;
+				mWaiting = false;
+				mBase = frame;
+			}
+			while (mSteps.Count > 0)
+			{
+				Step step = mSteps.Peek();
+				int at = step.Relative ? mBase + step.Frame : step.Frame;
+				if (at > frame) return;
+				mSteps.Dequeue();
+				mBase = frame;
+				Run(step, log);
+				if (mWaiting || mReleaseMouse) return;
+			}
+		}
+
+		private void Run(Step step, LogWatch log)
+		{
+			Console.WriteLine("[Input] " + step.Command + " " + step.Args);
+			string[] a = step.Args.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			switch (step.Command)
+			{
+				case "click": Move(a); Input.SetMouseButton(0, true); mReleaseMouse = true; break;
+				case "press": Move(a); Input.SetMouseButton(0, true); break;
+				case "release": Move(a); Input.SetMouseButton(0, false); break;
+				case "move": Move(a); break;
+				case "key": Input.SetKey(Key(a[0]), true); mReleaseKeys.Add(Key(a[0])); break;
+				case "keydown": Input.SetKey(Key(a[0]), true); break;
+				case "keyup": Input.SetKey(Key(a[0]), false); break;
+				case "type": Input.AddInputString(step.Args); break;
+				case "scroll": Input.AddMouseScroll(float.Parse(a[0], CultureInfo.InvariantCulture)); break;
+				case "wait": mWaiting = true; log.Waiting = line => line.Contains(step.Args) && !line.StartsWith("[Input]"); break;
+				case "quit": QuitRequested = true; break;
+				default: throw new FormatException("unknown input command: " + step.Command);
+			}
+		}
+
+		private static void Move(string[] a)
+		{
+			float x = float.Parse(a[0], CultureInfo.InvariantCulture), y = float.Parse(a[1], CultureInfo.InvariantCulture);
+			Input.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
+		}
+
+		private static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
+	}
+}

@@ -1,0 +1,80 @@
+// Test helper: runs the game through the engine stand-in the way the host does (same scene table), with a fresh
+// data folder, and records the log so a test can read what happened.
+using System;
+using System.IO;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public sealed class GameRun : IDisposable
+{
+	private static readonly StringWriterTee sLog = StringWriterTee.Install();
+	public string DataPath { get; private set; }
+
+	public GameRun(string dataPath = null)
+	{
+		EngineHost.Reset();
+		Time.timeScale = 1f;
+		sLog.Clear();
+		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		EngineHost.ResourcesPath = ResourcesFolder();
+		EngineHost.PersistentDataPath = DataPath;
+		Host.SceneTable.Register();
+	}
+
+	// The repository's Resources folder, wherever the test binaries were built.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void FindResources() { EngineHost.ResourcesPath = ResourcesFolder(); }
+
+	private static string ResourcesFolder([System.Runtime.CompilerServices.CallerFilePath] string source = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", "..", "Resources"));
+	}
+
+	public string Log { get { return sLog.Text; } }
+
+	public GameRun Start(string scene) { EngineHost.LoadFirstScene(scene); return this; }
+
+	public void Frames(int count) { for (int i = 0; i < count; i++) EngineHost.Step(); }
+
+	// Steps frames until the condition holds; fails the test after maxFrames.
+	public void Until(Func<bool> condition, int maxFrames, string what)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (condition()) return;
+			EngineHost.Step();
+		}
+		Assert.Fail("not reached after " + maxFrames + " frames: " + what + "\n" + Tail());
+	}
+
+	public void UntilLog(string text, int maxFrames) { Until(() => Log.Contains(text), maxFrames, "log line " + text); }
+
+	// A left click at (x, y) in screen pixels from the top-left, pressed for one frame.
+	public void Click(float x, float y)
+	{
+		Input.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
+		Input.SetMouseButton(0, true);
+		EngineHost.Step();
+		Input.SetMouseButton(0, false);
+		EngineHost.Step();
+	}
+
+	public string Tail() { string t = Log; return t.Length > 4000 ? t.Substring(t.Length - 4000) : t; }
+
+	public void Dispose() { EngineHost.Reset(); }
+
+	private sealed class StringWriterTee : TextWriter
+	{
+		private readonly TextWriter mOut;
+		private readonly StringBuilder mText = new StringBuilder();
+		private StringWriterTee(TextWriter output) { mOut = output; }
+		public static StringWriterTee Install() { StringWriterTee tee = new StringWriterTee(Console.Out); Console.SetOut(tee); return tee; }
+		public override Encoding Encoding { get { return Encoding.UTF8; } }
+		public override void Write(char value) { lock (mText) mText.Append(value); }
+		public string Text { get { lock (mText) return mText.ToString(); } }
+		public void Clear() { lock (mText) mText.Clear(); }
+	}
+}
