@@ -8,10 +8,20 @@ namespace Host
 		{
 			new GameObject("AchievementManager").AddComponent<AchievementManager>();
 			new GameObject("AudioListener").AddComponent<AudioListener>();
+			new GameObject("MetricsManager").AddComponent<MetricsManagerScript>().URL = MetricsServer.Current.Url;
+			new GameObject("CrossMarketManager").AddComponent<CrossMarketManager>();
+			new GameObject("AdManager").AddComponent<AdManagerScript>();
+			new GameObject("ProductLoader").AddComponent<ProductLoader>();
 			GameObject init = new GameObject("AppInit");
 			init.AddComponent<AppInit>();
 			init.AddComponent<LoadLevelAtEndOfFrame>().levelToLoad = "Menu";
 			MakeCamera("AutoAdjustingCamera", true);
+		}
+
+		// Loaded additively by AppInit on PC: the window/fullscreen keeper, kept across scenes.
+		static partial void AppInitAdditivePC()
+		{
+			new GameObject("FullScreenHandler").AddComponent<FullScreenHandler>();
 		}
 	}
 }

@@ -8,7 +8,12 @@ namespace Host
 		{
 			MakeCamera("AutoAdjustingCamera", true);
 			new GameObject("3DObjectContainer");
+			new GameObject("AudioListener").AddComponent<AudioListener>();
+			// Its RayCasterManager sends the clicks to the menu's buttons (OnHitByRayCast).
+			new GameObject("RayCasterUpdater").AddComponent<RayCasterUpdater>();
+			new GameObject("CrossMarket", typeof(CrossMarketContainer), typeof(CrossMarketLoader), typeof(CrossMarketInput));
 			new GameObject("MenuManager").AddComponent<MenuManager>();
+			new GameObject("ScreenLog").AddComponent<ScreenLog>();
 		}
 	}
 }

@@ -841,7 +841,7 @@ public class AchievementManager : MonoBehaviour, AchievementManagerInstance, Deb
         var count = 5;
         // With 12 achievements and scrollPos 20, start is clamped to 11.
         int start = Clamp(scrollPos, 0, achievments.Count - 1);
-        var end = Math.Min(achievments.Count, count);
+        var end = Math.Min(achievments.Count - start, count);
         
         
         // Height is 15 per visible line plus 8; five lines give 83.
@@ -852,8 +852,6 @@ public class AchievementManager : MonoBehaviour, AchievementManagerInstance, Deb
         {
             var all = new Achievement[achievments.Count];
             _achievements.Values.CopyTo(all, 0);
-            // GetRange takes a start and a count; with 12 achievements, start 11 and count 5, it
-            // needs more items than remain and throws.
             actives = new List<Achievement>(all).GetRange(start, end).ToArray();
         }
 

@@ -36,7 +36,9 @@ internal class MetricsCrypto
 
 	public void ExchangeKeys(Action callback, Action<string> errorCallback)
 	{
-		var rsaCrypto = new System.Security.Cryptography.RSACryptoServiceProvider(384);
+		System.Security.Cryptography.RSACryptoServiceProvider rsaCrypto;
+		try { rsaCrypto = new System.Security.Cryptography.RSACryptoServiceProvider(384); }
+		catch(CryptographicException e) { if(errorCallback != null) errorCallback(e.Message); return; }
 
 		var data = new Dictionary<string, string>()
 		{

@@ -62,7 +62,15 @@ public class MetricsManagerScript : MonoBehaviour {
     #endregion
     #region Startup
     public void Awake() {
-        Destroy(gameObject);   
+        if (_instance != null) {
+            Destroy(gameObject);
+            return;
+        }
+        _instance = this;
+        DontDestroyOnLoad(gameObject);
+        guid = new MetricsGUID();
+        dataEx = new DataExchange(this);
+        crypto = new MetricsCrypto(dataEx);
     }
     public IEnumerator Start () {
         if (useCryptoByDefault)
@@ -95,6 +103,7 @@ public class MetricsManagerScript : MonoBehaviour {
         {
             yield return new WaitForEndOfFrame();   
         }
+        SendDeviceInfos();
 	    if (!cachedConfig && autoPromptFacebook) {
 	        SendFacebookInfos();
 	    }
@@ -206,13 +215,13 @@ public class MetricsManagerScript : MonoBehaviour {
         }
     }
     public static IList<Banner> GetBanners() {
-        return null;
+        return IsAvailable ? _instance.banners : null;
     }
     public static T GetConfig<T>(string key) where T : class {
-        return null;
+        return IsAvailable && _instance.config.ContainsKey(key) ? _instance.config[key] as T : null;
     }
     public static T GetConfig<T>(string key, T defaultValue) where T : struct {
-        return defaultValue;
+        return IsAvailable && _instance.config.ContainsKey(key) ? (T)Convert.ChangeType(_instance.config[key], typeof(T), CultureInfo.InvariantCulture) : defaultValue;
     }
     #region Nested type: Banner
     public struct Banner {
@@ -239,6 +248,7 @@ public class MetricsManagerScript : MonoBehaviour {
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Event metric) 
     {
+        Trigger(metric, 0);
     }
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Event metric, int selector) {
@@ -247,6 +257,7 @@ public class MetricsManagerScript : MonoBehaviour {
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Integer metric, int val)
     {
+        Trigger(metric, val, 0);
     }
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Integer metric, int val, int selector) {
@@ -255,6 +266,7 @@ public class MetricsManagerScript : MonoBehaviour {
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Float metric, float val)
     {
+        Trigger(metric, val, 0);
     }
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.Float metric, float val, int selector) {
@@ -263,6 +275,7 @@ public class MetricsManagerScript : MonoBehaviour {
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.String metric, string val)
     {
+        Trigger(metric, val, 0);
     }
     [System.Diagnostics.Conditional("USE_METRICS")]
     public static void Trigger(Metrics.String metric, string val, int selector) {
@@ -337,7 +350,7 @@ public class MetricsManagerScript : MonoBehaviour {
         errorCallback);
     }
     public static Dictionary<string, int> GetCoupons() {
-        return null;
+        return IsAvailable ? _instance.coupons : null;
     }
     Dictionary<string, int> coupons = new Dictionary<string, int>();
     #endregion

@@ -11,7 +11,7 @@ public static class RCS
 		get
 		{
 			if (	Application.platform == RuntimePlatform.OSXEditor ||
-					Application.platform == RuntimePlatform.OSXPlayer		)
+					Application.platform == RuntimePlatform.OSXPlayer || System.Environment.OSVersion.Platform == System.PlatformID.Unix	)
 				return new SubversionMac();
 			else if (	Application.platform == RuntimePlatform.WindowsEditor ||
 						Application.platform == RuntimePlatform.WindowsPlayer	)

@@ -17,7 +17,7 @@ public class SVNUtils
     public const string ResourcesSpriteSetGraphics_repository = "https://svn.example/svn/PyramidRising2/trunk/dev/UnityResources/Graphics";
     public const string Tools_repository = "https://svn.example/svn/SqueletteRising/trunk/Tools/TextureImporter/Tools";
     public const string SpriteSheetImport_repository = "https://svn.example/svn/PyramidRising2/trunk/graphic/SpriteSheets";
-    public const string LevelAndConfigs_repository = "https://svn.example/svn/PyramidRising2/trunk/dev/LevelEditor_Structure";
+    public static string LevelAndConfigs_repository { get { return Environment.GetEnvironmentVariable("SVN_LEVELS_URL") ?? "https://svn.example/svn/PyramidRising2/trunk/dev/LevelEditor_Structure"; } }
     public const string SpriteSetTool_repository = "https://svn.example/svn/SqueletteRising/trunk/Tools/SpritesetViewer/SpriteSetMaker/bin/Release";
 
     public const string LevelsLocalSvnDirectory = "/SVN/Levels/";

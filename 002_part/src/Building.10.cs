@@ -1062,6 +1062,8 @@ public partial class Building : MonoBehaviour
 				return new StandardTransitionData();
 			case TransitionDataType.MainBuilding:
 				return new MainBuildingTransitionData();
+			case TransitionDataType.Egg:
+				return new EggTransitionData();
 			default:
 				return new TransitionData();
 			}

@@ -121,9 +121,7 @@ public partial class Building : MonoBehaviour
                     // 12.7 returns 12.
                     return (int)mSmokePosition.x;
 
-                // This key is spelled POXY here and in the setter, while SetInstanceValues reads
-                // POSY; use the spelling each method expects.
-                case "INSTANCE_SMOKE_POXY":
+                case "INSTANCE_SMOKE_POSY":
                     return (int)mSmokePosition.y;
 
                 default:
@@ -159,7 +157,7 @@ public partial class Building : MonoBehaviour
                     mSmokePosition.x = Value;
                     break;
 
-                case "INSTANCE_SMOKE_POXY":
+                case "INSTANCE_SMOKE_POSY":
                     mSmokePosition.y = Value;
                     break;
 

@@ -119,11 +119,10 @@ public partial class Building : MonoBehaviour {
         }
 
         public override void UpdateFunctionnality() {
-            // A stone extractor re-enters this block on every update, dividing the gold rates by
-            // 10 again each frame; a gold extractor enters only once because IsInversed blocks it
-            // after that. For example, with a rate of 50, one pass gives 5.
-            if (this.mOwner.GetBuildingInfo().isStoneExtractor
-                || (this.mOwner.GetBuildingInfo().isGoldExtractor && !this.IsInversed)) {
+            // An extractor enters only once, since IsInversed blocks it after that. For example,
+            // with a rate of 50, one pass gives 5.
+            if ((this.mOwner.GetBuildingInfo().isStoneExtractor
+                || this.mOwner.GetBuildingInfo().isGoldExtractor) && !this.IsInversed) {
                 this.IsInversed = true;
                 this.mWorkerEatenGold = this.mWorkerEatenGold / 10;
                 this.mFirstStepEatenGold = this.mFirstStepEatenGold / 10;

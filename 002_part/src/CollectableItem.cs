@@ -96,20 +96,20 @@ public class CollectableItem : BaseConsumable
 	}
 	
 	/// <summary>
-	/// Expects Fields[1..3] as "key=value" entries: type, quantity, and position as "x|y". A
+	/// Expects Fields[1..3] as "key=value" entries: quantity, type, and position as "x|y". A
 	/// missing '=' or '|' throws; an unknown type becomes Food.
 	/// </summary>
 	public static new void Deserialize(string[] Fields)
 	{
 		string[] posAsString = Fields[3].Split('=')[1].Split('|');
 		Vector2 value = new Vector2(float.Parse( posAsString[0]) , float.Parse( posAsString[1]));
-		int val = int.Parse(Fields[2].Split('=')[1]);
+		int val = int.Parse(Fields[1].Split('=')[1]);
 		
 		GameObject AgentGO = new GameObject();
 		CollectableItem pItem = AgentGO.AddComponent<CollectableItem>();
 		    // The item is restored with a zero offset and both bounce phases off, so it sits still
 		    // at the saved position.
-		    pItem.CreateCollectableFromSerialize(val,value,Vector2.zero, GetResourceType(Fields[1].Split('=')[1]));
+		    pItem.CreateCollectableFromSerialize(val,value,Vector2.zero, GetResourceType(Fields[2].Split('=')[1]));
 	}
 	
     void Start()
@@ -381,8 +381,7 @@ public class CollectableItem : BaseConsumable
 				break;
 				
 			case ObjectiveEvent.embelish06:
-				// The sixth embellishment reports through the fifth embellishment event.
-				ObjectiveEventManager.Instance().OnEventXGoldFromEmbellish05(mQuantity);
+				ObjectiveEventManager.Instance().OnEventXGoldFromEmbellish06(mQuantity);
 				break;
 		}
 	}

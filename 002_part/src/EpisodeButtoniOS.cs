@@ -346,7 +346,7 @@ public class EpisodeButtoniOS : MonoBehaviour, EpisodeButton
             }
             else
             {
-                eb.reloadDelegate();
+                eb.ChangeState(AlreadyPurchased(eb) ? (State)new Play() : new Buy());
             }
 		}
 		

@@ -572,7 +572,7 @@ public class LevelDesignerMenu : MonoBehaviour
         mLevelCount++; 
         // This relative path resolves against the current directory, the same folder used with
         // CurrentDirectory elsewhere.
-        string fileName = "SVN\\Levels\\" + currentLevelId + ".txt";
+        string fileName = "SVN/Levels/" + currentLevelId + ".txt";
         TextWriter text = new StreamWriter(fileName);
         text.NewLine = "\r\n";
         text.Write(levelTemplate.text);

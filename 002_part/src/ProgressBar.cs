@@ -59,7 +59,8 @@ public class ProgressBar : MonoBehaviour
 
 	public void Update()
 	{
-		if (!mIsVisible)
+		// A freed bar (FreeSprite or Destroy) may still get this frame's Update before its deferred destruction.
+		if (!mIsVisible || mProgressBarSprite == null)
 		{
 			return;
 		}

@@ -32,14 +32,16 @@ public class RandomBonus : BaseConsumable {
                 newTimePause.Duration = 10;
                 break;
             case 3:
-                // The growth, rent and speed bonuses created here keep a factor of 0.
                 GrowthConsumable newGrowthBoost = newBonusGO.AddComponent<GrowthConsumable>();                
+                newGrowthBoost.Factor = 2;
                 break;
             case 4:
                 RentConsumable newRentBonus = newBonusGO.AddComponent<RentConsumable>();
+                newRentBonus.Factor = 2;
                 break;
             case 5:
                 RunningSpeedConsumable newSpeedBonus = newBonusGO.AddComponent<RunningSpeedConsumable>();
+                newSpeedBonus.Factor = 2;
                 break;
 	        case 6:
 		        MagnifyingGlassBonus newMagnifyingGlass = newBonusGO.AddComponent<MagnifyingGlassBonus>();

@@ -7,7 +7,9 @@ using UnityEngine;
 /// </summary>
 public class SaveGameGlobals
 {
-    public static SaveGameGlobals Instance { get; internal set; }
+    private static SaveGameGlobals mInstance;
+    // Loaded on first use where no AppInit ran before (the level editor's LevelEditorInit).
+    public static SaveGameGlobals Instance { get { if (mInstance == null) SaveGames.Init(); return mInstance; } internal set { mInstance = value; } }
 
     public int MusicVolume = 10;
     public int SoundVolume = 10;

@@ -449,12 +449,7 @@ public class SceneSerializer : MonoBehaviour
 			buildList.Add(build);
 		}
 		
-		// The count is written only when nonzero, so an empty level keeps whatever count was saved
-		// before.
-		if(buildList.Count > 0)
-		{
-			SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildingCount = buildList.Count;
-		}
+		SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildingCount = buildList.Count;
 		
 		// ref lets Serialize fill the profile's own array.
 		Serialize<Building>(buildList, "Building", ref SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateBuildings);
@@ -468,11 +463,7 @@ public class SceneSerializer : MonoBehaviour
 		
 		var charList = CharacterManager.Instance().GetCharacters();
 		
-		if(charList.Count > 0)
-		{
-			// Same rule as buildings: a zero count never overwrites the stored one.
-			SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCharacterCount = charList.Count;
-		}
+		SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCharacterCount = charList.Count;
 		
 		foreach(Character c in charList)
 		{
@@ -490,10 +481,7 @@ public class SceneSerializer : MonoBehaviour
 		
 		var collectList = ResourceManager.Instance().GetCollectables();
 		
-		if(collectList.Count > 0)
-		{
-			SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCollectableCount = collectList.Count;
-		}
+		SaveGameGlobals.Instance.CurrentProfile.Gameplay.GameStateCollectableCount = collectList.Count;
 		
 		foreach(CollectableItem c in collectList)
 		{

@@ -71,6 +71,9 @@ namespace UnityEngine
 				object y = top.Current;
 				if (y is IEnumerator nested) { mStack.Push(nested); continue; }
 				mWait = y;
+				// Resumed in the order they yielded, as Unity does (a routine started from another resumes first).
+				EngineHost.sCoroutines.Remove(this);
+				EngineHost.sCoroutines.Add(this);
 				mReadyFrame = Time.frameCount + (y is WaitForEndOfFrame ? 0 : 1);
 				if (y is WaitForSeconds ws) mResumeTime = EngineHost.sTime + ws.mSeconds;
 				return;

@@ -12,7 +12,10 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (sharedMaterial != null && sharedMaterial.mOwner != this)
+				// With no material set, Unity hands out an instance of its default material.
+				if (sharedMaterial == null)
+					sharedMaterial = new Material { name = "Default-Material (Instance)", mOwner = this };
+				if (sharedMaterial.mOwner != this)
 				{
 					sharedMaterial = new Material(sharedMaterial) { mOwner = this };
 					sharedMaterial.name += " (Instance)";

@@ -43,8 +43,9 @@ namespace UnityEngine
 				asset = LoadPrefab(prefab);
 			else if (text != null && type.IsAssignableFrom(typeof(TextAsset)))
 				asset = new TextAsset { mBytes = File.ReadAllBytes(text) };
-			else if (type != typeof(Object) && type != typeof(GameObject) && type != typeof(TextAsset) && !typeof(Component).IsAssignableFrom(type))
+			else if (!path.EndsWith("/") && type != typeof(Object) && type != typeof(GameObject) && type != typeof(TextAsset) && !typeof(Component).IsAssignableFrom(type))
 				asset = Placeholder(type);
+			if (asset is Texture2D image && files.Count > 0) image.LoadImage(File.ReadAllBytes(files[0])); // a blank image file gives the art its size
 			if (asset is null) return null;
 			asset.name = files.Count > 0 ? Path.GetFileNameWithoutExtension(files[0]) : Path.GetFileName(path);
 			return sCache[type.FullName + ":" + key] = asset;

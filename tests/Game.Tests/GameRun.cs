@@ -26,7 +26,11 @@ public sealed class GameRun : IDisposable
 
 	// The repository's Resources folder, wherever the test binaries were built.
 	[System.Runtime.CompilerServices.ModuleInitializer]
-	internal static void FindResources() { EngineHost.ResourcesPath = ResourcesFolder(); }
+	internal static void FindResources()
+	{
+		System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+		EngineHost.ResourcesPath = ResourcesFolder();
+	}
 
 	private static string ResourcesFolder([System.Runtime.CompilerServices.CallerFilePath] string source = "")
 	{

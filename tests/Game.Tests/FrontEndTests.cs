@@ -1,0 +1,68 @@
+using UnityEngine;
+using Xunit;
+
+public class FrontEndTests
+{
+	// A profile made as the menu's name screen makes it, its cinematics seen and levels 1..won won with gold.
+	private static GameRun OpenWorldMap(int won)
+	{
+		GameRun run = new GameRun().Start("AppInit");
+		run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
+		SaveGameProfile profile = new SaveGameProfile("Ann");
+		SaveGameGlobals.Instance.Profiles[0] = profile;
+		profile.Save();
+		SaveGames.SetCurrentProfile(0);
+		for (int cinematic = 1; cinematic <= 5; cinematic++)
+			profile.CurrentEpisode.CinematicPlayed[cinematic] = 1;
+		for (int level = 1; level <= won; level++)
+		{
+			profile.CurrentEpisode.LevelSeenOnWorldMap[level] = 1;
+			ProgressManager.OnLevelCompleted(level, MedalEnum.Gold, 100);
+		}
+		profile.CurrentEpisode.LastLevelGoldJustUnlocked = false;
+		LoadLevelHelper.LoadWorldMap();
+		run.Until(() => Application.loadedLevelName == "WorldMap" && WorldMapGUI.IsLoaded, 300, "world map loaded");
+		return run;
+	}
+
+	// Two clicks on a level button once its reveal is over, at its place on screen under the scrolled map camera.
+	private static void PlayLevel(GameRun run, int level)
+	{
+		GameObject button = GameObject.Find("LevelButton" + level);
+		run.Until(() => button.GetComponent<NewUnlockedWorldMapRadioButton>().TweenIsDone, 200, "level revealed");
+		Vector3 at = button.transform.position - GameObject.Find("AutoAdjustingCamera_menu").transform.position;
+		run.Click(512 + at.x, 384 - at.y);
+		run.Click(512 + at.x, 384 - at.y);
+	}
+
+	[Fact]
+	public void WorldMapRevealsTheNewLevelAndStartsIt()
+	{
+		using (GameRun run = OpenWorldMap(1))
+		{
+			Assert.Equal("worldmap_level_gold", GameObject.Find("LevelButton1").GetComponent<RadioButton>().NormalSpriteName);
+			PlayLevel(run, 2);
+			run.Until(() => Application.loadedLevelName == "LoadingScreen", 100, "loading started");
+			Assert.Equal(2, LoadLevelHelper.ParamObject.mLevelToLoad);
+			Assert.Equal(1, SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.LevelSeenOnWorldMap[2]);
+		}
+	}
+
+	[Fact]
+	public void PastTheLastFreeLevelTheEpisodeCanBeNeitherBoughtNorRestored()
+	{
+		using (GameRun run = OpenWorldMap(ConfigSwitcher.WIP.LastFreemiumLevel))
+		{
+			try {
+			PlayLevel(run, ConfigSwitcher.WIP.LastFreemiumLevel + 1);
+			run.Until(() => Object.FindObjectsOfType(typeof(EpisodeButtoniOS)).Length > 0, 100, "purchase screen");
+			run.Frames(5);
+			run.Click(290, 440);
+			run.UntilLog("purchase cancelled", 30);
+			run.Click(290, 529);
+			run.UntilLog("EtceteraWrapper.showAlert", 30);
+			Assert.Equal(0, SaveGameGlobals.Instance.DLCPurchased[0]);
+			} finally { System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
+		}
+	}
+}
