@@ -28,7 +28,7 @@ namespace Host
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
-			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
 			LogWatch log = LogWatch.Install();
 			for (string d = Directory.GetCurrentDirectory(); d != null; d = Path.GetDirectoryName(d))
 				if (Directory.Exists(Path.Combine(d, "Resources", "Platform"))) { EngineHost.ResourcesPath = Path.Combine(d, "Resources"); break; }

@@ -4,7 +4,7 @@ using Xunit;
 public class FrontEndTests
 {
 	// A profile made as the menu's name screen makes it, its cinematics seen and levels 1..won won with gold.
-	private static GameRun OpenWorldMap(int won)
+	private static GameRun OpenWorldMap(int won, bool goldJustWon = false)
 	{
 		GameRun run = new GameRun().Start("AppInit");
 		run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
@@ -19,9 +19,10 @@ public class FrontEndTests
 			profile.CurrentEpisode.LevelSeenOnWorldMap[level] = 1;
 			ProgressManager.OnLevelCompleted(level, MedalEnum.Gold, 100);
 		}
-		profile.CurrentEpisode.LastLevelGoldJustUnlocked = false;
+		profile.CurrentEpisode.LastLevelGoldJustUnlocked = goldJustWon;
 		LoadLevelHelper.LoadWorldMap();
-		run.Until(() => Application.loadedLevelName == "WorldMap" && WorldMapGUI.IsLoaded, 300, "world map loaded");
+		if (!goldJustWon)
+			run.Until(() => Application.loadedLevelName == "WorldMap" && WorldMapGUI.IsLoaded, 300, "world map loaded");
 		return run;
 	}
 
@@ -63,6 +64,42 @@ public class FrontEndTests
 			run.UntilLog("EtceteraWrapper.showAlert", 30);
 			Assert.Equal(0, SaveGameGlobals.Instance.DLCPurchased[0]);
 			} finally { System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
+		}
+	}
+
+	[Fact]
+	public void MyCityShowsTheNewGoldBuildingThenTheMapAsksForARating()
+	{
+		using (GameRun run = OpenWorldMap(6, true))
+		{
+			try {
+			run.Until(() => Application.loadedLevelName == "MetaGoal", 100, "My City");
+			run.Until(() => GameObject.Find("BackButton") != null && GameObject.Find("BackButton").GetComponent<Button>().ButtonIsEnable, 300, "unlock played");
+			run.Click(460, 711);
+			run.Until(() => Application.loadedLevelName == "WorldMap" && GameObject.Find("ModalScreen") != null, 300, "rating prompt");
+			} finally { System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
+		}
+	}
+
+	[Fact]
+	public void TheCoinMarketOpensOnlyOnAPlatformTheClientConfigHasBundlesFor()
+	{
+		using (GameRun run = OpenWorldMap(1))
+		{
+			try {
+			run.Click(114, 714);
+			run.UntilLog("EtceteraWrapper.showAlert", 30);
+			Assert.Empty(Market.BundleCollection);
+			PlatformConfig.SimulatePlatformSpecificConfig(Platform.Android);
+			run.Click(114, 714);
+			run.Frames(5);
+			run.Click(114, 714);
+			run.Until(() => Application.loadedLevelName == "market", 30, "market");
+			Assert.Equal(new[] { 100, 600, 1500 }, Market.BundleCollection.ConvertAll(b => b.ItemAmount).ToArray());
+			run.Frames(5);
+			run.Click(93, 635);
+			run.Until(() => Application.loadedLevelName == "WorldMap", 30, "back on the map");
+			} finally { PlatformConfig.SimulatePlatformSpecificConfig(Platform.PC); System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
 		}
 	}
 }

@@ -64,6 +64,16 @@ public class SlipTests
 			for (int i = 0; i < 3; i++) eater.UpdateFunctionnality();
 			Assert.Equal(-5, eater.GetEatenGold());
 
+			// Once its last eater has left, a special building hides the missing-resource feedback it showed.
+			building.SetBuildingInfo(new BuildingInfo { buildingTypeID = BuildingTypeID.special_buildings01_state2, buildingType = "special_buildings01_state2" }, false);
+			SpecialBuildingFeedback feedback = new SpecialBuildingFeedback();
+			typeof(Building.EaterFunctionnality).GetProperty("SpecialBuildingFeedback").SetValue(eater, feedback);
+			feedback.PlayFeedback(Vector3.zero, ResourceType.Stone);
+			Character worker = new GameObject().AddComponent<WorkerCharacter>();
+			eater.SetDispatchedCharacter(worker, 1);
+			eater.SetDispatchedCharacter(worker, -1);
+			Assert.True(((Sprite)typeof(SpecialBuildingFeedback).GetField("mResourceSprite", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(feedback)).hidden);
+
 			// The level editor reads back the smoke height a level gives a fire camp.
 			Building.FireCampFunctionnality camp = new Building.FireCampFunctionnality(building);
 			camp.SetInstanceValues(new System.Collections.Generic.Dictionary<string, Node> { { "INSTANCE_SMOKE_POSY", new IntNode("INSTANCE_SMOKE_POSY", 40) } });
