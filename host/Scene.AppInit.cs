@@ -7,6 +7,8 @@ namespace Host
 		static partial void AppInit()
 		{
 			new GameObject("AchievementManager").AddComponent<AchievementManager>();
+			new GameObject("FacebookWrapperEventListener").AddComponent<FacebookWrapperEventListener>();
+			new GameObject("SocialLog").AddComponent<SocialLog>();
 			new GameObject("AudioListener").AddComponent<AudioListener>();
 			new GameObject("MetricsManager").AddComponent<MetricsManagerScript>().URL = MetricsServer.Current.Url;
 			new GameObject("CrossMarketManager").AddComponent<CrossMarketManager>();

@@ -8,6 +8,7 @@ namespace Host
 		static partial void LevelLoader()
 		{
 			MakeCamera("AutoAdjustingCamera", true);
+			new GameObject("AudioListener").AddComponent<AudioListener>();
 			GameObject loader = new GameObject("LevelLoader");
 			loader.AddComponent<ServiceManager>();
 			loader.AddComponent<global::LevelLoader>();
@@ -27,6 +28,7 @@ namespace Host
 			unselect.transform.position = new Vector3(512f, -384f, 500f);
 			unselect.AddComponent<BoxCollider>().size = new Vector3(1024f, 768f, 1f);
 			unselect.AddComponent<UnselectBuilding>();
+			new GameObject("LevelLog").AddComponent<LevelLog>();
 		}
 	}
 }

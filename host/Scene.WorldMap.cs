@@ -48,15 +48,21 @@ namespace Host
 			go.AddComponent(action);
 		}
 	
-		// Host side: nothing is drawn, so this prints the map whenever it changes: the camera's x, the level buttons
+		// Host side: nothing is drawn, so this prints the map whenever it changes, the camera at rest: its x, the level buttons
 		// (number, medal, * when selected, "hidden" until revealed), the cinematic buttons and the info panel's texts
 		// (level, gold time, money, best time).
 		public class MapLog : MonoBehaviour
 		{
 			private string mLast;
+			private float mLastX;
 
 			private void LateUpdate()
 			{
+				float x = GameObject.Find("AutoAdjustingCamera_menu").transform.position.x;
+				bool scrolling = x != mLastX;
+				mLastX = x;
+				if (scrolling)
+					return;
 				List<string> levels = new List<string>(), cinematics = new List<string>(), panel = new List<string>();
 				foreach (LevelRadioButton b in FindObjectsOfType(typeof(LevelRadioButton)))
 					levels.Add(b.Level + " " + b.GetComponent<RadioButton>().NormalSpriteName.Replace("worldmap_level_", "") + (b.transform.localScale.x == 0f ? " hidden" : "") + (b.selected ? "*" : ""));
@@ -68,7 +74,7 @@ namespace Host
 					if (t.gameObject.layer == LayerMask.NameToLayer("WorldmapMenu") && t.transform.parent == null && t.renderer.enabled && t.text.Length > 0)
 						panel.Add(t.text);
 				levels.Sort((a, b) => int.Parse(a.Split(' ')[0]).CompareTo(int.Parse(b.Split(' ')[0])));
-				string map = "x=" + Mathf.RoundToInt(GameObject.Find("AutoAdjustingCamera_menu").transform.position.x) + " | levels " + string.Join(", ", levels)
+				string map = "x=" + Mathf.RoundToInt(x) + " | levels " + string.Join(", ", levels)
 					+ " | cinematics " + string.Join(", ", cinematics) + " | panel " + string.Join(" ", panel).Replace("\n", " ");
 				if (map != mLast)
 					Console.WriteLine("[Map] " + map);

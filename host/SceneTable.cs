@@ -19,6 +19,7 @@ namespace Host
 			EngineHost.RegisterScene("LevelLoader", () => LevelLoader());
 			EngineHost.RegisterScene("Cinematique", () => Cinematique());
 			EngineHost.RegisterScene("LevelEditorLoader", () => LevelEditorLoader());
+			EngineHost.RegisterScene("SurveyScreen", () => SurveyScreen());
 		}
 
 		static partial void AppInit();
@@ -32,6 +33,7 @@ namespace Host
 		static partial void LevelLoader();
 		static partial void Cinematique();
 		static partial void LevelEditorLoader();
+		static partial void SurveyScreen();
 
 		// An orthographic camera that maps world (x, -y) to screen pixels, as the game's sprites are placed.
 		public static Camera MakeCamera(string name, bool autoAdjust)

@@ -1,5 +1,5 @@
 // Host side: nothing is drawn, so this prints the story's texts as they come on screen: the cutscene caption and the
-// scenario's dialog boxes (world map and levels).
+// scenario's dialog boxes (world map and levels), and the end of a scenario.
 using System;
 using UnityEngine;
 
@@ -8,6 +8,7 @@ namespace Host
 	public class StoryLog : MonoBehaviour
 	{
 		private string mShown;
+		private bool mScenario;
 
 		private void LateUpdate()
 		{
@@ -22,6 +23,9 @@ namespace Host
 			if (shown != null && shown != mShown)
 				Console.WriteLine("[Story] " + shown.Replace("\n", " "));
 			mShown = shown;
+			if (mScenario && !ScenarioManager.ScenarioActivated)
+				Console.WriteLine("[Story] end of the scenario");
+			mScenario = ScenarioManager.ScenarioActivated;
 		}
 	}
 }

@@ -92,13 +92,13 @@ public class BuildingInfo
 
 	/// <summary>
 	/// Range check over enum values: relies on every special building state being declared from
-	/// special_buildings01_state1 up to just before Embelish_Site.
+	/// special_buildings01_state1 up to just before special_building_max.
 	/// </summary>
 	public bool IsSpecial
 	{
 		get
 		{
-			return (int)this.buildingTypeID >= (int)BuildingTypeID.special_buildings01_state1 && (int)this.buildingTypeID < (int)BuildingTypeID.Embelish_Site;
+			return (int)this.buildingTypeID >= (int)BuildingTypeID.special_buildings01_state1 && (int)this.buildingTypeID < (int)BuildingTypeID.special_building_max;
 		}
 	}
 

@@ -1143,11 +1143,10 @@ public class Button : MonoBehaviour
 
 	/// <summary>
 	/// While forced disabled by the debug key, calls are ignored; an unchanged value does nothing.
-	/// A freed button (FreeButton), still updated until its deferred destruction, stays disabled.
 	/// </summary>
 	public void SetEnabled(bool val)
 	{
-		if (!mForceDisable && mNormalButtonSprite != null)
+		if (!mForceDisable)
 		{
 			if (ButtonIsEnable == val)
 				return;

@@ -26,6 +26,7 @@ public class EditorTests : IDisposable
 	{
 		EditorBuild(false);
 		RayCasterManager.OnLevelWasLoaded(-1);
+		typeof(LevelLoader).GetProperty("IsLoaded").SetValue(null, false);
 		Directory.SetCurrentDirectory(mCwd);
 		Environment.SetEnvironmentVariable("SVN_LEVELS_URL", null);
 		Directory.Delete(mDir, true);

@@ -39,13 +39,15 @@ public class FrontEndTests
 	[Fact]
 	public void WorldMapRevealsTheNewLevelAndStartsIt()
 	{
-		using (GameRun run = OpenWorldMap(1))
+		using (GameRun run = OpenWorldMap(5))
 		{
-			Assert.Equal("worldmap_level_gold", GameObject.Find("LevelButton1").GetComponent<RadioButton>().NormalSpriteName);
-			PlayLevel(run, 2);
+			Assert.Equal("worldmap_level_gold", GameObject.Find("LevelButton5").GetComponent<RadioButton>().NormalSpriteName);
+			Assert.Equal("PRchap1_Instru", AudioManager.current_BGM);
+			PlayLevel(run, 6);
+			Assert.Equal(600f, GameObject.Find("AutoAdjustingCamera_menu").transform.position.x);
 			run.Until(() => Application.loadedLevelName == "LoadingScreen", 100, "loading started");
-			Assert.Equal(2, LoadLevelHelper.ParamObject.mLevelToLoad);
-			Assert.Equal(1, SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.LevelSeenOnWorldMap[2]);
+			Assert.Equal(6, LoadLevelHelper.ParamObject.mLevelToLoad);
+			Assert.Equal(1, SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.LevelSeenOnWorldMap[6]);
 		}
 	}
 

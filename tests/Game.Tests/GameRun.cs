@@ -2,6 +2,7 @@
 // data folder, and records the log so a test can read what happened.
 using System;
 using System.IO;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -17,6 +18,11 @@ public sealed class GameRun : IDisposable
 	{
 		EngineHost.Reset();
 		Time.timeScale = 1f;
+		// The game's static state as a fresh process has it: the reset LoadLevelHelper does before a scene change, and
+		// the loaded flags that only a new process clears.
+		typeof(LoadLevelHelper).GetMethod("ResetManagers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		typeof(LevelLoader).GetProperty("IsLoaded").SetValue(null, false);
+		typeof(WorldMapGUI).GetProperty("IsLoaded").SetValue(null, false);
 		sLog.Clear();
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		EngineHost.ResourcesPath = ResourcesFolder();

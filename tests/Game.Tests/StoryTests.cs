@@ -26,6 +26,44 @@ public class StoryTests
 		}
 	}
 
+	// Level 1 from its start: each step of its tutorial answered as the player would, to the end, which unlocks all.
+	[Fact]
+	public void LevelOneTutorialRunsToItsEnd()
+	{
+		using (GameRun run = new GameRun().Start("AppInit"))
+		{
+			run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
+			SaveGameGlobals.Instance.Profiles[0] = new SaveGameProfile("Ann");
+			SaveGames.SetCurrentProfile(0);
+			LoadLevelHelper.ParamObject.mLevelToLoad = 1;
+			LoadLevelHelper.LoadLevel("LevelLoader", new List<LoadingScreenWaitableObject>(), true);
+			run.Until(() => GameObject.Find("LevelStarter") != null, 600, "level loaded");
+			run.Click(512, 300);
+			Answer(run, "Welcome, chief!", 512, 553);
+			Assert.NotNull(GameObject.Find("LetterBoxPanelTop"));
+			Answer(run, "Your goal", 165, 257);
+			Assert.Null(GameObject.Find("LetterBoxPanelTop"));
+			Answer(run, "Click on the building site.", 658, 358);
+			Answer(run, "Now click on the house", 332, 722);
+			Answer(run, "This house has paid its rent.", 518, 336);
+			Answer(run, "You need a second builder.", 350, 309);
+			run.UntilLog("[Story] Click on the builder", 300);
+			Button hire = Array.Find((Button[])UnityEngine.Object.FindObjectsOfType(typeof(Button)), b => b.UID == 1301);
+			run.Until(() => hire.ButtonIsEnable, 600, "rent brought home");
+			run.Click(332, 722);
+			Answer(run, "Well done!", 635, 177);
+			run.UntilLog("[Story] end of the scenario", 100);
+			Assert.Equal(2, BuildingManager.Instance().GetBuildingsOfType("house01_state1", false).Count);
+		}
+	}
+
+	private static void Answer(GameRun run, string text, float x, float y)
+	{
+		run.UntilLog("[Story] " + text, 600);
+		run.Frames(30);
+		run.Click(x, y);
+	}
+
 	// The scenario parser drops a line with an unknown keyword (logged) and keeps the others in order.
 	[Fact]
 	public void ScenarioLineWithUnknownKeywordIsDropped()
