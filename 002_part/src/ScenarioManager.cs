@@ -1351,7 +1351,7 @@ public class ScenarioManager
 		// The bars are destroyed only once an out-animation is complete. After an in-animation
 		// they stay on screen for a later out event. An out event with no earlier in event finds
 		// them null here.
-		if(percent >= 1f && !letterBoxEvent.LetterBoxIn)
+		if(percent <= 0f && !letterBoxEvent.LetterBoxIn)
 		{
 			GameObject.Destroy( letterBoxPanelTop );
 			GameObject.Destroy( letterBoxPanelBottom );

@@ -37,7 +37,7 @@ public class FrontEndTests
 	}
 
 	[Fact]
-	public void WorldMapRevealsTheNewLevelAndStartsIt()
+	public void WorldMapRevealsTheNewLevelByItsEventScriptAndStartsIt()
 	{
 		using (GameRun run = OpenWorldMap(5))
 		{
@@ -56,16 +56,14 @@ public class FrontEndTests
 	{
 		using (GameRun run = OpenWorldMap(ConfigSwitcher.WIP.LastFreemiumLevel))
 		{
-			try {
 			PlayLevel(run, ConfigSwitcher.WIP.LastFreemiumLevel + 1);
 			run.Until(() => Object.FindObjectsOfType(typeof(EpisodeButtoniOS)).Length > 0, 100, "purchase screen");
 			run.Frames(5);
 			run.Click(290, 440);
 			run.UntilLog("purchase cancelled", 30);
 			run.Click(290, 529);
-			run.UntilLog("EtceteraWrapper.showAlert", 30);
+			run.UntilLog("EtceteraWrapper.showAlert: Nothing to restore", 30);
 			Assert.Equal(0, SaveGameGlobals.Instance.DLCPurchased[0]);
-			} finally { System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
 		}
 	}
 
@@ -74,12 +72,10 @@ public class FrontEndTests
 	{
 		using (GameRun run = OpenWorldMap(6, true))
 		{
-			try {
-			run.Until(() => Application.loadedLevelName == "MetaGoal", 100, "My City");
 			run.Until(() => GameObject.Find("BackButton") != null && GameObject.Find("BackButton").GetComponent<Button>().ButtonIsEnable, 300, "unlock played");
+			Assert.NotNull(GameObject.Find("MetaGoalIdentifier"));
 			run.Click(460, 711);
 			run.Until(() => Application.loadedLevelName == "WorldMap" && GameObject.Find("ModalScreen") != null, 300, "rating prompt");
-			} finally { System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
 		}
 	}
 
@@ -88,20 +84,26 @@ public class FrontEndTests
 	{
 		using (GameRun run = OpenWorldMap(1))
 		{
-			try {
-			run.Click(114, 714);
-			run.UntilLog("EtceteraWrapper.showAlert", 30);
-			Assert.Empty(Market.BundleCollection);
-			PlatformConfig.SimulatePlatformSpecificConfig(Platform.Android);
-			run.Click(114, 714);
-			run.Frames(5);
-			run.Click(114, 714);
-			run.Until(() => Application.loadedLevelName == "market", 30, "market");
-			Assert.Equal(new[] { 100, 600, 1500 }, Market.BundleCollection.ConvertAll(b => b.ItemAmount).ToArray());
-			run.Frames(5);
-			run.Click(93, 635);
-			run.Until(() => Application.loadedLevelName == "WorldMap", 30, "back on the map");
-			} finally { PlatformConfig.SimulatePlatformSpecificConfig(Platform.PC); System.IO.File.WriteAllText("/tmp/fe.log", run.Log); }
+			try
+			{
+				run.UntilLog("Got client config", 300);
+				run.Click(114, 714);
+				run.UntilLog("EtceteraWrapper.showAlert: Market closed", 30);
+				Assert.Empty(Market.BundleCollection);
+				PlatformConfig.SimulatePlatformSpecificConfig(Platform.Android);
+				run.Click(114, 714);
+				run.Frames(5);
+				run.Click(114, 714);
+				run.Until(() => Application.loadedLevelName == "market", 30, "market");
+				Assert.Equal(new[] { 100, 600, 1500 }, Market.BundleCollection.ConvertAll(b => b.ItemAmount).ToArray());
+				run.Frames(5);
+				run.Click(93, 635);
+				run.Until(() => Application.loadedLevelName == "WorldMap", 30, "back on the map");
+			}
+			finally
+			{
+				PlatformConfig.SimulatePlatformSpecificConfig(Platform.PC);
+			}
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,6 +7,7 @@ using Xunit;
 // Plain slips on the jobs' paths (issue 20), each driven through the game's own code after the boot.
 public class SlipTests
 {
+	// The save's and the resume's own steps for collectables (private parts of SceneSerializer.Save and the level load).
 	private static void Call(Type type, string method)
 	{
 		type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
@@ -76,7 +78,7 @@ public class SlipTests
 
 			// The level editor reads back the smoke height a level gives a fire camp.
 			Building.FireCampFunctionnality camp = new Building.FireCampFunctionnality(building);
-			camp.SetInstanceValues(new System.Collections.Generic.Dictionary<string, Node> { { "INSTANCE_SMOKE_POSY", new IntNode("INSTANCE_SMOKE_POSY", 40) } });
+			camp.SetInstanceValues(new Dictionary<string, Node> { { "INSTANCE_SMOKE_POSY", new IntNode("INSTANCE_SMOKE_POSY", 40) } });
 			Assert.Equal(40, camp.GetIntInstanceField("INSTANCE_SMOKE_POSY"));
 
 			// A growing egg state saved with its timer frozen comes back frozen (restored as a building's state is).
@@ -93,14 +95,14 @@ public class SlipTests
 		using (GameRun run = Boot())
 		{
 			var bonuses = ConsumablesManager.GetBonusDictionary();
-			var seen = new System.Collections.Generic.Dictionary<ConsumablesManager.BonusType, float>();
+			var seen = new Dictionary<ConsumablesManager.BonusType, float>();
 			for (int seed = 0; seed < 40; seed++)
 			{
 				UnityEngine.Random.seed = seed;
 				new GameObject().AddComponent<RandomBonus>();
 				run.Frames(2);
 				foreach (var bonus in bonuses) seen[bonus.Key] = bonus.Value;
-				bonuses.Clear();
+				bonuses.Clear(); // these bonuses never expire: make room for the next one
 			}
 			Assert.Equal(2f, seen[ConsumablesManager.BonusType.GrowthBoost]);
 			Assert.Equal(2f, seen[ConsumablesManager.BonusType.RentBonus]);
@@ -113,6 +115,7 @@ public class SlipTests
 	{
 		using (GameRun run = Boot())
 		{
+			// The debug panel's scrollbar dragged to the end (the stand-in's IMGUI scrollbar keeps its value).
 			AchievementManager manager = (AchievementManager)AchievementManager.Instance;
 			typeof(AchievementManager).GetField("scrollPos", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, 1000);
 			manager.DisplayGUI(true);

@@ -45,7 +45,7 @@ public class StoryTests
 			Assert.Null(GameObject.Find("LetterBoxPanelTop"));
 			Answer(run, "Click on the building site.", 658, 358);
 			Answer(run, "Now click on the house", 332, 722);
-			Answer(run, "This house has paid its rent.", 518, 336);
+			Answer(run, "Its rent is ready.", 518, 336);
 			Answer(run, "You need a second builder.", 350, 309);
 			run.UntilLog("[Story] Click on the builder", 300);
 			Button hire = Array.Find((Button[])UnityEngine.Object.FindObjectsOfType(typeof(Button)), b => b.UID == 1301);
@@ -83,5 +83,6 @@ public class StoryTests
 			Assert.Equal(new[] { "/Sequence", "TUTO_A/NextButtonClicked", "/Wait" }, events);
 			Assert.Contains("Unrecognized token: blink", run.Log);
 		}
+		Directory.Delete(resources, true);
 	}
 }
