@@ -52,6 +52,18 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void ABonusLevelAppearsOnceItsLevelIsWonWhileTheUnboughtMapStopsAtTheDemoEnd()
+	{
+		using (GameRun run = OpenWorldMap(15))
+		{
+			Assert.Equal("worldmap_level_bonus", GameObject.Find("LevelButton44").GetComponent<RadioButton>().NormalSpriteName);
+			Assert.Null(GameObject.Find("LevelButton45"));
+			Assert.NotNull(GameObject.Find("LevelButton" + ConfigSwitcher.WIP.LastDemoLevelEnv0));
+			Assert.Null(GameObject.Find("LevelButton" + (ConfigSwitcher.WIP.LastDemoLevelEnv0 + 1)));
+		}
+	}
+
+	[Fact]
 	public void PastTheLastFreeLevelTheEpisodeCanBeNeitherBoughtNorRestored()
 	{
 		using (GameRun run = OpenWorldMap(ConfigSwitcher.WIP.LastFreemiumLevel))
