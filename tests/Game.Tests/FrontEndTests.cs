@@ -48,6 +48,7 @@ public class FrontEndTests
 			run.Until(() => Application.loadedLevelName == "LoadingScreen", 100, "loading started");
 			Assert.Equal(6, LoadLevelHelper.ParamObject.mLevelToLoad);
 			Assert.Equal(1, SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.LevelSeenOnWorldMap[6]);
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
@@ -60,6 +61,7 @@ public class FrontEndTests
 			Assert.Null(GameObject.Find("LevelButton45"));
 			Assert.NotNull(GameObject.Find("LevelButton" + ConfigSwitcher.WIP.LastDemoLevelEnv0));
 			Assert.Null(GameObject.Find("LevelButton" + (ConfigSwitcher.WIP.LastDemoLevelEnv0 + 1)));
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
@@ -76,6 +78,7 @@ public class FrontEndTests
 			run.Click(290, 529);
 			run.UntilLog("EtceteraWrapper.showAlert: Nothing to restore", 30);
 			Assert.Equal(0, SaveGameGlobals.Instance.DLCPurchased[0]);
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
@@ -88,6 +91,7 @@ public class FrontEndTests
 			Assert.NotNull(GameObject.Find("MetaGoalIdentifier"));
 			run.Click(460, 711);
 			run.Until(() => Application.loadedLevelName == "WorldMap" && GameObject.Find("ModalScreen") != null, 300, "rating prompt");
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 
@@ -116,6 +120,7 @@ public class FrontEndTests
 			{
 				PlatformConfig.SimulatePlatformSpecificConfig(Platform.PC);
 			}
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 	}
 }

@@ -61,6 +61,7 @@ public class LevelTests
 			Assert.Equal(3 * GlobalConfig.GetOrCreate().GetIntValue("SOFTCASH_PER_MEDAL"), SaveGameGlobals.Instance.CurrentProfile.InGameMoney);
 			SaveGames.Init();
 			Assert.Equal(1, SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.LevelCompleted[2]);
+			Assert.DoesNotContain("[Exception]", run.Log);
 		}
 		finally { ConfigSwitcher.IsScenarioDisabled = false; }
 	}
