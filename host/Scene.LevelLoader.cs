@@ -29,6 +29,7 @@ namespace Host
 			unselect.AddComponent<BoxCollider>().size = new Vector3(1024f, 768f, 1f);
 			unselect.AddComponent<UnselectBuilding>();
 			new GameObject("LevelLog").AddComponent<LevelLog>();
+			new GameObject("RestLog").AddComponent<RestLog>();
 			new GameObject("BGMPlayer").AddComponent<BGMPlayer>();
 			new GameObject("PauseLog").AddComponent<PauseLog>();
 		}

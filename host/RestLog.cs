@@ -1,0 +1,45 @@
+// Host side, beside LevelLog: prints what the rest of a level's jobs change that LevelLog does not show: the mount set,
+// thieves and mummies, which buildings the roads reach, the collectables waiting on the map, the active bonuses and
+// the time tier.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	public class RestLog : MonoBehaviour
+	{
+		private readonly Dictionary<object, string> mShown = new Dictionary<object, string>();
+
+		private void Show(object key, string text)
+		{
+			string old;
+			if (!mShown.TryGetValue(key, out old) || old != text)
+				System.Console.WriteLine("[Rest] " + text);
+			mShown[key] = text;
+		}
+
+		private void LateUpdate()
+		{
+			if (!global::LevelLoader.IsLoaded)
+				return;
+			Show("spruce", "mounts " + CharacterManager.Instance().GetCurrentSpruceType());
+			foreach (Character c in FindObjectsOfType(typeof(Character)))
+				if (c is ThiefCharacter || c is MummyCharacter)
+					Show(c, c.name + ": " + c.State.GetType().Name.Replace("CharacterState", "") + " " + c.GetAction());
+			List<string> reached = new List<string>();
+			foreach (Building b in BuildingManager.Instance().GetBuildings())
+				if (b.IsAccessible())
+					reached.Add("#" + b.GetUniqueID());
+			Show("roads", "roads reach " + string.Join(" ", reached));
+			List<string> items = new List<string>();
+			foreach (CollectableItem item in ResourceManager.Instance().GetCollectables())
+				items.Add(item.Quantity + " " + item.mType);
+			Show("items", "collectables: " + string.Join(", ", items));
+			List<string> bonuses = new List<string>();
+			foreach (KeyValuePair<ConsumablesManager.BonusType, float> bonus in ConsumablesManager.GetBonusDictionary())
+				bonuses.Add(bonus.Key + " x" + bonus.Value);
+			Show("bonus", "bonuses: " + string.Join(", ", bonuses));
+			Show("tier", "time tier " + ResourceManager.Instance().GetLevelTimePerformance());
+		}
+	}
+}
