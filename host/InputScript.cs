@@ -2,6 +2,7 @@
 //   WHEN     a frame number, or +N for N frames after the previous step
 //   click X Y      left press at (X, Y) then release on the next frame; X, Y in screen pixels from the top-left
 //   press X Y | release X Y | move X Y
+//   (for these four, "on TEXT" in place of X Y: the centre of the GUI button with that text drawn in the last frame)
 //   key NAME       a KeyCode pressed then released on the next frame (keydown NAME / keyup NAME for one edge)
 //   type TEXT      typed characters
 //   scroll D       mouse wheel notches
@@ -87,8 +88,10 @@ namespace Host
 
 		private static void Move(string[] a)
 		{
-			float x = float.Parse(a[0], CultureInfo.InvariantCulture), y = float.Parse(a[1], CultureInfo.InvariantCulture);
-			Input.SetMousePosition(new Vector3(x, Screen.height - y, 0f));
+			string text = string.Join(" ", a, 1, a.Length - 1);
+			Vector2 at = a[0] != "on" ? new Vector2(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture))
+				: EngineHost.ButtonPosition(text) ?? throw new InvalidOperationException("no GUI button on screen: " + text);
+			Input.SetMousePosition(new Vector3(at.x, Screen.height - at.y, 0f));
 		}
 
 		private static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -24,12 +24,17 @@ namespace Host
 				return;
 			Show("spruce", "mounts " + CharacterManager.Instance().GetCurrentSpruceType());
 			foreach (Character c in FindObjectsOfType(typeof(Character)))
-				if (c is ThiefCharacter || c is MummyCharacter)
+				if ((c is ThiefCharacter || c is MummyCharacter) && (mShown.ContainsKey(c) || c.GetAction().ToString() != "None"))
 					Show(c, c.name + ": " + c.State.GetType().Name.Replace("CharacterState", "") + " " + c.GetAction());
 			List<string> reached = new List<string>();
 			foreach (Building b in BuildingManager.Instance().GetBuildings())
+			{
 				if (b.IsAccessible())
 					reached.Add("#" + b.GetUniqueID());
+				Building.BankingFunctionnality bank = b.BuildingFunctionnality as Building.BankingFunctionnality;
+				if (bank != null)
+					Show(bank, "bank #" + b.GetUniqueID() + " holds " + bank.CurrentBankGoldTotal);
+			}
 			Show("roads", "roads reach " + string.Join(" ", reached));
 			List<string> items = new List<string>();
 			foreach (CollectableItem item in ResourceManager.Instance().GetCollectables())

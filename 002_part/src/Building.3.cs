@@ -29,6 +29,9 @@ public partial class Building : MonoBehaviour
 			case BuildingTypeID.MainBuilding:
 				BuildingFunctionnality = new MainBuildingFunctionnality(this);
 				break;
+			case BuildingTypeID.Quarry:
+				BuildingFunctionnality = new QuarryFunctionnality(this);
+				break;
 			case BuildingTypeID.FoodEgg:
 			case BuildingTypeID.StoneEgg:	
 			case BuildingTypeID.FastEgg:

@@ -53,7 +53,7 @@ namespace UnityEngine
 				if (mWait is WaitForSeconds) return EngineHost.sTime >= mResumeTime - 1e-6;
 				if (mWait is Coroutine c) return c.mDone;
 				if (mWait is AsyncOperation op) return op.isDone;
-				if (mWait is WWW w) return w.isDone;
+				if (mWait is WWW w) return w.Wait();
 				return true;
 			}
 		}

@@ -100,6 +100,12 @@ namespace UnityEngine
 			Time.frameCount++;
 		}
 
+		// Where the GUI button with this text was drawn in the last frame (centre, screen pixels from the top-left), if it was.
+		public static Vector2? ButtonPosition(string text)
+		{
+			return GUI.sButtons.TryGetValue(text, out KeyValuePair<int, Vector2> b) && b.Key == Time.frameCount - 1 ? b.Value : (Vector2?)null;
+		}
+
 		// The player window gaining or losing focus: OnApplicationFocus(focus) then OnApplicationPause(!focus).
 		public static void SetApplicationFocus(bool focus)
 		{
@@ -119,7 +125,7 @@ namespace UnityEngine
 			Time.frameCount = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
 			QuitRequested = sQuitSent = false;
 			Application.loadedLevelName = ""; Application.loadedLevel = -1; Application.sLogCallback = null;
-			Resources.Clear(); PlayerPrefs.Clear(); Input.Reset();
+			Resources.Clear(); PlayerPrefs.Clear(); Input.Reset(); GUI.sButtons.Clear();
 		}
 		#endregion
 

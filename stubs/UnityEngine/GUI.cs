@@ -4,6 +4,8 @@
 // GUILayout area or scroll view and clipped by it); the control returns true in the frame of the release.
 // A text field has the keyboard when the last left press fell in it, or when GUI.FocusControl named it
 // after that press; it then takes this frame's Input string ('\b' erases one character).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public static class GUI
@@ -68,7 +70,18 @@ namespace UnityEngine
 			return Input.GetMouseButtonUp(0) && Hit(r, Input.sPressPosition[0]) && Hit(r, Input.sReleasePosition[0]);
 		}
 
-		public static bool Button(Rect position, string text) { return Clicked(position); }
+		public static bool Button(Rect position, string text) { Shown(position, text); return Clicked(position); }
+
+		// Buttons by text: the frame they were last drawn in and their centre on screen (pixels from the top-left).
+		internal static readonly Dictionary<string, KeyValuePair<int, Vector2>> sButtons = new Dictionary<string, KeyValuePair<int, Vector2>>();
+
+		static void Shown(Rect r, string text)
+		{
+			Sync();
+			Vector2 c = r.center + sOffset;
+			if (sClip == null || sClip.Value.Contains(c))
+				sButtons[text] = new KeyValuePair<int, Vector2>(Time.frameCount, sMatrix.MultiplyPoint(c));
+		}
 		public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
 
 		public static void Label(Rect position, string text) { TakeName(); }

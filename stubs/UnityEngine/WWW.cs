@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW and WWWForm. file:// is read from disk at once; http(s):// runs in the
 // background and only to the loopback host (127.0.0.1, localhost); any other host fails like an offline machine.
+// A coroutine that yields one waits for it (up to 5 s of wall time) when its turn comes, so frames stay deterministic.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -61,6 +62,7 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 		public bool isDone { get { return mTask == null || mTask.IsCompleted; } }
+		internal bool Wait() { return mTask == null || mTask.Wait(5000); }
 		public float progress { get { return isDone ? 1f : 0f; } }
 		public ThreadPriority threadPriority { get; set; }
 		public string error { get { return isDone ? mError : null; } }

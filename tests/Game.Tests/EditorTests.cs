@@ -1,6 +1,7 @@
 // The level editor from its start in the editor build (platform WindowsTool, scene LevelEditorLoader) against a local
 // Subversion repository made by host/inputs/editor-repo.sh, in a working folder of its own. Clicks as in host/inputs/editor.txt.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -50,7 +51,10 @@ public class EditorTests : IDisposable
 			Click(run, 1100, 165, "level 2 locked");
 			Click(run, 1234, 45, null);
 			Click(run, 1100, 554, "building_site 54,45");
-			Click(run, 1250, 177, "house01_state1 54,45 |");
+			// The type list as the editor builds it: sorted names, 27 px a line from y 140.
+			List<string> types = BuildingsInfoLoader.GetListOfTypeNames();
+			types.Sort();
+			Click(run, 1250, 150 + 27 * types.IndexOf("house01_state1"), "house01_state1 54,45 |");
 			Click(run, 1318, 45, null);
 			Click(run, 1200, 165, "waypoints New 57,49 |");
 			Type(run, 1320, 165, "A", "waypoints NewA 57,49 |");
