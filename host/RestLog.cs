@@ -44,6 +44,20 @@ namespace Host
 			foreach (KeyValuePair<ConsumablesManager.BonusType, float> bonus in ConsumablesManager.GetBonusDictionary())
 				bonuses.Add(bonus.Key + " x" + bonus.Value);
 			Show("bonus", "bonuses: " + string.Join(", ", bonuses));
+			if (ConsumablesManager.IsVisible)
+			{
+				List<string> choices = new List<string>();
+				foreach (ConsumablesManager.BonusChoice choice in ConsumablesManager.GetBonusChoicesList())
+					choices.Add(choice.Type + " " + choice.Value);
+				Show("choice", "bonus choice " + string.Join(", ", choices) + ", selected " + ConsumablesManager.Instance().SelectedBonus);
+			}
+			Show("cash", "soft cash " + SaveGameGlobals.Instance.CurrentProfile.InGameMoney);
+			List<string> hidden = new List<string>();
+			foreach (HiddenBonus treasure in ConsumablesManager.Instance().ressourceList)
+				hidden.Add(treasure.Quantity + " " + treasure.Type + " at (" + treasure.Position.x + "," + treasure.Position.y + ")");
+			Show("hidden", "hidden bonuses: " + string.Join(", ", hidden));
+			ResourceManager r = ResourceManager.Instance();
+			Show("eggs", "eggs in stock: food " + r.GetEggTypeCount(EggType.FoodEgg) + ", stone " + r.GetEggTypeCount(EggType.StoneEgg) + ", fast " + r.GetEggTypeCount(EggType.FastUnknownEgg) + ", slow " + r.GetEggTypeCount(EggType.SlowUnknownEgg));
 			Show("tier", "time tier " + ResourceManager.Instance().GetLevelTimePerformance());
 		}
 	}

@@ -698,8 +698,6 @@ public class Button : MonoBehaviour
 	public void FreeButton()
 	{
 		ButtonIsEnable = false;
-		// Its sprites are gone: no more Update before the pending Destroy.
-		enabled = false;
 		mNormalButtonSprite.FreeSprite();
 		mDownButtonSprite.FreeSprite();
 		mOverButtonSprite.FreeSprite();

@@ -50,9 +50,6 @@ public class InGameButtonBase : MonoBehaviour
 	
 	void Update()
 	{
-		// A button freed with its menu (FreeButton) is still updated until its deferred destruction.
-		if (mButtonObject.NormalButtonSprite == null)
-			return;
 		Building building = BuildingManager.Instance().GetBuildingByID(mMenu.GetCurrentBuildingID());
 		// The lock is recomputed every frame, so it lifts as soon as the scenario releases the
 		// item.

@@ -59,8 +59,7 @@ public class ProgressBar : MonoBehaviour
 
 	public void Update()
 	{
-		// A freed bar (FreeSprite or Destroy) may still get this frame's Update before its deferred destruction.
-		if (!mIsVisible || mProgressBarSprite == null)
+		if (!mIsVisible)
 		{
 			return;
 		}

@@ -175,10 +175,18 @@ namespace UnityEngine
 		#region Lifecycle
 		private static bool Live(MonoBehaviour b) { return !b.mDestroyed && b.mAwoken && b.gameObject.activeInHierarchy; }
 
+		// A behaviour destroyed this frame, or on an object destroyed this frame, gets no more updates before it goes.
+		private static bool Dying(MonoBehaviour b)
+		{
+			if (b.mDying) return true;
+			for (Transform t = b.transform; t != null; t = t.parent) if (t.gameObject.mDying) return true;
+			return false;
+		}
+
 		private static void CallAll(string message)
 		{
 			foreach (MonoBehaviour b in sBehaviours.ToArray())
-				if (b.mStarted && b.mEnabled && Live(b))
+				if (b.mStarted && b.mEnabled && Live(b) && !Dying(b))
 				{
 					if (message == "OnGUI" && Receivers(b.GetType(), message) != null) GUI.BeginOnGUI();
 					Call(b, message);

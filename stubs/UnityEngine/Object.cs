@@ -11,6 +11,7 @@ namespace UnityEngine
 		private string mName;
 		internal bool mDestroyed;
 		internal bool mKeepOnLoad;
+		internal bool mDying; // Destroy(obj) without delay: gone at the end of the frame, no more updates before
 
 		public string name
 		{
@@ -34,7 +35,9 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t)
 		{
-			if (obj != null) EngineHost.sPendingDestroy.Add(new KeyValuePair<Object, double>(obj, EngineHost.sTime + t));
+			if (obj == null) return;
+			EngineHost.sPendingDestroy.Add(new KeyValuePair<Object, double>(obj, EngineHost.sTime + t));
+			obj.mDying |= t <= 0f;
 		}
 
 		public static void DestroyImmediate(Object obj)
