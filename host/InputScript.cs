@@ -6,6 +6,7 @@
 //   key NAME       a KeyCode pressed then released on the next frame (keydown NAME / keyup NAME for one edge)
 //   type TEXT      typed characters
 //   scroll D       mouse wheel notches
+//   scroll on TEXT the wheel over the view holding the GUI button with that text, as far as brings it into view
 //   wait TEXT      holds the next steps until a log line contains TEXT (their +N then counts from that frame)
 //   quit           ends the run
 using System;
@@ -79,7 +80,7 @@ namespace Host
 				case "keydown": Input.SetKey(Key(a[0]), true); break;
 				case "keyup": Input.SetKey(Key(a[0]), false); break;
 				case "type": Input.AddInputString(step.Args); break;
-				case "scroll": Input.AddMouseScroll(float.Parse(a[0], CultureInfo.InvariantCulture)); break;
+				case "scroll": if (a[0] == "on") ScrollTo(Text(a)); else Input.AddMouseScroll(float.Parse(a[0], CultureInfo.InvariantCulture)); break;
 				case "wait": mWaiting = true; log.Waiting = line => line.Contains(step.Args) && !line.StartsWith("[Input]"); break;
 				case "quit": QuitRequested = true; break;
 				default: throw new FormatException("unknown input command: " + step.Command);
@@ -88,10 +89,23 @@ namespace Host
 
 		private static void Move(string[] a)
 		{
-			string text = string.Join(" ", a, 1, a.Length - 1);
-			Vector2 at = a[0] != "on" ? new Vector2(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture))
-				: EngineHost.ButtonPosition(text) ?? throw new InvalidOperationException("no GUI button on screen: " + text);
+			Vector2 at;
+			Rect view;
+			if (a[0] != "on") at = new Vector2(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture));
+			else if (!EngineHost.FindButton(Text(a), out at, out view) || !view.Contains(at)) throw new InvalidOperationException("no GUI button on screen: " + Text(a));
 			Input.SetMousePosition(new Vector3(at.x, Screen.height - at.y, 0f));
+		}
+
+		private static string Text(string[] a) { return string.Join(" ", a, 1, a.Length - 1); }
+
+		// The stand-in scrolls a view 20 px per notch (0.1 of the wheel axis); half a line of margin.
+		private static void ScrollTo(string text)
+		{
+			if (!EngineHost.FindButton(text, out Vector2 at, out Rect view)) throw new InvalidOperationException("no GUI button " + text);
+			float below = at.y + 10f - view.yMax, above = at.y - 10f - view.y;
+			float notches = below > 0f ? Mathf.Ceil(below / 20f) : above < 0f ? Mathf.Floor(above / 20f) : 0f;
+			Input.SetMousePosition(new Vector3(view.center.x, Screen.height - view.center.y, 0f));
+			Input.AddMouseScroll(-0.1f * notches);
 		}
 
 		private static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }

@@ -1,6 +1,6 @@
 // Host side, beside LevelLog: prints what the rest of a level's jobs change that LevelLog does not show: the mount set,
-// thieves and mummies, which buildings the roads reach, the collectables waiting on the map, the active bonuses and
-// the time tier.
+// thieves and mummies, which buildings the roads reach, the smokers' food, the collectables and hidden bonuses on the
+// map, the bonus choice, the active bonuses, the soft cash, the eggs in stock and the level clock's tier.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,6 +22,7 @@ namespace Host
 		{
 			if (!global::LevelLoader.IsLoaded)
 				return;
+			ResourceManager r = ResourceManager.Instance();
 			Show("spruce", "mounts " + CharacterManager.Instance().GetCurrentSpruceType());
 			foreach (Character c in FindObjectsOfType(typeof(Character)))
 				if ((c is ThiefCharacter || c is MummyCharacter) && (mShown.ContainsKey(c) || c.GetAction().ToString() != "None"))
@@ -37,7 +38,7 @@ namespace Host
 			}
 			Show("roads", "roads reach " + string.Join(" ", reached));
 			List<string> items = new List<string>();
-			foreach (CollectableItem item in ResourceManager.Instance().GetCollectables())
+			foreach (CollectableItem item in r.GetCollectables())
 				items.Add(item.Quantity + " " + item.mType);
 			Show("items", "collectables: " + string.Join(", ", items));
 			List<string> bonuses = new List<string>();
@@ -56,9 +57,8 @@ namespace Host
 			foreach (HiddenBonus treasure in ConsumablesManager.Instance().ressourceList)
 				hidden.Add(treasure.Quantity + " " + treasure.Type + " at (" + treasure.Position.x + "," + treasure.Position.y + ")");
 			Show("hidden", "hidden bonuses: " + string.Join(", ", hidden));
-			ResourceManager r = ResourceManager.Instance();
 			Show("eggs", "eggs in stock: food " + r.GetEggTypeCount(EggType.FoodEgg) + ", stone " + r.GetEggTypeCount(EggType.StoneEgg) + ", fast " + r.GetEggTypeCount(EggType.FastUnknownEgg) + ", slow " + r.GetEggTypeCount(EggType.SlowUnknownEgg));
-			Show("tier", "time tier " + ResourceManager.Instance().GetLevelTimePerformance());
+			Show("tier", "time tier " + r.GetLevelTimePerformance());
 		}
 	}
 }

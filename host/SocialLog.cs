@@ -25,7 +25,7 @@ namespace Host
 					List<Transform> buttons = new List<Transform>();
 					foreach (Transform child in screen.transform)
 						if (child.GetComponent<CustomButton>() != null && child.GetComponentInChildren<TextMesh>() != null) buttons.Add(child);
-					buttons.Sort((a, b) => a.position.x.CompareTo(b.position.x));
+					buttons.Sort((a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
 					dialog = screen.transform.Find("ScreenText").GetComponent<TextMesh>().text.Replace("\n", " ");
 					foreach (Transform button in buttons) dialog += " | [" + button.GetComponentInChildren<TextMesh>().text + "]";
 				}

@@ -981,13 +981,15 @@ public partial class Building : MonoBehaviour
             mDiggingTimer.Update();
             if (mDiggingTimer.getTime() >= myActionDuration)
             {
-                // The open sound plays once; this branch runs every frame after the timer expires,
-                // but the check stops repeats while the animation plays.
+                // This branch runs every frame after the timer expires; the sound and the animation
+                // start once, so the animation can play to its end.
                 if (!this.mOwner.mCurrentSprite.IsAnimPlaying("opening_bottom"))
+                {
                     AudioManager.PlayOneShotSFX("037_treasure_open");
-                mOwner.mCurrentSprite.PlayAnim("opening_bottom", false);
-                // The switch to idle waits for the opening animation to finish.
-                mOwner.mCurrentSprite.SetAnimCompleteDelegate(BeartrapOpened);
+                    mOwner.mCurrentSprite.PlayAnim("opening_bottom", false);
+                    // The switch to idle waits for the opening animation to finish.
+                    mOwner.mCurrentSprite.SetAnimCompleteDelegate(BeartrapOpened);
+                }
                
             }
         }

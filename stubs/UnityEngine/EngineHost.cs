@@ -100,10 +100,14 @@ namespace UnityEngine
 			Time.frameCount++;
 		}
 
-		// Where the GUI button with this text was drawn in the last frame (centre, screen pixels from the top-left), if it was.
-		public static Vector2? ButtonPosition(string text)
+		// The GUI button with this text as drawn in the last frame: its centre and the view clipping it, on screen in
+		// pixels from the top-left.
+		public static bool FindButton(string text, out Vector2 centre, out Rect view)
 		{
-			return GUI.sButtons.TryGetValue(text, out KeyValuePair<int, Vector2> b) && b.Key == Time.frameCount - 1 ? b.Value : (Vector2?)null;
+			bool found = GUI.sButtons.TryGetValue(text, out Tuple<int, Vector2, Rect> b) && b.Item1 == Time.frameCount - 1;
+			centre = found ? b.Item2 : Vector2.zero;
+			view = found ? b.Item3 : new Rect();
+			return found;
 		}
 
 		// The player window gaining or losing focus: OnApplicationFocus(focus) then OnApplicationPause(!focus).

@@ -4,6 +4,7 @@
 // GUILayout area or scroll view and clipped by it); the control returns true in the frame of the release.
 // A text field has the keyboard when the last left press fell in it, or when GUI.FocusControl named it
 // after that press; it then takes this frame's Input string ('\b' erases one character).
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -72,16 +73,18 @@ namespace UnityEngine
 
 		public static bool Button(Rect position, string text) { Shown(position, text); return Clicked(position); }
 
-		// Buttons by text: the frame they were last drawn in and their centre on screen (pixels from the top-left).
-		internal static readonly Dictionary<string, KeyValuePair<int, Vector2>> sButtons = new Dictionary<string, KeyValuePair<int, Vector2>>();
+		// Buttons by text as last drawn: the frame, the centre and the view clipping it (area or scroll view), on screen
+		// in pixels from the top-left.
+		internal static readonly Dictionary<string, Tuple<int, Vector2, Rect>> sButtons = new Dictionary<string, Tuple<int, Vector2, Rect>>();
 
 		static void Shown(Rect r, string text)
 		{
 			Sync();
-			Vector2 c = r.center + sOffset;
-			if (sClip == null || sClip.Value.Contains(c))
-				sButtons[text] = new KeyValuePair<int, Vector2>(Time.frameCount, sMatrix.MultiplyPoint(c));
+			Vector2 min = Vector2.zero, max = new Vector2(Screen.width, Screen.height);
+			if (sClip != null) { min = sMatrix.MultiplyPoint(sClip.Value.position); max = sMatrix.MultiplyPoint(sClip.Value.position + sClip.Value.size); }
+			sButtons[text] = Tuple.Create(Time.frameCount, (Vector2)sMatrix.MultiplyPoint(r.center + sOffset), Rect.MinMaxRect(min.x, min.y, max.x, max.y));
 		}
+
 		public static bool Button(Rect position, GUIContent content) { return Clicked(position); }
 
 		public static void Label(Rect position, string text) { TakeName(); }

@@ -51,10 +51,14 @@ public class EditorTests : IDisposable
 			Click(run, 1100, 165, "level 2 locked");
 			Click(run, 1234, 45, null);
 			Click(run, 1100, 554, "building_site 54,45");
-			// The type list as the editor builds it: sorted names, 27 px a line from y 140.
+			// The type list as the editor builds it (sorted names, 27 px a line from y 140, 250 px high), wheeled into view.
 			List<string> types = BuildingsInfoLoader.GetListOfTypeNames();
 			types.Sort();
-			Click(run, 1250, 150 + 27 * types.IndexOf("house01_state1"), "house01_state1 54,45 |");
+			int line = 27 * types.IndexOf("house01_state1"), notches = line / 20;
+			Input.SetMousePosition(new Vector3(1250, Screen.height - 200, 0));
+			Input.AddMouseScroll(-0.1f * notches);
+			run.Frames(1);
+			Click(run, 1250, 150 + line - 20 * notches, "house01_state1 54,45 |");
 			Click(run, 1318, 45, null);
 			Click(run, 1200, 165, "waypoints New 57,49 |");
 			Type(run, 1320, 165, "A", "waypoints NewA 57,49 |");

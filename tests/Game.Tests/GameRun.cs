@@ -23,6 +23,7 @@ public sealed class GameRun : IDisposable
 		typeof(LoadLevelHelper).GetMethod("ResetManagers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
 		typeof(LevelLoader).GetProperty("IsLoaded").SetValue(null, false);
 		typeof(WorldMapGUI).GetProperty("IsLoaded").SetValue(null, false);
+		typeof(MetricsManagerScript).GetField("ClientConfigReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		sLog.Clear();
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		EngineHost.ResourcesPath = ResourcesFolder();
@@ -74,7 +75,8 @@ public sealed class GameRun : IDisposable
 
 	public string Tail() { string t = Log; return t.Length > 4000 ? t.Substring(t.Length - 4000) : t; }
 
-	public void Dispose() { EngineHost.Reset(); }
+	// A test that pointed the engine at other data leaves it on the repository's for the next one.
+	public void Dispose() { EngineHost.Reset(); EngineHost.ResourcesPath = ResourcesFolder(); }
 
 	private sealed class StringWriterTee : TextWriter
 	{

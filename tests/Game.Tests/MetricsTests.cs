@@ -1,7 +1,6 @@
 #define USE_METRICS
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -9,10 +8,9 @@ public class MetricsTests
 {
 	private static MetricsServer StartServer() { return MetricsServer.Start(Path.Combine(EngineHost.ResourcesPath, "MetricsServer")); }
 
-	// Frames pass faster than the loopback server answers: each step waits a little.
 	private static void Until(GameRun run, System.Func<bool> condition, string what)
 	{
-		run.Until(() => { Thread.Sleep(5); return condition(); }, 2000, what);
+		run.Until(condition, 2000, what);
 	}
 
 	[Fact]
