@@ -1,6 +1,7 @@
 // Host side, beside LevelLog: prints what the rest of a level's jobs change that LevelLog does not show: the mount set,
-// thieves and mummies, which buildings the roads reach, the smokers' food, the collectables and hidden bonuses on the
-// map, the bonus choice, the active bonuses, the soft cash, the eggs in stock and the level clock's tier.
+// thieves and mummies, which buildings the roads reach, the smokers' food, what the eaters ate, the collectables and
+// hidden bonuses on the map, the bonus choice, the active bonuses, the soft cash, the eggs in stock and the level
+// clock's tier.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -35,6 +36,9 @@ namespace Host
 				Building.BankingFunctionnality bank = b.BuildingFunctionnality as Building.BankingFunctionnality;
 				if (bank != null)
 					Show(bank, "bank #" + b.GetUniqueID() + " holds " + bank.CurrentBankGoldTotal);
+				Building.EaterFunctionnality eater = b.BuildingFunctionnality as Building.EaterFunctionnality;
+				if (eater != null)
+					Show(eater, "eater #" + b.GetUniqueID() + ": " + eater.GetEaterCharacterCount() + " eating, " + eater.TotalEatedStone + " stone and " + eater.TotalEatenGold + " food eaten");
 			}
 			Show("roads", "roads reach " + string.Join(" ", reached));
 			List<string> items = new List<string>();

@@ -24,6 +24,8 @@ public sealed class GameRun : IDisposable
 		typeof(LevelLoader).GetProperty("IsLoaded").SetValue(null, false);
 		typeof(WorldMapGUI).GetProperty("IsLoaded").SetValue(null, false);
 		typeof(MetricsManagerScript).GetField("ClientConfigReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		AudioManager.jukebox.Clear();
+		typeof(AudioManager).GetProperty("current_BGM").SetValue(null, null);
 		sLog.Clear();
 		DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		EngineHost.ResourcesPath = ResourcesFolder();

@@ -169,4 +169,24 @@ public class LevelRestTests
 		run.Until(() => Res.GetGold() == 125, 300, "treasure picked");
 		Done(run);
 	}
+	// Level 8: the totem takes two eaters (a third is refused); each eats 10 stone and 10 food per 2 s tick, the totem
+	// grows at 40 and 80 eaten and is done at 120. A priest brings the smoker's 15 food (half the rent) home.
+	[Fact]
+	public void SpecialBuildingEatsAndSmokerIsCollected()
+	{
+		GameRun run = Play(8);
+		run.Until(() => At(46, 45).CurrentState is Building.WaitRentState, 900, "rent ready");
+		ClickAt(run, 46, 45);
+		for (int i = 0; i < 3; i++)
+			Order(run, 70, 45, 0);
+		Assert.Equal(1, Res.GetAvailableBuilders());
+		run.Until(() => Res.GetStone() == 130, 900, "first tick");
+		Building.BankingFunctionnality bank = (Building.BankingFunctionnality)At(56, 45).BuildingFunctionnality;
+		run.Until(() => bank.CurrentBankGoldTotal == 15, 900, "rent in the smoker");
+		Order(run, 56, 45, 0);
+		run.Until(() => ObjectiveEventManager.Instance().EventXGoldFromTemple == 15, 900, "smoker collected");
+		run.Until(() => At(70, 45).GetBuildingInfo().buildingTypeID == BuildingTypeID.special_buildings01_state4, 1800, "totem done");
+		Assert.Equal(30, Res.GetStone());
+		Done(run);
+	}
 }
