@@ -44,6 +44,12 @@ namespace Host
 				EngineHost.Step();
 			}
 			Console.WriteLine("[Host] stopped after " + frame + " frames in scene " + Application.loadedLevelName);
+			if (!EngineHost.QuitRequested)
+			{
+				// The player closes the program: OnApplicationQuit, then every object is destroyed.
+				Application.Quit();
+				EngineHost.Step();
+			}
 			return log.Exceptions > 0 ? 1 : 0;
 		}
 	}

@@ -21,7 +21,7 @@ namespace Host
 
 		private void LateUpdate()
 		{
-			if (!global::LevelLoader.IsLoaded)
+			if (!global::LevelLoader.IsLoaded || ConfigSwitcher.IsLevelEditor)
 				return;
 			ResourceManager r = ResourceManager.Instance();
 			Show("spruce", "mounts " + CharacterManager.Instance().GetCurrentSpruceType());

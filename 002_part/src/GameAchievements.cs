@@ -18,9 +18,12 @@ public static class GameAchievements
 
         private void Save(string id, object value)
         {
-            if (Profile != null)
+            string text = System.Convert.ToString(value, CultureInfo.InvariantCulture), old;
+            // Written through, as the achievement manager's last save comes from its OnDestroy when the player closes.
+            if (Profile != null && (!Profile.Achievements.TryGetValue(id, out old) || old != text))
             {
-                Profile.Achievements[id] = System.Convert.ToString(value, CultureInfo.InvariantCulture);
+                Profile.Achievements[id] = text;
+                Profile.Save();
             }
         }
 

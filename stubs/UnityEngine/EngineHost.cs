@@ -90,6 +90,9 @@ namespace UnityEngine
 			{
 				sQuitSent = true;
 				foreach (MonoBehaviour b in sBehaviours.ToArray()) if (Live(b)) Call(b, "OnApplicationQuit");
+				// The player closes: every object goes (OnDisable, OnDestroy), kept ones included.
+				foreach (GameObject go in sObjects.ToArray())
+					if (!go.mDestroyed && go.transform.parent == null) go.DestroyNow();
 				PlayerPrefs.SaveIfLoaded();
 			}
 			sObjects.RemoveAll(go => go.mDestroyed);
