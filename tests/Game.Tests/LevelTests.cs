@@ -13,6 +13,12 @@ public class LevelTests
 		return null;
 	}
 
+	// The sprite a building shows for its state.
+	private static string SpriteOf(Building b)
+	{
+		return ((Sprite)typeof(Building).GetField("mCurrentSprite", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)).Name;
+	}
+
 	// A click on a building where the grid puts it (its collider), then on the bottom menu's first button.
 	private static void Build(GameRun run, int x, int y)
 	{
@@ -39,9 +45,12 @@ public class LevelTests
 			run.Click(512, 200);
 			Assert.Equal(70, Food);
 
+			string site = SpriteOf(At(58, 42));
 			Build(run, 58, 42);
 			Assert.Equal(20, Food);
 			run.Until(() => At(58, 42).GetBuildingInfo().IsHouse && At(58, 42).CurrentState.BuildingStateID == Building.BuildingStateID.Idle_House, 600, "house built");
+			Assert.NotEqual(site, SpriteOf(At(58, 42)));
+			Assert.StartsWith("house01", SpriteOf(At(58, 42)));
 
 			Build(run, 78, 42);
 			run.Frames(30);
