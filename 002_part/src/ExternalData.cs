@@ -7,14 +7,9 @@ using UnityEngine;
 /// </summary>
 public static class ExternalData
 {
-	public static string RootPath
-	{
-		get { return Path.Combine(Path.GetDirectoryName(Application.dataPath), "ExternalData"); }
-	}
-
 	private static string FullPath(string path)
 	{
-		return Path.Combine(RootPath, path);
+		return Path.Combine(Path.GetDirectoryName(Application.dataPath), "ExternalData", path);
 	}
 
 	/// <summary>

@@ -13,8 +13,8 @@ public class MetaGoalAnimation : MonoBehaviour
 	private Sprite mBeetle = null;
 	private Sprite mGlow = null;
 	private GameObject mFairyDust = null;
-	private Vector2 mCenter = new Vector2(512f, 384f);
-	private Vector2 mGlowSize = new Vector2(128f, 128f);
+	private Vector2 mCenter;
+	private Vector2 mGlowSize;
 
 	public void SetCenterPosition(Vector2 center)
 	{

@@ -4,10 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Progress rules over the current profile's save, for the episode selected with
 /// SetCurrentEpisode. Level numbers are the episode's own (EpisodesManager.AdjustLevelWithEpisodes).
-/// Each episode is described by its world-map files Configs/Episode_&lt;save slot&gt;/*OnWorldmap:
-/// [POINT] sections with ID, POINTX, POINTY, plus LEVEL where a level unlocks the entry (the level
-/// a bonus level needs, the level whose completion unlocks a cinematic, special building or road,
-/// the level a city name is written on).
+/// Each episode is read from its world-map files Configs/Episode_&lt;save slot&gt;/*OnWorldmap:
+/// sections with an ID and, where a level unlocks the entry, that LEVEL.
 /// </summary>
 public static class ProgressManager
 {

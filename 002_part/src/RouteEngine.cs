@@ -106,7 +106,7 @@ public static class RouteEngine
         public string Identifier { get; private set; }
         public List<Connection> Pairs { get; private set; }
 
-        // A connection goes through the cell when it passes within half a cell diagonal of its centre.
+        // A connection goes through the cell when it passes within 0.75 cell of its centre.
         public bool Cuts(Connection c)
         {
             Vector2 a = Grid.FromScreenSpace(c.A.Position);

@@ -27,7 +27,7 @@ public class SaveGameGlobals
     /// </summary>
     public int HasRatedGame;
     /// <summary>
-    /// Slot 0 is the connection post, the others one per GlobalConfig.FacebookChapterPictures entry.
+    /// Indexed like GlobalConfig.FacebookChapterPictures; slot 0 is also the connection post.
     /// </summary>
     public int[] HasPostedOnFacebook = new int[GlobalConfig.FacebookChapterPictures.Length];
     public int PlayerWantsGameCenter = 1;

@@ -146,7 +146,7 @@ public static class SaveGames
     /// false when a line names no field or holds a value that does not parse (that field keeps its
     /// value).
     /// </summary>
-    internal static bool Read(object record, string file)
+    private static bool Read(object record, string file)
     {
         string path = Path.Combine(Folder, file);
         if (!File.Exists(path))

@@ -13,8 +13,6 @@ public class WorldmapEventManager
 {
 	public abstract class WorldmapCommand
 	{
-		protected WorldmapCommand() { }
-
 		public class Simple : WorldmapCommand
 		{
 			public Simple(string action) { Action = action; }

@@ -1,6 +1,5 @@
 // Stand-in for the Prime31 StoreKit plugin's event hub. Products come from Resources/Store/Products.txt
-// (a JSON array of {productIdentifier, price, currencySymbol}); purchases never succeed except through
-// the test-only SimulatePurchaseSuccessForTest.
+// (a JSON array of {productIdentifier, price, currencySymbol}); purchases never succeed.
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
@@ -19,16 +18,6 @@ public static class StoreKitManager
 	public static event Action<string> restoreTransactionsFailed;
 
 	private const string ProductsPath = "Store/Products";
-
-	/// <summary>
-	/// TEST ONLY: raises purchaseSuccessful as the store would after a real payment. Nothing in the
-	/// game or the host calls it.
-	/// </summary>
-	public static void SimulatePurchaseSuccessForTest(string productIdentifier)
-	{
-		if (purchaseSuccessful != null)
-			purchaseSuccessful(productIdentifier, string.Empty, 1);
-	}
 
 	internal static void AnswerProductRequest(string[] productIdentifiers)
 	{

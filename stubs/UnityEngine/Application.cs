@@ -22,11 +22,9 @@ namespace UnityEngine
 		}
 
 		public static string loadedLevelName { get; internal set; } = "";
-		public static int loadedLevel { get; internal set; } = -1;
 
 		// Loads happen at the end of the frame (see EngineHost.Step).
 		public static void LoadLevel(string name) { EngineHost.QueueLoad(name, false); }
-		public static void LoadLevel(int index) { EngineHost.QueueLoad(EngineHost.SceneName(index), false); }
 		public static void LoadLevelAdditive(string name) { EngineHost.QueueLoad(name, true); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return EngineHost.QueueLoad(name, true); }
 

@@ -55,14 +55,6 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 position) { return transform.position + transform.rotation * ViewportToLocal(position); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewport(position)); }
 
-		public Vector3 WorldToScreenPoint(Vector3 position)
-		{
-			Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-			Vector2 half = HalfExtents(local.z);
-			Rect r = pixelRect;
-			return new Vector3(r.x + (local.x / half.x + 1f) * 0.5f * r.width, r.y + (local.y / half.y + 1f) * 0.5f * r.height, local.z);
-		}
-
 		// The ray starts on the near plane.
 		public Ray ScreenPointToRay(Vector3 position)
 		{

@@ -16,20 +16,14 @@ namespace UnityEngine
 		public Collider collider { get { return mGameObject.collider; } }
 		public Camera camera { get { return mGameObject.camera; } }
 		public AudioSource audio { get { return mGameObject.audio; } }
-		public GUITexture guiTexture { get { return mGameObject.guiTexture; } }
-		public Animation animation { get { return mGameObject.animation; } }
-		public ParticleEmitter particleEmitter { get { return mGameObject.particleEmitter; } }
 
 		public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
 		public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
 		public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
 
 		public void SendMessage(string methodName) { mGameObject.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { mGameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { mGameObject.SendMessage(methodName, options); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { mGameObject.SendMessage(methodName, value, options); }
 		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) { mGameObject.SendMessageUpwards(methodName, value, options); }
 		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { mGameObject.BroadcastMessage(methodName, value, options); }
 	}

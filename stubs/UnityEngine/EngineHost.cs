@@ -113,13 +113,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		// The player window gaining or losing focus: OnApplicationFocus(focus) then OnApplicationPause(!focus).
-		public static void SetApplicationFocus(bool focus)
-		{
-			foreach (MonoBehaviour b in sBehaviours.ToArray())
-				if (Live(b)) { Invoke(b, "OnApplicationFocus", focus, out bool f); Invoke(b, "OnApplicationPause", !focus, out f); }
-		}
-
 		// Destroys every object and clears the scene table, time, pending work and asset/PlayerPrefs caches.
 		public static void Reset()
 		{
@@ -131,14 +124,12 @@ namespace UnityEngine
 			sTime = sRealTime = sFixedTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1f; Time.fixedDeltaTime = 0.02f;
 			QuitRequested = sQuitSent = false;
-			Application.loadedLevelName = ""; Application.loadedLevel = -1; Application.sLogCallback = null;
+			Application.loadedLevelName = ""; Application.sLogCallback = null;
 			Resources.Clear(); PlayerPrefs.Clear(); Input.Reset(); GUI.sButtons.Clear();
 		}
 		#endregion
 
 		#region Scenes
-		internal static string SceneName(int index) { return index >= 0 && index < sScenes.Count ? sScenes[index].Key : "#" + index; }
-
 		internal static AsyncOperation QueueLoad(string name, bool additive)
 		{
 			if (sScenes.FindIndex(s => s.Key == name) < 0)
@@ -166,7 +157,6 @@ namespace UnityEngine
 				foreach (GameObject go in sObjects.ToArray())
 					if (!go.mDestroyed && go.transform.parent == null && !go.mKeepOnLoad) go.DestroyNow();
 				Application.loadedLevelName = name;
-				Application.loadedLevel = index;
 			}
 			sDeferDepth++;
 			try { sScenes[index].Value(); }

@@ -12,6 +12,5 @@ namespace UnityEngine
 	{
 		public Texture texture;
 		public Rect pixelInset;
-		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 	}
 }

@@ -32,7 +32,7 @@ namespace UnityEngine
 		{
 			get { return mActive && !mDestroyed && (mTransform.parent == null || mTransform.parent.gameObject.activeInHierarchy); }
 		}
-		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool active { set { SetActive(value); } }
 
 		public void SetActive(bool value)
 		{
@@ -49,8 +49,7 @@ namespace UnityEngine
 		{
 			if (type == null) { Debug.LogError("AddComponent asking for an invalid type"); return null; }
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (req != null && GetComponent(req) == null) AddComponent(req);
+				if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
 			return CreateComponent(type);
 		}
 
@@ -152,12 +151,6 @@ namespace UnityEngine
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			GameObject[] all = FindGameObjectsWithTag(tag);
-			return all.Length > 0 ? all[0] : null;
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag)

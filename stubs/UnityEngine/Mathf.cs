@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public const float PI = MathF.PI;
 		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = MathF.PI / 180f;
 		public const float Rad2Deg = 180f / MathF.PI;
 		public static readonly float Epsilon = float.Epsilon;
@@ -15,27 +14,16 @@ namespace UnityEngine
 		public static float Sin(float f) { return MathF.Sin(f); }
 		public static float Cos(float f) { return MathF.Cos(f); }
 		public static float Tan(float f) { return MathF.Tan(f); }
-		public static float Asin(float f) { return MathF.Asin(f); }
 		public static float Acos(float f) { return MathF.Acos(f); }
-		public static float Atan(float f) { return MathF.Atan(f); }
-		public static float Atan2(float y, float x) { return MathF.Atan2(y, x); }
 		public static float Sqrt(float f) { return MathF.Sqrt(f); }
 		public static float Pow(float f, float p) { return MathF.Pow(f, p); }
-		public static float Exp(float p) { return MathF.Exp(p); }
-		public static float Log(float f) { return MathF.Log(f); }
-		public static float Log(float f, float p) { return MathF.Log(f, p); }
-		public static float Log10(float f) { return MathF.Log10(f); }
 
 		public static float Abs(float f) { return MathF.Abs(f); }
 		public static int Abs(int v) { return Math.Abs(v); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static float Min(params float[] values) { if (values.Length == 0) return 0f; float m = values[0]; foreach (float v in values) if (v < m) m = v; return m; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static int Min(params int[] values) { if (values.Length == 0) return 0; int m = values[0]; foreach (int v in values) if (v < m) m = v; return m; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static float Max(params float[] values) { if (values.Length == 0) return 0f; float m = values[0]; foreach (float v in values) if (v > m) m = v; return m; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static int Max(params int[] values) { if (values.Length == 0) return 0; int m = values[0]; foreach (int v in values) if (v > m) m = v; return m; }
 
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Floor(float f) { return MathF.Floor(f); }
@@ -50,42 +38,14 @@ namespace UnityEngine
 		public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-		public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
-		public static float LerpAngle(float a, float b, float t)
-		{
-			float d = Repeat(b - a, 360f);
-			if (d > 180f) d -= 360f;
-			return a + d * Clamp01(t);
-		}
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			return Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-		}
-		public static float SmoothStep(float from, float to, float t)
-		{
-			t = Clamp01(t);
-			t = -2f * t * t * t + 3f * t * t;
-			return to * t + from * (1f - t);
-		}
-		public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
-		public static float PingPong(float t, float length) { t = Repeat(t, length * 2f); return length - Abs(t - length); }
-		public static float DeltaAngle(float current, float target)
-		{
-			float d = Repeat(target - current, 360f);
-			return d > 180f ? d - 360f : d;
 		}
 
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
-		public static bool IsPowerOfTwo(int value) { return value > 0 && (value & (value - 1)) == 0; }
-		public static int NextPowerOfTwo(int value) { int p = 1; while (p < value) p <<= 1; return p; }
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int n = NextPowerOfTwo(value), p = n >> 1;
-			return value - p < n - value ? Math.Max(p, 1) : n;
 		}
 	}
 }

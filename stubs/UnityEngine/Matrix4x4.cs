@@ -42,8 +42,6 @@ namespace UnityEngine
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
 
-		public bool isIdentity { get { return this == identity; } }
-
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			Matrix4x4 m = identity;
@@ -54,10 +52,6 @@ namespace UnityEngine
 			m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
 			return m;
 		}
-		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
-
-		public static Matrix4x4 Scale(Vector3 s) { Matrix4x4 m = identity; m.m00 = s.x; m.m11 = s.y; m.m22 = s.z; return m; }
-		public static Matrix4x4 Translate(Vector3 v) { Matrix4x4 m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
 
 		public Vector3 MultiplyPoint(Vector3 p)
 		{
@@ -71,18 +65,6 @@ namespace UnityEngine
 				m00 * p.x + m01 * p.y + m02 * p.z + m03,
 				m10 * p.x + m11 * p.y + m12 * p.z + m13,
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
-		}
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public Matrix4x4 transpose
-		{
-			get { Matrix4x4 t = new Matrix4x4(); for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) t[r, c] = this[c, r]; return t; }
 		}
 
 		public Matrix4x4 inverse { get { return Inverse(this); } }
@@ -111,18 +93,6 @@ namespace UnityEngine
 			for (int r = 0; r < 4; r++) for (int c = 0; c < 4; c++) res[r, c] = a[r, c + 4];
 			return res;
 		}
-
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
-		{
-			Matrix4x4 m = new Matrix4x4();
-			for (int r = 0; r < 4; r++)
-				for (int c = 0; c < 4; c++)
-					m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
-			return m;
-		}
-
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
 		public bool Equals(Matrix4x4 o) { for (int i = 0; i < 16; i++) if (this[i] != o[i]) return false; return true; }
 		public override bool Equals(object o) { return o is Matrix4x4 m && Equals(m); }

@@ -9,11 +9,6 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Coroutine.Start(this, routine, null); }
 
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return Coroutine.Start(this, EngineHost.Invoke(this, methodName, null, out bool found) as IEnumerator, methodName);
-		}
-
 		// By name only stops coroutines started by name, as in Unity.
 		public void StopCoroutine(string methodName)
 		{

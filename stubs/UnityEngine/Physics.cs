@@ -33,7 +33,7 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public Vector3 size = Vector3.one;
-		public Vector3 extents { get { return size * 0.5f; } set { size = value * 2f; } }
+		public Vector3 extents { get { return size * 0.5f; } }
 
 		// Slab test in the box's local space; the ray parameter stays the world distance.
 		internal override float Intersect(Ray ray)

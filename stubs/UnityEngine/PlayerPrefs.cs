@@ -29,7 +29,6 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void SetInt(string key, int value) { Values[key] = JsonSerializer.SerializeToElement(value); }
 		public static void SetString(string key, string value) { Values[key] = JsonSerializer.SerializeToElement(value); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			JsonElement v;

@@ -4,26 +4,20 @@ namespace UnityEngine
 	public static class Screen
 	{
 		private static Resolution sDesktop = new Resolution { width = 1024, height = 768, refreshRate = 60 };
-		private static Resolution[] sModes;
 
 		public static int width { get; set; } = 1024;
 		public static int height { get; set; } = 768;
 		public static bool fullScreen { get; set; }
-		public static float dpi { get; set; } = 96f;
+		public static float dpi { get; } = 96f;
 
 		// The desktop mode while windowed, the current mode in full screen.
 		public static Resolution currentResolution
 		{
 			get { return fullScreen ? new Resolution { width = width, height = height, refreshRate = sDesktop.refreshRate } : sDesktop; }
-			set { sDesktop = value; }
 		}
 
-		// Full-screen modes the display offers; by default only the desktop mode.
-		public static Resolution[] resolutions
-		{
-			get { return sModes ?? new[] { sDesktop }; }
-			set { sModes = value; }
-		}
+		// Full-screen modes the display offers: only the desktop mode.
+		public static Resolution[] resolutions { get { return new[] { sDesktop }; } }
 
 		public static void SetResolution(int w, int h, bool full)
 		{
@@ -31,7 +25,6 @@ namespace UnityEngine
 			height = h;
 			fullScreen = full;
 		}
-		public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { SetResolution(w, h, full); }
 
 		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait { get; set; } = true;

@@ -23,11 +23,7 @@ namespace UnityEngine
 		}
 
 		public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " PC"; } }
-		public static string deviceName { get { return Environment.MachineName; } }
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static string graphicsDeviceVersion { get { return "OpenGL 2.1 [stand-in, renders nothing]"; } }
-		public static string graphicsDeviceName { get { return "None"; } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public float lineSpacing = 1f;
 		public TextAnchor anchor = TextAnchor.UpperLeft;
 		public TextAlignment alignment = TextAlignment.Left;
-		public Color color = Color.white;
 
 		internal Bounds WorldBounds()
 		{

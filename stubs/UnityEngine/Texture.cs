@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: textures. Sizes and settings are kept; a Texture2D keeps pixels only
-// once SetPixel/GetPixel are used. Nothing is rendered, so a render target reads back as clear.
+// once SetPixel is used. Nothing is rendered, so a render target reads back as clear.
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -30,13 +30,6 @@ namespace UnityEngine
 		{
 			if (x >= 0 && y >= 0 && x < mWidth && y < mHeight)
 				Pixels[y * mWidth + x] = color;
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, mWidth - 1);
-			y = Mathf.Clamp(y, 0, mHeight - 1);
-			return mWidth == 0 || mHeight == 0 ? Color.clear : Pixels[y * mWidth + x];
 		}
 
 		// Copies the given screen rectangle to (destX, destY); the screen holds nothing drawn.

@@ -30,8 +30,6 @@ namespace UnityEngine
 		}
 		private static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
-		public void SetParent(Transform p) { parent = p; }
-
 		internal void AttachTo(Transform p)
 		{
 			for (Transform t = p; t != null; t = t.mParent) if (t == this) return;
