@@ -12,7 +12,7 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static bool isEditor { get { return false; } }
-		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		public static SystemLanguage systemLanguage { get { return System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName == "fr" ? SystemLanguage.French : SystemLanguage.English; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static string persistentDataPath { get { return EngineHost.PersistentDataPath; } }
 		// As in a player, a "Data" folder in the program's folder: here the folder holding Resources.
