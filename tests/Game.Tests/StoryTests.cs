@@ -18,7 +18,7 @@ public class StoryTests
 			SaveGames.SetCurrentProfile(0);
 			LoadLevelHelper.LoadWorldMap();
 			run.UntilLog("[Story] The river has given us a new valley.", 600);
-			Assert.Same(GameObject.Find("Pyramid").transform, GameObject.Find("Sail").transform.parent.parent);
+			Assert.Same(GameObject.Find("Temple").transform, GameObject.Find("Sail").transform.parent.parent);
 			run.Click(512, 384);
 			run.Until(() => WorldMapGUI.IsLoaded, 300, "world map");
 			Assert.DoesNotContain("[Story] Then let us build", run.Log);
