@@ -798,10 +798,14 @@ public class ThiefCharacter : Character
             mTornadoSprite = null;
         }
 
-        // Gold still held when the thief vanishes is applied as a loss now; after a full shake the
+        // What the thief still holds when it vanishes is applied now: before a theft, the hideout's
+        // gold less what the shakes have returned; after one, the loss stays. After a full shake the
         // payload has been destroyed, and applying it is skipped.
         if (!Payload.IsDelivered)
         {
+            IncomePayload held = Payload as IncomePayload;
+            if (held != null && mAmountBack > 0)
+                Payload = new IncomePayload(held.Gold - mAmountBack, held.Stones);
             Payload.Apply();
         }
         Destroy(mSprite.GetGameObject().GetComponent<UnityTween>());

@@ -97,7 +97,27 @@ public class LevelRestTests
 		Done(run);
 	}
 
-	// Half of the rent goes into the smoker; a thief pressed as it steps out and shaken five times gives back its 40 food.
+	// Level 5's first thief, pressed as it steps out (it freezes), then shaken the given number of times and let go.
+	private static ThiefCharacter FreezeAndShake(GameRun run, int shakes)
+	{
+		ThiefCharacter thief = null;
+		run.Until(() => (thief = Array.Find((ThiefCharacter[])UnityEngine.Object.FindObjectsOfType(typeof(ThiefCharacter)), t => t.State is Character.CharacterStateRunning)) != null, 900, "thief out");
+		Vector2 at = Grid.Instance().GetScreenCenterPosition(70, 45);
+		Input.SetMousePosition(new Vector3(at.x, Screen.height - at.y, 0f));
+		Input.SetMouseButton(0, true);
+		run.Frames(2);
+		Assert.True(thief.State is ThiefCharacter.CharacterStateGetCaught);
+		for (int i = 0; i < shakes; i++)
+		{
+			Input.SetMousePosition(new Vector3(at.x - 250f * ((i + 1) % 2), Screen.height - at.y, 0f));
+			run.Frames(3);
+		}
+		Input.SetMouseButton(0, false);
+		run.Frames(2);
+		return thief;
+	}
+
+	// Half of the rent goes into the smoker; a thief shaken five times gives back its 40 food.
 	[Fact]
 	public void ThiefIsFrozenAndShakenForItsFood()
 	{
@@ -107,21 +127,23 @@ public class LevelRestTests
 		Building.BankingFunctionnality bank = (Building.BankingFunctionnality)At(56, 45).BuildingFunctionnality;
 		run.Until(() => bank.CurrentBankGoldTotal == 15, 900, "rent in the smoker");
 		int food = Res.GetGold();
+		FreezeAndShake(run, 6);
+		Assert.Equal(food + 40, Res.GetGold());
+		Done(run);
+	}
 
-		ThiefCharacter thief = null;
-		run.Until(() => (thief = Array.Find((ThiefCharacter[])UnityEngine.Object.FindObjectsOfType(typeof(ThiefCharacter)), t => t.State is Character.CharacterStateRunning)) != null, 900, "thief out");
-		Vector2 at = Grid.Instance().GetScreenCenterPosition(70, 45);
-		Input.SetMousePosition(new Vector3(at.x, Screen.height - at.y, 0f));
-		Input.SetMouseButton(0, true);
-		run.Frames(2);
-		Assert.True(thief.State is ThiefCharacter.CharacterStateGetCaught);
-		for (int i = 0; i < 6; i++)
-		{
-			Input.SetMousePosition(new Vector3(at.x - 250f * ((i + 1) % 2), Screen.height - at.y, 0f));
-			run.Frames(3);
-		}
-		Input.SetMouseButton(0, false);
-		run.Frames(2);
+	// Shaken three times (8, 6, 5 back) and let go: when it vanishes it gives the rest of its 40 food, no more.
+	[Fact]
+	public void ThiefLetGoPaysBackNoMoreThanItCarried()
+	{
+		GameRun run = Play(5);
+		run.Until(() => At(46, 45).CurrentState is Building.WaitRentState, 900, "rent ready");
+		ClickAt(run, 46, 45);
+		run.Until(() => ((Building.BankingFunctionnality)At(56, 45).BuildingFunctionnality).CurrentBankGoldTotal == 15, 900, "rent in");
+		int food = Res.GetGold();
+		ThiefCharacter thief = FreezeAndShake(run, 3);
+		Assert.Equal(food + 19, Res.GetGold());
+		run.Until(() => thief.State is Character.CharacterStateInvisible, 900, "thief gone");
 		Assert.Equal(food + 40, Res.GetGold());
 		Done(run);
 	}
