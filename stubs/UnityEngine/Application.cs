@@ -30,6 +30,7 @@ namespace UnityEngine
 
 		public static void Quit() { EngineHost.QuitRequested = true; }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); }
+		// Nothing is drawn: the screenshot is a blank placeholder file at the path.
+		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename); File.WriteAllBytes(filename, new byte[0]); }
 	}
 }
