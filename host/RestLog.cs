@@ -1,7 +1,7 @@
 // Host side, beside LevelLog: prints what the rest of a level's jobs change that LevelLog does not show: the mount set,
 // thieves and mummies, which buildings the roads reach, the smokers' food, what the eaters ate, the collectables and
-// hidden bonuses on the map, the bonus choice, the active bonuses, the soft cash, the eggs in stock and the level
-// clock's tier.
+// hidden bonuses on the map, the bonus choice, the active bonuses and the bonus items in play, the soft cash, the eggs
+// in stock and the level clock's tier.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -49,6 +49,12 @@ namespace Host
 			foreach (KeyValuePair<ConsumablesManager.BonusType, float> bonus in ConsumablesManager.GetBonusDictionary())
 				bonuses.Add(bonus.Key + " x" + bonus.Value);
 			Show("bonus", "bonuses: " + string.Join(", ", bonuses));
+			List<string> used = new List<string>();
+			foreach (BaseConsumable c in FindObjectsOfType(typeof(BaseConsumable)))
+				if (!(c is CollectableItem))
+					used.Add(c.GetType().Name + (c.Quantity != 0 ? " " + c.Quantity : ""));
+			used.Sort();
+			Show("used", "bonus items: " + string.Join(", ", used));
 			if (ConsumablesManager.IsVisible)
 			{
 				List<string> choices = new List<string>();

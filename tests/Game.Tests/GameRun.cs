@@ -24,6 +24,7 @@ public sealed class GameRun : IDisposable
 		typeof(LevelLoader).GetProperty("IsLoaded").SetValue(null, false);
 		typeof(WorldMapGUI).GetProperty("IsLoaded").SetValue(null, false);
 		typeof(MetricsManagerScript).GetField("ClientConfigReceivedEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		PauseManager.OnLevelWasLoaded(0);
 		AudioManager.jukebox.Clear();
 		typeof(AudioManager).GetProperty("current_BGM").SetValue(null, null);
 		sLog.Clear();

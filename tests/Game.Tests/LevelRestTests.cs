@@ -7,9 +7,9 @@ using Xunit;
 // scenario off: obstacles, trading, the smoker and its thieves, eggs/plant/treasure/mummy, the bonus bought before it.
 public class LevelRestTests
 {
-	private static ResourceManager Res { get { return ResourceManager.Instance(); } }
+	internal static ResourceManager Res { get { return ResourceManager.Instance(); } }
 
-	private static Building At(int x, int y)
+	internal static Building At(int x, int y)
 	{
 		foreach (Building b in BuildingManager.Instance().GetBuildings())
 			if (b.GridPosX == x && b.GridPosY == y) return b;
@@ -25,13 +25,13 @@ public class LevelRestTests
 	}
 
 	// A building, then the bottom menu's button number i (0 first).
-	private static void Order(GameRun run, int x, int y, int i)
+	internal static void Order(GameRun run, int x, int y, int i)
 	{
 		ClickAt(run, x, y);
 		run.Click(345 + 100 * i, 725);
 	}
 
-	private static GameRun Play(int level, int softCash = 100)
+	internal static GameRun Play(int level, int softCash = 100)
 	{
 		GameRun run = new GameRun().Start("AppInit");
 		run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
@@ -45,7 +45,16 @@ public class LevelRestTests
 		return run;
 	}
 
-	private static void Done(GameRun run)
+	// Levels 6 and 8 offer bonuses before they start: the screen's X closes it, nothing bought.
+	internal static void SkipBonus(GameRun run)
+	{
+		run.Until(() => ConsumablesManager.IsVisible, 300, "bonus screen");
+		run.Frames(60);
+		run.Click(780, 179);
+		run.Until(() => !ConsumablesManager.IsVisible, 120, "bonus screen closed");
+	}
+
+	internal static void Done(GameRun run)
 	{
 		Assert.DoesNotContain("[Exception]", run.Log);
 		ConfigSwitcher.IsScenarioDisabled = false;
@@ -148,16 +157,17 @@ public class LevelRestTests
 		Done(run);
 	}
 
-	// One food egg in stock: laid, grown and harvested; no stone egg to lay (its button hidden). The plant is dug, then
-	// empty; the treasure gives its food and lets a mummy out.
+	// One egg of each kind in stock (the stone egg's button shows): the food egg laid, grown and harvested. The plant is
+	// dug, then empty; the treasure gives its food and lets a mummy out.
 	[Fact]
 	public void EggPlantTreasureAndMummy()
 	{
 		GameRun run = Play(6);
+		SkipBonus(run);
 		ClickAt(run, 76, 45);
 		run.Click(445, 725);
 		run.Frames(2);
-		Assert.False(Array.Find((Button[])UnityEngine.Object.FindObjectsOfType(typeof(Button)), b => b.mAssociatedAction == "build_stone_egg").ButtonIsVisible);
+		Assert.True(Array.Find((Button[])UnityEngine.Object.FindObjectsOfType(typeof(Button)), b => b.mAssociatedAction == "build_stone_egg").ButtonIsVisible);
 		run.Click(450, 718);
 		Assert.Equal(0, Res.GetEggTypeCount(EggType.FoodEgg));
 		Order(run, 66, 45, 0);
@@ -197,6 +207,7 @@ public class LevelRestTests
 	public void SpecialBuildingEatsAndSmokerIsCollected()
 	{
 		GameRun run = Play(8);
+		SkipBonus(run);
 		run.Until(() => At(46, 45).CurrentState is Building.WaitRentState, 900, "rent ready");
 		ClickAt(run, 46, 45);
 		for (int i = 0; i < 3; i++)
