@@ -23,7 +23,7 @@ namespace Host
 
 		// Host side: nothing is drawn, so this prints what the editor shows whenever it changes: the menu's level list
 		// (with lock owners), or the level being designed (lock, buildings, waypoints, roads) and what its saved file
-		// holds; each level file with the Subversion revision of its working copy.
+		// holds (its sections and instance fields); each level file with the Subversion revision of its working copy.
 		public class EditorLog : MonoBehaviour
 		{
 			private string mLast;
@@ -48,7 +48,8 @@ namespace Host
 						+ ": buildings " + string.Join(", ", designer.mBuildingsList.Cast<Building>().Select(b => b.GetBuildingInfo().buildingType + " " + b.GridPosX + "," + b.GridPosY))
 						+ " | waypoints " + string.Join(", ", designer.mWaypointsList.Cast<RouteEngine.Location>().Select(l => l.Identifier + " " + l.GridPosX + "," + l.GridPosY))
 						+ " | roads " + string.Join(", ", designer.mConnectionsList.Cast<RouteEngine.Connection>().Select(c => (c.A == null ? "?" : c.A.Identifier) + "-" + (c.B == null ? "?" : c.B.Identifier)))
-						+ " | file: " + string.Join(", ", new[] { "BUILDING", "WAYPOINT", "CONNECTION" }.Select(k => Regex.Matches(file, @"\[" + k + @"\]").Count + " " + k));
+						+ " | file: " + string.Join(", ", new[] { "BUILDING", "WAYPOINT", "CONNECTION" }.Select(k => Regex.Matches(file, @"\[" + k + @"\]").Count + " " + k))
+						+ string.Concat(Regex.Matches(file, @"INSTANCE_\w+ = [^\r\n]*").Cast<Match>().Select(m => ", " + m.Value));
 				}
 				if (text == null || text == mLast)
 					return;

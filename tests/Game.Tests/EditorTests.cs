@@ -49,16 +49,7 @@ public class EditorTests : IDisposable
 			Click(run, 1250, 510, "levels: Level 1, Level 2 (");
 			Load(run, 117, "[Editor] level 2:");
 			Click(run, 1100, 165, "level 2 locked");
-			Click(run, 1234, 45, null);
-			Click(run, 1100, 554, "building_site 54,45");
-			// The type list as the editor builds it (sorted names, 27 px a line from y 140, 250 px high), wheeled into view.
-			List<string> types = BuildingsInfoLoader.GetListOfTypeNames();
-			types.Sort();
-			int line = 27 * types.IndexOf("house01_state1"), notches = line / 20;
-			Input.SetMousePosition(new Vector3(1250, Screen.height - 200, 0));
-			Input.AddMouseScroll(-0.1f * notches);
-			run.Frames(1);
-			Click(run, 1250, 150 + line - 20 * notches, "house01_state1 54,45 |");
+			NewBuilding(run, "house01_state1");
 			Click(run, 1318, 45, null);
 			Click(run, 1200, 165, "waypoints New 57,49 |");
 			Type(run, 1320, 165, "A", "waypoints NewA 57,49 |");
@@ -105,7 +96,22 @@ public class EditorTests : IDisposable
 		}
 	}
 
-	private static void Click(GameRun run, float x, float y, string until)
+	// New building (a building site at 54,45), then its type chosen in the type list as the editor builds it (sorted
+	// names, 27 px a line from y 140, 250 px high), wheeled into view.
+	internal static void NewBuilding(GameRun run, string type)
+	{
+		Click(run, 1234, 45, null);
+		Click(run, 1100, 554, "building_site 54,45");
+		List<string> types = BuildingsInfoLoader.GetListOfTypeNames();
+		types.Sort();
+		int line = 27 * types.IndexOf(type), notches = line / 20;
+		Input.SetMousePosition(new Vector3(1250, Screen.height - 200, 0));
+		Input.AddMouseScroll(-0.1f * notches);
+		run.Frames(1);
+		Click(run, 1250, 150 + line - 20 * notches, type + " 54,45 |");
+	}
+
+	internal static void Click(GameRun run, float x, float y, string until)
 	{
 		run.Click(x, y);
 		if (until != null)
@@ -113,14 +119,14 @@ public class EditorTests : IDisposable
 	}
 
 	// Selects the menu's line at y, then Load.
-	private static void Load(GameRun run, float y, string until)
+	internal static void Load(GameRun run, float y, string until)
 	{
 		Click(run, 1100, y, null);
 		Click(run, 1250, 90, until);
 	}
 
 	// Text typed into the field at (x, y).
-	private static void Type(GameRun run, float x, float y, string text, string until)
+	internal static void Type(GameRun run, float x, float y, string text, string until)
 	{
 		run.Click(x, y);
 		Input.AddInputString(text);
