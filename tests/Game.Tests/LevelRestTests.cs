@@ -18,7 +18,7 @@ public class LevelRestTests
 
 	private static Building.BuildingStateID State(int x, int y) { return At(x, y).CurrentState.BuildingStateID; }
 
-	private static void ClickAt(GameRun run, int x, int y)
+	internal static void ClickAt(GameRun run, int x, int y)
 	{
 		Vector2 at = Grid.Instance().GetScreenCenterPosition(x, y);
 		run.Click(at.x, at.y);
