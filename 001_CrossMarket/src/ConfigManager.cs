@@ -215,7 +215,7 @@ public class ConfigManager
 
     public static void saveConfigBinary(IList<Node> data, string filename)
     {
-        BinaryWriter bw = new BinaryWriter(File.OpenWrite(filename));
+        BinaryWriter bw = new BinaryWriter(File.Create(filename));
         saveConfigBinary(data, bw);
         bw.Flush();
         bw.Close();
