@@ -186,7 +186,7 @@ internal class DataExchange
 
 				var message = errorObj["message"].ToString();
 				var errorType = errorObj["type"].ToString();
-				if(errorType.Contains("Crypto"))
+				if(errorType.Contains("Crypto") && i == 0)
 				{
 					if(Debug.isDebugBuild)
 						Debug.LogWarning(message);
@@ -272,18 +272,28 @@ internal class DataExchange
 
 	private void SendBatchQueries(string content)
 	{
+		var sent = new List<IDictionary<string, string>>(queryQueue);
 		var data = new Dictionary<string, string>()
 		{
 			{ "batch", 1.ToString() },
 			{ "data", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(content)) },
 		};
 
-		SendData<object>(data, response => { queryQueue.Clear(); ClearQueryBackup(); }, error =>
+		SendData<object>(data, response => { RemoveSentQueries(sent); }, error =>
 		{
 			if(Debug.isDebugBuild)
 				Debug.LogWarning(error);
-			queryQueue.Clear(); ClearQueryBackup();
+			RemoveSentQueries(sent);
 		}, w => { if(Debug.isDebugBuild) Debug.LogWarning(w.error); } );
+	}
+
+	private void RemoveSentQueries(List<IDictionary<string, string>> sent)
+	{
+		queryQueue.RemoveAll(q => sent.Contains(q));
+		if(queryQueue.Count == 0)
+			ClearQueryBackup();
+		else
+			queueDirty = true;
 	}
 
 	#endregion

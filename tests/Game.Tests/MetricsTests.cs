@@ -49,4 +49,21 @@ public class MetricsTests
 			Assert.Equal("2001-02-03", MetricsManagerScript.GetConfig<string>("now"));
 		}
 	}
+
+	// The client config answered with a crypto error on both tries (new keys asked for between them): the stored
+	// config is used, as after any other server error, and is not overwritten with the error.
+	[Fact]
+	public void CryptoErrorOnBothTriesFallsBackToTheStoredConfig()
+	{
+		using (MetricsServer server = StartServer())
+		using (GameRun run = new GameRun())
+		{
+			server.Answer("clientConfig", "{\"error\":{\"type\":\"CryptoError\",\"message\":\"Bad key\"}}");
+			PlayerPrefs.SetString("ClientConfig", "{\"now\":\"2001-02-03\"}");
+			run.Start("AppInit");
+			Until(run, () => run.Log.Contains("Got client config from"), "config");
+			Assert.Contains("Got client config from cache", run.Log);
+			Assert.Equal("2001-02-03", MetricsManagerScript.GetConfig<string>("now"));
+		}
+	}
 }
