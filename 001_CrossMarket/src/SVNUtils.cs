@@ -46,25 +46,37 @@ public class SVNUtils
     /// Checkout the latest SVN datas in the "SVN" directory.
     /// </summary>
     /// <param name="message">Message.</param>
-#if (UNITY_EDITOR)
-	[MenuItem("Level Editor/0 - SVN/SVN_Checkout")]
-#endif
     public static bool CheckoutSvnDatas(out string message)
     {
         return LaunchSvnClient(SVN_Command.Checkout, 0, out message, string.Empty, string.Empty);
     }
 
+#if (UNITY_EDITOR)
+	[MenuItem("Level Editor/0 - SVN/SVN_Checkout")]
+    private static void CheckoutSvnDatasMenu()
+    {
+        string message;
+        CheckoutSvnDatas(out message);
+    }
+#endif
+
     /// <summary>
     /// Update the SVN datas in the "SVN" directory.
     /// </summary>
     /// <param name="message">Message.</param>
-#if (UNITY_EDITOR)
-	[MenuItem("Level Editor/0 - SVN/SVN_Update")]
-#endif
     public static bool UpdateSvnDatas(out string message)
     {
         return LaunchSvnClient(SVN_Command.Update, 0, out message, string.Empty, string.Empty);
     }
+
+#if (UNITY_EDITOR)
+	[MenuItem("Level Editor/0 - SVN/SVN_Update")]
+    private static void UpdateSvnDatasMenu()
+    {
+        string message;
+        UpdateSvnDatas(out message);
+    }
+#endif
 
     /// <summary>
     /// Commit level changes.
