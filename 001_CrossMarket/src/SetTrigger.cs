@@ -72,6 +72,7 @@ public class SetTrigger<T> : SingleTrigger {
 				AchievementManager.Instance.Serializer.SaveBool(this.ID + "." + item.Key, item.Value);
 			}
 		}
+		base.SaveToProfile();
 	}
 
 	protected override string Describe() {

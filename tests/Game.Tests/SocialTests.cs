@@ -95,4 +95,25 @@ public class SocialTests
 		}
 		finally { survey.SetValue(null, false); }
 	}
+
+	// Both mount sets used (BothMounts, a set kept over levels) and the achievements saved: the next start loads it
+	// complete, not locked at 0.
+	[Fact]
+	public void ASetCompleteIsCompleteAfterARestart()
+	{
+		string data;
+		using (GameRun run = Boot())
+		{
+			data = run.DataPath;
+			SaveGameGlobals.Instance.Profiles[0] = new SaveGameProfile("Ann");
+			SaveGames.SetCurrentProfile(0);
+			SetTrigger<SpruceType> mounts = AchievementManager.Instance.Get<SetTrigger<SpruceType>>("BothMounts");
+			mounts.Set(SpruceType.SpruceType_FirstSet);
+			mounts.Set(SpruceType.SpruceType_SecondSet);
+			Assert.Equal(100f, mounts.GetProgress());
+			GameAchievements.Save();
+		}
+		using (GameRun run = Boot(data))
+			Assert.Equal(100f, AchievementManager.Instance.Get<SetTrigger<SpruceType>>("BothMounts").GetProgress());
+	}
 }
