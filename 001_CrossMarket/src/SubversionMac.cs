@@ -180,19 +180,24 @@ public class SubversionMac : RCS_Impl
 	    p.Start();
 		
 		output = new List<string>();
+		error = new List<string>();
+		List<string> errorLines = error;
+		p.ErrorDataReceived += delegate(object sender, DataReceivedEventArgs e)
+		{
+			if (e.Data != null)
+			{
+				lock (errorLines) { errorLines.Add(e.Data); }
+			}
+		};
+		p.BeginErrorReadLine();
 		string line;
-		// All of stdout is read before any of stderr. If the tool fills the stderr pipe first,
-		// both sides can block.
+		// stderr is collected in the background while stdout is read here, so neither pipe can
+		// fill up and block the tool.
 		while ((line = p.StandardOutput.ReadLine()) != null)
 		{
 			output.Add(line);
 		}
 
-		error = new List<string>();
-		while ((line = p.StandardError.ReadLine()) != null)
-		{
-			error.Add(line);
-		}
 		
 	    // Waiting for exit comes after the streams are drained, because ExitCode is only valid
 	    // once the process has exited.
