@@ -31,22 +31,22 @@ public class SubversionWin : RCS_Impl
 	
 	public bool Checkout(string url, string path)
 	{
-		// Arguments are joined with spaces and not quoted, so a path containing spaces splits into
-		// several arguments.
-		return ExecuteSvnCommand("checkout " + url + " " + path, false) >= 0;
+		// Arguments are joined with spaces and each is quoted, so a path containing spaces stays
+		// a single argument.
+		return ExecuteSvnCommand("checkout " + Quote(url) + " " + Quote(path), false) >= 0;
 	}
 
 	public bool Update(string path)
 	{
-		return ExecuteSvnCommand("update " + path, false) >= 0;
+		return ExecuteSvnCommand("update " + Quote(path), false) >= 0;
     }
 
 	public bool Commit(string path, string comment)
 	{
-        string wholeComment = path;
+        string wholeComment = Quote(path);
         if (comment.Length > 0)
         {
-            // Only the comment is quoted. EscapeQuotes keeps a comment with quotes or trailing
+            // The comment is quoted like the path. EscapeQuotes keeps a comment with quotes or trailing
             // backslashes as a single argument.
             wholeComment = wholeComment + " \"" + EscapeQuotes(comment) + "\"";
         }
@@ -55,7 +55,7 @@ public class SubversionWin : RCS_Impl
 
     public bool Lock(string path, bool steal)
 	{
-        string data = path;
+        string data = Quote(path);
         if (steal)
         {
             // "steal" is passed as a bare word after the path, in the form the helper tool
@@ -67,34 +67,39 @@ public class SubversionWin : RCS_Impl
     		
 	public bool Unlock(string path)
 	{
-        return ExecuteSvnCommand("unlock " + path, false) >= 0;
+        return ExecuteSvnCommand("unlock " + Quote(path), false) >= 0;
 	}
 	
 	public bool Add(string path)
 	{
-        return ExecuteSvnCommand("add " + path, false) >= 0;
+        return ExecuteSvnCommand("add " + Quote(path), false) >= 0;
 	}
 	
 	public bool Delete(string path)
 	{
-        return ExecuteSvnCommand("delete " + path, false) >= 0;
+        return ExecuteSvnCommand("delete " + Quote(path), false) >= 0;
 	}
 
 	public bool Move(string source, string destination)
 	{
-        return ExecuteSvnCommand("move " + source + " " + destination, false) >= 0;
+        return ExecuteSvnCommand("move " + Quote(source) + " " + Quote(destination), false) >= 0;
 	}
 
 	public bool Revert(string path)
 	{
-        return ExecuteSvnCommand("revert " + path, false) >= 0;
+        return ExecuteSvnCommand("revert " + Quote(path), false) >= 0;
   	}
 	
 	public List<string> GetLockedFiles(string url)
 	{
         Process p = new Process();
+        string toolPath = SVN_TOOL;
+        if (!File.Exists(toolPath))
+        {
+            toolPath = SVN_TEMP_dir + SVN_EXEC_NAME;
+        }
         p.StartInfo.Arguments = "GetLockedFiles " + url;
-        p.StartInfo.FileName = SVN_TOOL;
+        p.StartInfo.FileName = toolPath;
         p.StartInfo.UseShellExecute = false;
         p.StartInfo.RedirectStandardOutput = true;
         p.StartInfo.CreateNoWindow = true;
@@ -105,23 +110,26 @@ public class SubversionWin : RCS_Impl
         // throws.
         int err = int.Parse(p.StandardOutput.ReadLine(), CultureInfo.InvariantCulture);
 
-        p.WaitForExit();
-
-        // The rest of the output is read after the exit. When the result is -1, that text is not
+        // The rest of the output is read before waiting for the exit. When the result is -1, that text is not
         // logged.
         string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
         if (err != -1)
         {
             UnityEngine.Debug.Log(output);
         }
 
-        return new List<string>(output.Split(new char[] { '\n' }));
+        if (err < 0)
+        {
+            return new List<string>();
+        }
+        return new List<string>(output.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries));
 	}
 	
 	public int CurrentRevision(string path)
 	{
         // The integer that ExecuteSvnCommand returns is the revision itself.
-        return ExecuteSvnCommand("currentrevision " + path, false);
+        return ExecuteSvnCommand("currentrevision " + Quote(path), false);
 	}
 
 	#region Tools
@@ -154,6 +162,11 @@ public class SubversionWin : RCS_Impl
         return Regex.Replace(escaped, "(\\\\+)$", "$1$1");
     }
 
+    private static string Quote(string value)
+    {
+        return "\"" + EscapeQuotes(value) + "\"";
+    }
+
     private static int ExecuteSvnCommand(string arg, bool autoUpdate)
     {
         string errorMessage = string.Empty;
@@ -176,9 +189,9 @@ public class SubversionWin : RCS_Impl
 
         int err = int.Parse(p.StandardOutput.ReadLine(), CultureInfo.InvariantCulture);
 
-        p.WaitForExit();
-
         errorMessage = p.StandardOutput.ReadToEnd();
+
+        p.WaitForExit();
         if (err != -1)
         {
             UnityEngine.Debug.Log(errorMessage);
