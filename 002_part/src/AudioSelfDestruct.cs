@@ -32,6 +32,7 @@ public class AudioSourceFadeOutAndDestroy : MonoBehaviour {
 	{
 		if (src.volume <= float.Epsilon || duration <= float.Epsilon)
 		{
+			fade.Remove(src);
 			Destroy(src);
 		}
 		else
