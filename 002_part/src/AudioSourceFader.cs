@@ -9,8 +9,8 @@ public class AudioSourceFader : MonoBehaviour {
 	bool isDestroyedWhenDone;
 	
 	/// <summary>
-	/// With zero duration or equal volumes the fader, or the whole object, is destroyed without
-	/// fading; Destroy only takes effect at frame end, so the fields are still set.
+	/// With zero duration or equal volumes the target volume is applied at once and the fader, or the
+	/// whole object, is destroyed without fading; Destroy only takes effect at frame end.
 	/// </summary>
 	public void InitFade(float fromVolume, float targetVolume, float duration, bool destroyWhenDone)
 	{
@@ -22,6 +22,8 @@ public class AudioSourceFader : MonoBehaviour {
 				Destroy(gameObject);
 			else
 				Destroy(this);
+			audio.volume = targetVolume;
+			return;
 		}
 
 		this.targetVolume = targetVolume;
