@@ -269,11 +269,11 @@ public partial class Building : MonoBehaviour
                 //switch to treasure not available sprite
                 BuildingInfo newBuildingInfo = null;
 
-                // Hidden and plain treasures map to their uncovered versions. Every other kind is
-                // treated as the water treasure.
-                if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden)
+                // Hidden and plain treasures, uncovered or not, map to their uncovered versions.
+                // Every other kind is treated as the water treasure.
+                if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden || mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden_Uncovered)
                     newBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(BuildingTypeID.Treasure_Hidden_Uncovered);
-                else if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure)
+                else if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure || mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Uncovered)
                     newBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(BuildingTypeID.Treasure_Uncovered);
                 else
                     newBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(BuildingTypeID.Treasure_Water_Open);
@@ -346,7 +346,7 @@ public partial class Building : MonoBehaviour
 			//switch to treasure not available sprite
 			BuildingInfo newBuildingInfo = null;
 
-			if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden)
+			if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden || mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Hidden_Uncovered)
 				newBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(BuildingTypeID.Treasure_Hidden_Uncovered);
 			else if (mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure || mOwner.GetBuildingInfo().buildingTypeID == BuildingTypeID.Treasure_Uncovered)
 				newBuildingInfo = BuildingsInfoLoader.GetBuildingInfo(BuildingTypeID.Treasure_Uncovered);
