@@ -499,9 +499,9 @@ public partial class Building : MonoBehaviour
 		{
 			if (BuildingAction == BuildingAction.Cancel)
 			{
-				// Cancel goes through SwitchState, which calls ExitState, and ExitState applies
-				// the payload and grants rewards no matter why the state ends; setting the
-				// character to NotDefined here keeps the worker and priest branches from running.
+				// Cancel goes through SwitchState, which calls ExitState; setting the character
+				// to NotDefined here keeps ExitState from applying the payload and keeps the
+				// worker and priest branches from running.
 				mTrainingCharacter = CharacterType.CharacterType_NotDefined;
 				BuildingStateMachine.SwitchState( BuildingStateFamilyID.Idle, mOwner, null);
 			}
@@ -560,7 +560,8 @@ public partial class Building : MonoBehaviour
 			base.ExitState ();
 			
 			// Apply payload
-			mOwner.Payload.Apply();
+			if (mTrainingCharacter != CharacterType.CharacterType_NotDefined)
+				mOwner.Payload.Apply();
 			mOwner.Payload = null;
 
 			InGameMetrics.Instance().EventOnTrainingCharacter( mTrainingCharacter);
