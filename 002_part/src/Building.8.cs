@@ -616,12 +616,13 @@ public partial class Building : MonoBehaviour
                         mBeartrapOpened = false;                        
                         mOwner.mCurrentSprite.PlayAnim("closing_bottom", false);
                         mOwner.mCurrentSprite.SetAnimCompleteDelegate(BeartrapClosed);
+                        mHarvestAvailable = false;
                         AudioManager.PlayOneShotSFX("038_treasure_close");
                     }
                     else
                     {
-                        // The completion callback is cleared so a closing animation still running
-                        // cannot switch state a second time.
+                        // Only a trap that was never opened gets here: it has no closing animation
+                        // to wait for.
                         mOwner.mCurrentSprite.SetAnimCompleteDelegate(null);
                         Building.BuildingStateMachine.SwitchState(BuildingStateID.Wait_BeartrapHarvestAvailable, mOwner, null);
                     }
