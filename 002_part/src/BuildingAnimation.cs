@@ -33,6 +33,7 @@ public class BuildingAnimation : MonoBehaviour
         if (mAnimSprite != null)
         {
             mAnimSprite.FreeSprite();
+            mAnimSprite = null;
         }
 
         if (mAnimInfo.AnimLoop)
@@ -52,13 +53,6 @@ public class BuildingAnimation : MonoBehaviour
             mIsAnimRunning = false;
         }
 
-        // In random mode no sprite exists until the timer fires, so positioning is deferred to
-        // Update.
-        if (mAnimSprite == null)
-        {
-            return;
-        }
-
         // A negative Z offset draws the overlay in front of the building, a positive one behind
         // it.
         if (mAnimInfo.AnimFront)
@@ -68,6 +62,13 @@ public class BuildingAnimation : MonoBehaviour
         else
         {
             mZOffset = +1;
+        }
+
+        // In random mode no sprite exists until the timer fires, so positioning is deferred to
+        // Update.
+        if (mAnimSprite == null)
+        {
+            return;
         }
 
         mAnimSprite.SetPosition(buildingSprite.GetPosition());
