@@ -453,7 +453,7 @@ public class BuildingManager
 
             list.Add(buildingTypeID);
 
-            if (info.IsSpecialFinished)
+            if (info.IsSpecialFinished && firstSpecialBuildingAchievement != null)
             {
                 firstSpecialBuildingAchievement.Trigger();
             }
