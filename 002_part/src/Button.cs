@@ -651,8 +651,14 @@ public class Button : MonoBehaviour
 
 		SetBoxColliderPosition();
 
+		if (textLabel.Textmesh != null && textLabel.Textmesh.transform.parent == transform)
+			Destroy(textLabel.Textmesh.gameObject);
 		textLabel.Init(this);
 
+		if (labelTradeLeft.Textmesh != null && labelTradeLeft.Textmesh.transform.parent == transform)
+			Destroy(labelTradeLeft.Textmesh.gameObject);
+		if (labelTradeRight.Textmesh != null && labelTradeRight.Textmesh.transform.parent == transform)
+			Destroy(labelTradeRight.Textmesh.gameObject);
 		labelTradeLeft = CreateTextLabel();
 		labelTradeRight = CreateTextLabel();
 		labelTradeLeft.Init(this);
