@@ -66,7 +66,7 @@ public class CameraDisplayMapper : MonoBehaviour
 		int width = 1024;
 		int height = 768;
 
-		camera.rect = new Rect(0f, 0f, 1.0f, 1.0f);
+		camera.pixelRect = new Rect((screen.width - width) / 2, (screen.height - height) / 2, width, height);
 	}
 	
 	private void SetChangeResolution()
