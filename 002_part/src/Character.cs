@@ -782,7 +782,8 @@ public abstract partial class Character : MonoBehaviour
         if (mSpruceUpTimer.getTime() >= 0.5f)
         {
             // Swap the sprites
-            mSpruceAnimationHelper.ResetHelper();
+            if (mSpruceAnimationHelper != null)
+                mSpruceAnimationHelper.ResetHelper();
             mSpruceAnimationHelper = null;
             mSpruceUpTimer.stopTime();
             mSprite.SetColor(new Color(0.0f, 0.0f, 0.0f, 1.0f));
