@@ -40,7 +40,7 @@ public class CharacterAnimationBindingHelper
         {
             if (Direction == CharacterDirection.Notdefined)
             {
-                Debug.LogWarning("CharacterAnimationBindingHelper.GetSprite(): The asked sprite has no defined direction!: " + DefaultAnimationSprite.Name);
+                Debug.LogWarning("CharacterAnimationBindingHelper.GetSprite(): The asked sprite has no defined direction!: " + (DefaultAnimationSprite != null ? DefaultAnimationSprite.Name : "null"));
                 return DefaultAnimationSprite;
             }
 
