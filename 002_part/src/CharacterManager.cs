@@ -417,6 +417,7 @@ public class CharacterManager
 		{
 			for (int i = 0; i < numberToDispatch; i++)
 			{
+				newCharacter = null;
 				int minimumDist = int.MaxValue;
 				int count = 0;
 				// Distance is computed once per slot, from the first invisible match, and then
@@ -810,6 +811,7 @@ public class CharacterManager
 		if (variation < 0)
 		{
 			Debug.LogError("Removing characters is not supported");
+			return;
 		}
 		foreach (Character c in this.mCharacters)
 		{
