@@ -79,8 +79,8 @@ public class CinematicActionRotationEvent : CinematicActionEvent
         else
         {
             // Same stepping about Vector3.back, with progress measured as original minus current
-            // angle.
-            if ((originalRotationAngle - currentRotationAngle) <= DesiredRotationAngle)
+            // angle, the current angle signed by the z of its axis.
+            if ((originalRotationAngle - currentRotationAngle * Mathf.Sign(RotationAxis.z)) <= DesiredRotationAngle)
             {
                 CinematicObject.transform.RotateAround(parent.transform.GetChild(0).transform.position, Vector3.back, Speed * Dt);
             }
