@@ -51,8 +51,8 @@ public class CinematicEventBound : IComparable
 		int Result = mBoundTime.CompareTo( ThatBound.mBoundTime );
 		if( Result == 0 )
 		{
-			// A tie never returns 0, even when a bound is compared with itself.
-			Result = this.Priority > (obj as CinematicEventBound).Priority ? -1 : 1;
+			// At equal times the higher priority comes first; equal priorities compare as equal.
+			Result = this.Priority > ThatBound.Priority ? -1 : ( this.Priority < ThatBound.Priority ? 1 : 0 );
 		}
 
 		return Result;
