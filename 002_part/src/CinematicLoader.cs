@@ -26,6 +26,7 @@ public class CinematicLoader : MonoBehaviour
     private float StartedTime;
     private int mLastCinematicTriggerIndex = -1;
     private int cinematicIndex;
+    private bool mCinematicEnded = false;
 
 
     private Vector3 mRotatePt = Vector3.zero;
@@ -484,7 +485,7 @@ public class CinematicLoader : MonoBehaviour
         toRemoveCinEvent.Clear();
 
         // This runs on every frame with nothing active, so TriggerCinematicEnd can be called more
-        // than once, for example after a skip or when the script was empty.
+        // than once, for example after a skip or when the script was empty; only the first call acts.
         if (mActiveEventList.Count == 0)
         {
             TriggerCinematicEnd();
@@ -576,6 +577,12 @@ public class CinematicLoader : MonoBehaviour
     /// </summary>
     public void TriggerCinematicEnd()
     {
+        if (mCinematicEnded)
+        {
+            return;
+        }
+        mCinematicEnded = true;
+
         // Save progress
         ProgressManager.CurrentProgress.OnCinematicPlayed(cinematicIndex);
 
