@@ -53,6 +53,7 @@ public sealed class ComplexAttribute : Attribute
 		{
 			UnityEngine.Debug.LogWarning("s: " + s);
 			UnityEngine.Debug.LogWarning("mLoadFunctionName: " + mLoadFunctionName);
+			return;
 		}
 		ComplexAttribute.Load load = (ComplexAttribute.Load)Delegate.CreateDelegate(typeof(ComplexAttribute.Load), obj, this.mLoadFunctionName) as ComplexAttribute.Load;
 		load(s);
