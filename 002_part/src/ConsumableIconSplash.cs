@@ -243,7 +243,10 @@ public class ConsumableIconSplash : MonoBehaviour
 		{
 			mIconSprite.FreeSprite();	
 			mIconSprite = null;
-			// The background is freed here only when the icon still exists.
+		}
+		if(mBackgroundSprite != null)
+		{
+			// The background is freed here whether or not the icon still exists.
 			mBackgroundSprite.FreeSprite();
 			mBackgroundSprite = null;
 		}
