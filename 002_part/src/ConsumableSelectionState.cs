@@ -101,10 +101,12 @@ public class ConsumableSelectionState : LevelDesigner.ILevelDesignerState
 		{
 			GUI.color = new Color(1f, 0f, 1f, 1f);
 		}
-		string valstr = GUILayout.TextField(val.ToString());
-		// Non-digit characters are dropped before parsing, so decimals lose the point ("12.5"
-		// becomes 125). If no digits are left, int.Parse throws.
-		val = int.Parse(StringUtils.ClearNonNumericInString(valstr), CultureInfo.InvariantCulture);
+		string valstr = GUILayout.TextField(val.ToString(CultureInfo.InvariantCulture));
+		// Characters other than digits, '.' and '-' are dropped before parsing. Text that is not a
+		// whole number, such as "" or "12.5", keeps the previous value.
+		int parsed;
+		if (int.TryParse(StringUtils.ClearNonNumericInString(valstr), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
+			val = parsed;
 		GUI.color = defaultColor;
 		
 		GUILayout.EndHorizontal();
