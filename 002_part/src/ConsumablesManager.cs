@@ -148,7 +148,7 @@ public class ConsumablesManager : MonoBehaviour {
 	{
 		if (mInstance == null)
 		{
-			mInstance = AssetLoader.Load<GameObject> ("Prefabs/ConsumableManager").GetComponent<ConsumablesManager> ();
+			mInstance = (UnityEngine.Object.Instantiate (AssetLoader.Load<GameObject> ("Prefabs/ConsumableManager")) as GameObject).GetComponent<ConsumablesManager> ();
 		}
 		return mInstance;
 	}
@@ -799,6 +799,16 @@ public class ConsumablesManager : MonoBehaviour {
 		if (mMenuFilter != null)
 		{
 			mMenuFilter.FreeSprite ();
+		}
+		if (mMoneyLabel != null)
+		{
+			mMoneyLabel.FreeSprite ();
+			mMoneyLabel = null;
+		}
+		if (mMoneyLabelEnd != null)
+		{
+			mMoneyLabelEnd.FreeSprite ();
+			mMoneyLabelEnd = null;
 		}
 		// Children are freed through mTransform, which is ConsumableMenu's transform; Destroy
 		// takes effect at frame end, so the child count holds during the loop.

@@ -52,6 +52,7 @@ public class LevelRestTests
 		run.Frames(60);
 		run.Click(780, 179);
 		run.Until(() => !ConsumablesManager.IsVisible, 120, "bonus screen closed");
+		Assert.Null(GameObject.Find("gui_bonus_label"));
 	}
 
 	internal static void Done(GameRun run)
