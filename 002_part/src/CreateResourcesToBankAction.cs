@@ -162,7 +162,7 @@ public class ExpensePayload : IPayload
         }
     }
 
-    public string Serialize()
+    public virtual string Serialize()
     {
         return "ExpensePayload" + '|' +
             Gold.ToString() + '|' +
@@ -233,7 +233,7 @@ public class ExpensePayload : IPayload
     /// <summary>
     /// Gives back exactly what Reserve took.
     /// </summary>
-    public void Revert()
+    public virtual void Revert()
     {
         if (IsDelivered)
         {
@@ -272,11 +272,21 @@ public class SmokerExpensePayload : ExpensePayload
         Reserve();
     }
 
+    private SmokerExpensePayload(Building destination, int gold, int stones, bool reserve)
+        : base(gold, stones, EggType.None, false)
+    {
+        temple = destination;
+        if (reserve)
+        {
+            Reserve();
+        }
+    }
+
     /// <summary>
     /// Field order differs from ExpensePayload: there is no egg field, and the temple id comes
     /// last.
     /// </summary>
-    public string Serialize()
+    public override string Serialize()
     {
         return "smokerExpensePayload" + '|' +
             Gold.ToString() + '|' +
@@ -295,7 +305,8 @@ public class SmokerExpensePayload : ExpensePayload
         SmokerExpensePayload res = new SmokerExpensePayload(
         BuildingManager.Instance().GetBuildingByID(int.Parse(str[5], System.Globalization.CultureInfo.InvariantCulture)),
         int.Parse(str[1], System.Globalization.CultureInfo.InvariantCulture),
-        int.Parse(str[2], System.Globalization.CultureInfo.InvariantCulture)
+        int.Parse(str[2], System.Globalization.CultureInfo.InvariantCulture),
+        false
         );
         res.SetReserved((bool)TypeConverter.ConvertType(str[3], typeof(bool)));
 
@@ -330,5 +341,20 @@ public class SmokerExpensePayload : ExpensePayload
             IsDelivered = false;
             reserved = true;
         }
+    }
+
+    public override void Revert()
+    {
+        if (IsDelivered)
+        {
+            Debug.LogWarning("Payload was already delivered!");
+        }
+        Building.BankingFunctionnality bankingFunc = null;
+        if (temple != null && Building.BaseFunctionnality.GetThisFunctionnality<Building.BankingFunctionnality>(temple.BuildingFunctionnality, out bankingFunc))
+        {
+            bankingFunc.AddGoldToSmoker((int)Gold);
+        }
+
+        IsDelivered = true;
     }
 }

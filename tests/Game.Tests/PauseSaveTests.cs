@@ -41,13 +41,8 @@ public class PauseSaveTests
 		}
 		string file = Path.Combine(data, "Saves", "Profile0.Gameplay.txt");
 		File.WriteAllText(file, File.ReadAllText(file).Replace("GameStateBuildings.1=ClassType=Building:::", "GameStateBuildings.1=ClassType=House:::mRoof=red:::"));
-		using (GameRun run = new GameRun(data).Start("AppInit"))
+		using (GameRun run = Continue(data, 2))
 		{
-			run.UntilLog("[Screen] Main Menu", 900);
-			run.Click(820, 184);
-			run.UntilLog("Continue your game at level 2?", 300);
-			run.Click(820, 312);
-			run.Until(() => GameObject.Find("LevelStarter") != null, 600, "level loaded");
 			run.Click(512, 300);
 			Assert.Contains("[Error] Trying to deserialize class of type House into class of typeBuilding", run.Log);
 			Assert.Equal(before, State());
@@ -58,6 +53,44 @@ public class PauseSaveTests
 			Assert.Contains("GameStateBuildingCount=4", File.ReadAllText(file));
 			Assert.DoesNotContain("[Exception]", run.Log);
 		}
+	}
+
+	// Level 5 saved while a thief runs home with the smoker's 15 gold: continued, the smoker still holds what it held.
+	[Fact]
+	public void SmokerRobbedAndSavedIsNotRobbedAgainOnContinue()
+	{
+		string data;
+		int held;
+		using (GameRun run = LevelRestTests.Play(5))
+		{
+			data = run.DataPath;
+			run.Until(() => LevelRestTests.At(46, 45).CurrentState is Building.WaitRentState, 900, "rent ready");
+			LevelRestTests.ClickAt(run, 46, 45);
+			Building.BankingFunctionnality bank = (Building.BankingFunctionnality)LevelRestTests.At(56, 45).BuildingFunctionnality;
+			run.Until(() => bank.CurrentBankGoldTotal == 15, 900, "rent in the smoker");
+			run.Until(() => Array.Exists((ThiefCharacter[])UnityEngine.Object.FindObjectsOfType(typeof(ThiefCharacter)), t => t.Payload is SmokerExpensePayload), 6000, "smoker robbed");
+			held = bank.CurrentBankGoldTotal;
+			run.Click(44, 85);
+			run.Click(419, 538);
+			run.UntilLog("[Screen] Main Menu", 300);
+		}
+		using (GameRun run = Continue(data, 5))
+		{
+			Assert.Equal(held, ((Building.BankingFunctionnality)LevelRestTests.At(56, 45).BuildingFunctionnality).CurrentBankGoldTotal);
+			LevelRestTests.Done(run);
+		}
+	}
+
+	// A new start on the data folder, its saved level continued from the main menu.
+	private static GameRun Continue(string data, int level)
+	{
+		GameRun run = new GameRun(data).Start("AppInit");
+		run.UntilLog("[Screen] Main Menu", 900);
+		run.Click(820, 184);
+		run.UntilLog("Continue your game at level " + level + "?", 300);
+		run.Click(820, 312);
+		run.Until(() => GameObject.Find("LevelStarter") != null, 600, "level loaded");
+		return run;
 	}
 
 	// The buildings with their place and state, the gold and each objective's remaining count.
