@@ -443,7 +443,7 @@ public class DecorationPlacementState : LevelDesigner.ILevelDesignerState
 
         // The drag component is removed from the original before the selection moves to the clone.
         // Otherwise two objects would carry drag state.
-        mSelectedSprite.GetGameObject().GetComponent<DragComponent>().DestroyComponent();
+        ClearSelection();
         mSelectedSprite = pair.mSprite;
         mSelectedDecorationSpriteName = pair.mString;
         CreateNewSelection();
@@ -607,9 +607,10 @@ public class DecorationPlacementState : LevelDesigner.ILevelDesignerState
             mSelectedDecorationLayer = StringUtils.ClearNonIntegerInString(mSelectedDecorationLayer);
             // The layer is only applied when the cleaned text differs from last frame's. Editing
             // PosX or PosY here changes nothing on the sprite.
-            if (tmp != mSelectedDecorationLayer)
+            int parsedLayer;
+            if (tmp != mSelectedDecorationLayer && int.TryParse(mSelectedDecorationLayer, NumberStyles.Integer, CultureInfo.InvariantCulture, out parsedLayer))
             {
-                SetSelectedLayer(int.Parse(mSelectedDecorationLayer, CultureInfo.InvariantCulture));
+                SetSelectedLayer(parsedLayer);
             }
 
             GUILayout.Space(5);
