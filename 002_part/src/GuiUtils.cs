@@ -4,42 +4,49 @@ using UnityEngine;
 public static class GuiUtils
 {
     /// <summary>
-    /// Non-digits are stripped before parsing. An empty field then throws a FormatException, and so
-    /// does a value too large for int.
+    /// Non-digits are stripped before parsing. An empty field, or a value too large for int, keeps
+    /// the previous value.
     /// </summary>
     public static int BuildTextLabelPair(string key, int val)
     {
         GUILayout.BeginHorizontal();
         GUILayout.Label(key + ": ");
         string temp = GUILayout.TextField(val.ToString());
-        val = int.Parse(StringUtils.ClearNonNumericInString(temp), CultureInfo.InvariantCulture);
+        int parsed;
+        if (int.TryParse(StringUtils.ClearNonNumericInString(temp), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
+            val = parsed;
         GUILayout.EndHorizontal();
         return val;
     }
 
     /// <summary>
-    /// Uses the current culture for ToString but invariant parsing. Under a comma-decimal culture
-    /// the decimal point may be lost.
+    /// Uses the invariant culture for both ToString and parsing. Text that does not parse keeps the
+    /// previous value.
     /// </summary>
     public static float BuildTextLabelPair(string key, float val)
     {
         GUILayout.BeginHorizontal();
         GUILayout.Label(key + ": ");
-        string temp = GUILayout.TextField(val.ToString());
-        val = float.Parse(StringUtils.ClearNonNumericInString(temp), CultureInfo.InvariantCulture);
+        string temp = GUILayout.TextField(val.ToString(CultureInfo.InvariantCulture));
+        float parsed;
+        if (float.TryParse(StringUtils.ClearNonNumericInString(temp), NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+            val = parsed;
         GUILayout.EndHorizontal();
         return val;
     }
 
     /// <summary>
-    /// The key argument is unused; only labelname is shown.
+    /// The key argument is unused; only labelname is shown. Text that does not parse keeps the
+    /// previous value.
     /// </summary>
     public static int BuildTextLabelPair(string labelname, string key, int val)
     {
         GUILayout.BeginHorizontal();
         GUILayout.Label(labelname + ": ");
         string temp = GUILayout.TextField(val.ToString());
-        val = int.Parse(StringUtils.ClearNonNumericInString(temp), CultureInfo.InvariantCulture);
+        int parsed;
+        if (int.TryParse(StringUtils.ClearNonNumericInString(temp), NumberStyles.Integer, CultureInfo.InvariantCulture, out parsed))
+            val = parsed;
         GUILayout.EndHorizontal();
         return val;
     }
