@@ -51,6 +51,11 @@ public class InGameButtonBase : MonoBehaviour
 	void Update()
 	{
 		Building building = BuildingManager.Instance().GetBuildingByID(mMenu.GetCurrentBuildingID());
+		// A deselected or removed building leaves the buttons without one until the menu is rebuilt.
+		if(building == null)
+		{
+			return;
+		}
 		// The lock is recomputed every frame, so it lifts as soon as the scenario releases the
 		// item.
 		if(mMenu.IsMenuControlled() && mMenu.IsMenuItemLocked(mButtonObject.UID))
