@@ -191,11 +191,9 @@ public class LevelDesigner : MonoBehaviour, IDisposable
 
         if (mParams.mLoadLevelFromLocalFile)
         {
-            mLocalFileName = mParams.mFilePath;
-            // Everything from the first dot on is dropped, not only the extension. "12.txt" gives
-            // "12", and "a.b.txt" gives "a".
-            string[] name = mLocalFileName.Split('.');
-            mLocalFileName = name[0];
+            // Only the extension is dropped, as SaveLevelToFile adds it: "C:/tmp/my.levels/12.txt"
+            // gives "C:/tmp/my.levels/12".
+            mLocalFileName = Path.ChangeExtension(mParams.mFilePath, null);
         }
 
         if (mParams.mLoadedFromBuiltInLevel)
@@ -639,9 +637,16 @@ public class LevelDesigner : MonoBehaviour, IDisposable
 
     private void SaveToLocal()
     {
-        // The path is relative to the working directory, for example "SVN/Levels/12.txt" for level
-        // 12.
-        SaveLevelToFile("SVN/Levels/" + mParams.mLevelToLoad.ToString());
+        // A level opened from a local file is written back to that file. Otherwise the path is
+        // relative to the working directory, for example "SVN/Levels/12.txt" for level 12.
+        if (mParams.mLoadLevelFromLocalFile)
+        {
+            SaveLevelToFile(mLocalFileName);
+        }
+        else
+        {
+            SaveLevelToFile("SVN/Levels/" + mParams.mLevelToLoad.ToString());
+        }
     }
 
     private void SaveToWeb()
