@@ -557,6 +557,7 @@ public class LevelDesignerMenu : MonoBehaviour
             }
             Debug.LogError("Road were not commited");
         }
+        mLevelSelection = null;
     }
 
     /// <summary>
@@ -568,7 +569,7 @@ public class LevelDesignerMenu : MonoBehaviour
     {
         TextAsset levelTemplate = AssetLoader.Load<TextAsset> ("Levels/LevelTemplate");
 
-        int currentLevelId = ((LevelObject)mLevelList[mLevelCount-1]).mLevel+1;
+        int currentLevelId = ((mLevelCount > 0) ? ((LevelObject)mLevelList[mLevelCount-1]).mLevel : 0)+1;
         mLevelCount++; 
         // This relative path resolves against the current directory, the same folder used with
         // CurrentDirectory elsewhere.

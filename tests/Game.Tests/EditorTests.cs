@@ -78,6 +78,20 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void TheLastLevelDeletedTwiceThenLevelsAddedFromAnEmptyList()
+	{
+		using (GameRun run = new GameRun().Start("LevelEditorLoader"))
+		{
+			run.UntilLog("[Editor] levels: Level 1 (", 30);
+			Click(run, 1250, 540, "[Editor] levels:  (");
+			Click(run, 1250, 540, null);
+			Click(run, 1250, 510, null);
+			Click(run, 1250, 510, "[Editor] levels: Level 1, Level 2 (");
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
 	public void RefusesToEditALevelLockedBySomeoneElse()
 	{
 		Run("svn", "checkout -q " + mUrl + " " + Path.Combine(mDir, "other"));
