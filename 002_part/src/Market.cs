@@ -413,7 +413,7 @@ public class Market : MonoBehaviour
 	{
 		for(int i = 0; i < ZoneCount;i++)
 		{
-			if(Mathf.Abs(ItemsContainer.transform.localPosition.x - mMinPosX) < i * DockSize)
+			if(Mathf.Abs(ItemsContainer.transform.localPosition.x - mBannerStartXpos) < i * DockSize)
 			{
 				return i;
 			}
