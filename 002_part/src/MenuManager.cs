@@ -3485,6 +3485,7 @@ public class MenuManager : MonoBehaviour
             if (obj.mCameFromWorldMap)
             {
                 obj.mCameFromWorldMap = false;
+                mm.ChangeState(new StateNull());
                 // once you get to the world map you are supposed to see the cinematic
                 // which is casued in the world map so we shouldnt get to this if
                 // as we may break back behviour

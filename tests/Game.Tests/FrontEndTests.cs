@@ -96,6 +96,22 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void CreditsAfterTheLastCinematicGoBackToTheMapAtFullVolume()
+	{
+		using (GameRun run = OpenWorldMap(1))
+		{
+			LoadLevelHelper.ParamObject.mCameFromWorldMap = true;
+			LoadLevelHelper.ParamObject.mMenuToLoad = "Credits";
+			LoadLevelHelper.LoadLevel("Menu");
+			run.UntilLog("Thank you for playing", 600);
+			run.Click(888, 569);
+			run.Until(() => Application.loadedLevelName == "WorldMap" && WorldMapGUI.IsLoaded, 300, "back on the map");
+			Assert.Equal(1f, AudioManager.VolumeMultiplier);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
+	[Fact]
 	public void TheCoinMarketOpensOnlyOnAPlatformTheClientConfigHasBundlesFor()
 	{
 		using (GameRun run = OpenWorldMap(1))
