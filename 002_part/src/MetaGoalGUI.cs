@@ -938,7 +938,14 @@ public class MetaGoalGUI : MonoBehaviour
             }
             else
             {
-                metaGoalAnimation.SetCenterPosition(eh.ScarabAnimDLCGoldPos[eh.mUnlockCount - 1] + new Vector2(50, 0));
+                if (eh.mGameFinishedUnlock)
+                {
+                    metaGoalAnimation.SetCenterPosition(eh.ScarabAnimDLCGoldPos[eh.ScarabAnimDLCGoldPos.Count - 1] + new Vector2(50, 0));
+                }
+                else
+                {
+                    metaGoalAnimation.SetCenterPosition(eh.ScarabAnimDLCGoldPos[eh.mUnlockCount - 1] + new Vector2(50, 0));
+                }
             }
             metaGoalAnimation.SetGlowSize(new Vector2(128, 128));
             metaGoalAnimation.StartAnimation();
@@ -946,7 +953,7 @@ public class MetaGoalGUI : MonoBehaviour
 
             // KarnakTemple is 18 and Step14 is 14, so the final step of either episode hides the
             // animation sprite.
-            if (eh.lastUnlocked == (int)SpotEnum.KarnakTemple || eh.lastUnlocked == (int)SpotEnumDLC1.Step14) // Final unlock
+            if ((EpisodesManager.Instance.SelectedContent.SaveGameIndex == 0 && eh.lastUnlocked == (int)SpotEnum.KarnakTemple) || (EpisodesManager.Instance.SelectedContent.SaveGameIndex != 0 && eh.lastUnlocked == (int)SpotEnumDLC1.Step14)) // Final unlock
             {
                 metaGoalAnimation.HideSprite();
             }
