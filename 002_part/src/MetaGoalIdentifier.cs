@@ -182,7 +182,7 @@ public class MetaGoalIdentifier : MonoBehaviour
 		ClearAllOther();
 		
 		tm.text = string.Empty;
-		DestroyImmediate(mTitle);
+		DestroyImmediate(mTitle.gameObject);
 		
 		mTopSprite.FreeSprite();
 		mTopSprite = null;
