@@ -11,6 +11,7 @@ public class MummyCharacter : Character
     const int MAXIMUM_SOUND_FREQUENCY = 25;
     const float SCREAM_MINIMUM_DELAY = 10.0f;
     const float TIME_BEFORE_DEATH_ANIMATION = 1.5f;
+    const int MAX_DESTINATION_ATTEMPTS = 32;
     
     [ComplexAttribute] Timer ScreamTimer = new Timer();
 
@@ -178,6 +179,7 @@ public class MummyCharacter : Character
 
     Timer mRandomSoundTimer = new Timer();
     int mRandomSoundFrequency = -1;
+    int mDestinationAttempts = 0;
 
     public float ATTACK_DURATION = .75f;
     public float APPARITION_DURATION;
@@ -316,12 +318,18 @@ public class MummyCharacter : Character
     }
     protected void SetNewDestination()
     {
+        if (++mDestinationAttempts > MAX_DESTINATION_ATTEMPTS)
+        {
+            // No suitable building was found; the mummy keeps its current state until its lifetime ends.
+            mDestinationAttempts = 0;
+            return;
+        }
         //----->find a new destination to the mummy
         Building newDestination = BuildingManager.Instance().GetRandomBuilding(true);
         if (mDestination == newDestination)
         {
             // Picking the current destination again would send the mummy nowhere, so this searches
-            // again until a different building comes back. It recurses with no retry limit.
+            // again until a different building comes back, up to MAX_DESTINATION_ATTEMPTS tries.
             SetNewDestination(); //the new destination can't match the former destination, so redo a search for destination
         }
         else
@@ -336,6 +344,7 @@ public class MummyCharacter : Character
             if (mPath.Count > 4)
             {
                 mDestination = newDestination;
+                mDestinationAttempts = 0;
                 //----->then ask mummy to start walking
                 State = new CharacterStateRunning();
             }
