@@ -139,13 +139,16 @@ public class NewUnlockedWorldMapRadioButton : MonoBehaviour
 	public void OnWorldmapCommand(WorldmapEventManager.WorldmapCommand command)
 	{
 		WorldmapEventManager.WorldmapCommand.Simple simple = command as WorldmapEventManager.WorldmapCommand.Simple;
-		if (simple != null && simple.Action == "showlevel")
+		if (simple != null && (simple.Action == "showlevel" || simple.Action.StartsWith("showlevel:")))
 		{
 			if (simple.Action.Split(':').Length > 2)
 			{
 				ShowLevelButton(bool.Parse(simple.Action.Split(':')[2]));
 			}
-			ShowLevelButton(true);
+			else
+			{
+				ShowLevelButton(true);
+			}
 		}
 		else if (simple != null && simple.Action.StartsWith("starttuto:"))
 		{
