@@ -1101,7 +1101,7 @@ public class Objective
             && BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish04) >= mRequiredEmbellish04
             && BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish05) >= mRequiredEmbellish05
             && BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish06) >= mRequiredEmbellish06
-            && mRequiredEmbellish01 + mRequiredEmbellish02 + mRequiredEmbellish03 + mRequiredEmbellish04 + mRequiredEmbellish05 + mRequiredEmbellish06 >= mRequiredEmbellishAny
+            && BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish01) + BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish02) + BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish03) + BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish04) + BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish05) + BuildingManager.Instance().GetBuildingCount(BuildingTypeID.Embelish06) >= mRequiredEmbellishAny
             && ((mRequiredZeroResource == 0) || (mRequiredZeroResource > 0 && ResourceManager.Instance().GetGold() == 0 && ResourceManager.Instance().GetStone() == 0))
             && Convert.ToInt32(CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_FirstSet) >= mRequiredFirstSpruceUp
             && Convert.ToInt32(CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_SecondSet) >= mRequiredSecondSpruceUp
