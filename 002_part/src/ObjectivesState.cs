@@ -313,7 +313,7 @@ public class ObjectivesState : LevelDesigner.ILevelDesignerState
 			string v = GUILayout.TextField(val.ToString());
 			// Non-numeric characters are stripped before parsing, and the invariant culture keeps
 			// parsing the same on every locale.
-			val = int.Parse(StringUtils.ClearNonNumericInString(v), System.Globalization.CultureInfo.InvariantCulture );
+			int.TryParse(StringUtils.ClearNonNumericInString(v), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out val);
 			GUI.color = c;
 		}
 		GUILayout.EndHorizontal();
