@@ -266,6 +266,7 @@ public class ProgressBar : MonoBehaviour
 			Debug.LogError("Unknown Sprite : you must have a sprite named " + ProgressBarSpriteName + "_" + color + ".");
 			return;
 		}
+		mProgressBarSprite.CurrentSpriteoid = mProgressBarSprite.CurrentSpriteoid.Clone();
 		mProgressBarSprite.clientTransform.parent = base.gameObject.transform;
 		mProgressBarSprite.SetDrawLayer(21);
 		mProgressBarSprite.SetPosition(position);
