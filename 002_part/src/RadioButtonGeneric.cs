@@ -57,6 +57,8 @@ public class RadioButtonGeneric : MonoBehaviour
 		mHoldTimer.Update();
 		if (Input.GetMouseButtonUp(0))
 		{
+			mHoldTimer.stopTime();
+			mHoldTimer.resetTime();
 			SendMessage("OnButtonQuit", SendMessageOptions.DontRequireReceiver);
 			if (InputIsOverButton())
 			{
