@@ -37,11 +37,15 @@ public class RayCasterManager {
 			if ( Input.GetMouseButtonDown(0) )
 			{
 				// This first cast only sets mHittedMask: true if any hit is tagged "MapHidder". It
-				// always uses AutoAdjustingCamera, even in the level editor. With no hits, the
+				// uses AutoAdjustingCamera when present, even in the level editor. With no hits, the
 				// previous click's value is kept.
 				RaycastHit[] hits;
 				GameObject CameraRaycast = null;
 				CameraRaycast = GameObject.Find("AutoAdjustingCamera");
+				if (null == CameraRaycast)
+				{
+					CameraRaycast = GameObject.Find(ConfigSwitcher.IsLevelEditor ? "LevelDesignerCamera" : "AutoAdjustingCamera_2");
+				}
 				Camera cameraRay = CameraRaycast.GetComponent<Camera>();
 				Ray hitterFirst = cameraRay.ScreenPointToRay(Input.mousePosition);
 				hits = Physics.RaycastAll(hitterFirst);
