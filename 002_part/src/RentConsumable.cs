@@ -9,6 +9,8 @@ using System.Linq;
 /// </summary>
 public class RentConsumable : BaseConsumable
 {
+    private bool mRentReset = false;
+
     // Use this for initialization
     void Start ()
 	{
@@ -36,8 +38,7 @@ public class RentConsumable : BaseConsumable
 	}
 
     /// <summary>
-    /// This also runs the rent reset when the object is destroyed; a second call divides the values
-    /// again.
+    /// This also runs the rent reset when the object is destroyed; the reset only runs once.
     /// </summary>
     void OnDestroy()
     {
@@ -46,6 +47,10 @@ public class RentConsumable : BaseConsumable
 
     public override void Destroy()
     {
+        if (mRentReset)
+            return;
+        mRentReset = true;
+
         // Reset rent values.
         foreach (string item in BuildingsInfoLoader.GetListOfTypeNames())
         {
