@@ -342,13 +342,13 @@ public class ResourceGUI : MonoBehaviour {
 		
 		if (ConfigSwitcher.FeatureFlags.UseEgg)
 		{
-			// The egg widgets are toggled only below level 9, where Init already hid them, so
-			// showing the HUD on those levels makes the egg visible.
-			if (LevelLoader.Instance.GetCurrentLevel() < 9)
+			// The egg icon and count are toggled only from level 9 on, so they stay as Init left
+			// them on earlier levels; their bar follows the HUD on every level.
+			mEggBackgroundSprite.hidden = !Value;
+			if (LevelLoader.Instance.GetCurrentLevel() >= 9)
 			{
 				mEggSprite.hidden = !Value;
 				mEggText.renderer.enabled = Value;
-				mEggBackgroundSprite.hidden = !Value;
 			}
 		}
 		
