@@ -423,11 +423,19 @@ public class ResourcePopup : MonoBehaviour
 	{
 		// suceptible to have incorrect position problem.
 		bool tempIsVisible = mIsVisible;
-		// Hiding then showing again reapplies the layout and per-item visibility each frame. Since
-		// the state changes, showing also sends the TooltipAppeared trigger every frame while
-		// visible.
-		ShowPopup(false);
-		ShowPopup(tempIsVisible);
+		// Reapplies the layout and per-item visibility each frame without changing the shown
+		// state.
+		mPlusSprite.hidden = !tempIsVisible;
+		mMinusSprite.hidden = !tempIsVisible;
+		UpdateItemPosition();
+		for(int i = 0; i < (int)ResourceItem.ResourceItemCount; i++)
+		{
+			if(mResourceSprite[i] != null)
+			{
+				mResourceSprite[i].hidden = !(tempIsVisible && mIsResourceDisplayed[i]);
+				mResourceText[i].renderer.enabled = (tempIsVisible && mIsResourceDisplayed[i]);
+			}
+		}
 	}
 
 	public void SetTitle(string localeID)
