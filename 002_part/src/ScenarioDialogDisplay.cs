@@ -90,6 +90,10 @@ public class ScenarioDialogDisplay : MonoBehaviour {
 			Destroy(mContinueButton);
 			Destroy(mSkipButton);
 		}
+		mFadeTimer.stopTime();
+		mFadeTimer.resetTime();
+		mCrossFade = false;
+		mFadeAll = false;
 		mVisible = false;		
 	}
 	
@@ -439,18 +443,18 @@ public class ScenarioDialogDisplay : MonoBehaviour {
 				}
 			}
 			
-			// Visibility of continue and skip is re-applied every frame, so the hiding done in
-			// SetText holds only until the next Update while mTopSprite is set.
-			if(mDisplayClickToContinue)
+			// Visibility of continue and skip is re-applied every frame while mTopSprite is set;
+			// continue stays hidden until any running fade has finished.
+			if(mDisplayClickToContinue && !mCrossFade && !mFadeAll)
 			{
 				mCanClickToContinue = true;
 				mContinueButton.GetComponent<Button>().SetVisible(true);
 			}
 			
-			// Skip shows when this level's completion flag is 1 and skip was not suppressed, or
-			// whenever tutorial skipping is enabled regardless of that flag.
-			if((!mDontDisplaySkip && SaveGameGlobals.Instance.CurrentProfile.Episodes[ProgressManager.DefaultEpisodeProductIdentifier].LevelCompleted[LevelLoader.Instance.GetCurrentLevel()] == 1)
-				|| ConfigSwitcher.IsTutoSkipEnabled)
+			// Once any fade has finished, skip shows when this level's completion flag is 1 and skip
+			// was not suppressed, or whenever tutorial skipping is enabled regardless of that flag.
+			if(!mCrossFade && !mFadeAll && ((!mDontDisplaySkip && SaveGameGlobals.Instance.CurrentProfile.Episodes[ProgressManager.DefaultEpisodeProductIdentifier].LevelCompleted[LevelLoader.Instance.GetCurrentLevel()] == 1)
+				|| ConfigSwitcher.IsTutoSkipEnabled))
 			{
 				mSkipButton.GetComponent<Button>().SetVisible(true);
 			}

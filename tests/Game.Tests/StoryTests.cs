@@ -30,15 +30,8 @@ public class StoryTests
 	[Fact]
 	public void LevelOneTutorialRunsToItsEnd()
 	{
-		using (GameRun run = new GameRun().Start("AppInit"))
+		using (GameRun run = StartLevelOne())
 		{
-			run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
-			SaveGameGlobals.Instance.Profiles[0] = new SaveGameProfile("Ann");
-			SaveGames.SetCurrentProfile(0);
-			LoadLevelHelper.ParamObject.mLevelToLoad = 1;
-			LoadLevelHelper.LoadLevel("LevelLoader", new List<LoadingScreenWaitableObject>(), true);
-			run.Until(() => GameObject.Find("LevelStarter") != null, 600, "level loaded");
-			run.Click(512, 300);
 			Answer(run, "Welcome, chief!", 512, 553);
 			Assert.NotNull(GameObject.Find("LetterBoxPanelTop"));
 			Answer(run, "Your goal", 165, 257);
@@ -55,6 +48,36 @@ public class StoryTests
 			run.UntilLog("[Story] end of the scenario", 100);
 			Assert.Equal(2, BuildingManager.Instance().GetBuildingsOfType("house01_state1", false).Count);
 		}
+	}
+
+	// Level 1's welcome box fades in (0.75 s): a click on its continue button during the fade does nothing.
+	[Fact]
+	public void WelcomeBoxCannotBeContinuedWhileItFadesIn()
+	{
+		using (GameRun run = StartLevelOne())
+		{
+			run.UntilLog("[Story] Welcome, chief!", 600);
+			run.Frames(5);
+			run.Click(512, 553);
+			run.Frames(60);
+			Assert.DoesNotContain("[Story] Your goal", run.Log);
+			Answer(run, "Welcome, chief!", 512, 553);
+			run.UntilLog("[Story] Your goal", 90);
+		}
+	}
+
+	// A new profile in level 1, its loading screen clicked away.
+	private static GameRun StartLevelOne()
+	{
+		GameRun run = new GameRun().Start("AppInit");
+		run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
+		SaveGameGlobals.Instance.Profiles[0] = new SaveGameProfile("Ann");
+		SaveGames.SetCurrentProfile(0);
+		LoadLevelHelper.ParamObject.mLevelToLoad = 1;
+		LoadLevelHelper.LoadLevel("LevelLoader", new List<LoadingScreenWaitableObject>(), true);
+		run.Until(() => GameObject.Find("LevelStarter") != null, 600, "level loaded");
+		run.Click(512, 300);
+		return run;
 	}
 
 	private static void Answer(GameRun run, string text, float x, float y)
