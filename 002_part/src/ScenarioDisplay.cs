@@ -514,9 +514,12 @@ public class ScenarioDisplay : MonoBehaviour
 				    mCanClickToContinue = true;
 				    mContinueButton.GetComponent<Button>().SetVisible(true);
 			    }
-			    // The skip button is shown here regardless of the dontDisplaySkip argument given
-			    // to SetText.
-			    mSkipButton.GetComponent<Button>().SetVisible(true);
+			    // The skip button is shown here unless the dontDisplaySkip argument given
+			    // to SetText asked to keep it hidden.
+			    if (!dontDisplaySkip)
+			    {
+				    mSkipButton.GetComponent<Button>().SetVisible(true);
+			    }
 		    }
         }
 		
