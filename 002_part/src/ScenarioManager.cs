@@ -405,8 +405,8 @@ public class ScenarioManager
 			public Camera( string action, string position, string speed ) 
 			{
 				Action = action;
-				Position = new Vector3( int.Parse( position.Split( ',' )[0] ), int.Parse( position.Split( ',' )[1] ), int.Parse( position.Split( ',' )[2] ) );
-				Duration = float.Parse( speed );
+				Position = new Vector3( int.Parse( position.Split( ',' )[0], CultureInfo.InvariantCulture ), int.Parse( position.Split( ',' )[1], CultureInfo.InvariantCulture ), int.Parse( position.Split( ',' )[2], CultureInfo.InvariantCulture ) );
+				Duration = float.Parse( speed, CultureInfo.InvariantCulture );
 			}
 			public string Action { get; private set; }
 			public Vector3 Position { get; private set; }
@@ -1247,10 +1247,9 @@ public class ScenarioManager
 				}
 				else if (next.Message.Contains( ":" ))
 				{
-					// A message of the form "KEY:x,y" shows KEY with the box placed at (x, y). The
-					// coordinates are parsed with the current culture.
+					// A message of the form "KEY:x,y" shows KEY with the box placed at (x, y).
 					string[] messageSplit = next.Message.Split( ':' );
-					var boxPosition = new Vector2( float.Parse( messageSplit[ 1 ].Split( ',' )[ 0 ]), float.Parse( messageSplit[1].Split( ',' )[1] ) );
+					var boxPosition = new Vector2( float.Parse( messageSplit[ 1 ].Split( ',' )[ 0 ], CultureInfo.InvariantCulture ), float.Parse( messageSplit[1].Split( ',' )[1], CultureInfo.InvariantCulture ) );
 					DisplayBox.SetText( next.Character, next.Message.Split( ':' )[0], canClickToContinue, hasSkipButton, boxPosition);
 				}
 				else
