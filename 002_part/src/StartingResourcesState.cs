@@ -18,23 +18,29 @@ public class StartingResourcesState : LevelDesigner.ILevelDesignerState
 	/// </summary>
 	public void Update(LevelDesigner ld)
 	{
-		// Convert.ToInt32 throws on a non-numeric string, so every key must be filled by
-		// EnterState before Update runs.
-		ld.mGold		= System.Convert.ToInt32(mResTable["Gold"]);
-		ld.mStones		= System.Convert.ToInt32(mResTable["Stones"]);
-		ld.mJoy			= System.Convert.ToInt32(mResTable["Joy"]);
-		ld.mBuilders	= System.Convert.ToInt32(mResTable["Builders"]);
-		ld.mPriests		= System.Convert.ToInt32(mResTable["Priests"]);
+		// A field that is empty or does not fit in an int keeps the level's current value,
+		// so every key should be filled by EnterState before Update runs.
+		ld.mGold		= ToIntOr("Gold", ld.mGold);
+		ld.mStones		= ToIntOr("Stones", ld.mStones);
+		ld.mJoy			= ToIntOr("Joy", ld.mJoy);
+		ld.mBuilders	= ToIntOr("Builders", ld.mBuilders);
+		ld.mPriests		= ToIntOr("Priests", ld.mPriests);
 
-		ld.mTime				= System.Convert.ToInt32(mResTable["LevelTimeInSecond"]);
-		ld.mTimeBest			= System.Convert.ToInt32(mResTable["LevelTimeInSecondBest"]);
-		ld.mTimeMiddle			= System.Convert.ToInt32(mResTable["LevelTimeInSecondMiddle"]);
-		ld.mTimerSoundThreshold = System.Convert.ToInt32(mResTable["TimerSoundThreshold"]);
+		ld.mTime				= ToIntOr("LevelTimeInSecond", ld.mTime);
+		ld.mTimeBest			= ToIntOr("LevelTimeInSecondBest", ld.mTimeBest);
+		ld.mTimeMiddle			= ToIntOr("LevelTimeInSecondMiddle", ld.mTimeMiddle);
+		ld.mTimerSoundThreshold = ToIntOr("TimerSoundThreshold", ld.mTimerSoundThreshold);
 
-		ld.mFoodEgg				= System.Convert.ToInt32(mResTable["FoodEgg"]);
-		ld.mRockEgg				= System.Convert.ToInt32(mResTable["RockEgg"]);
-		ld.mFastUnkownEgg		= System.Convert.ToInt32(mResTable["FastUnknownEgg"]);
-		ld.mSlowUnknownEgg		= System.Convert.ToInt32(mResTable["SlowUnknownEgg"]);
+		ld.mFoodEgg				= ToIntOr("FoodEgg", ld.mFoodEgg);
+		ld.mRockEgg				= ToIntOr("RockEgg", ld.mRockEgg);
+		ld.mFastUnkownEgg		= ToIntOr("FastUnknownEgg", ld.mFastUnkownEgg);
+		ld.mSlowUnknownEgg		= ToIntOr("SlowUnknownEgg", ld.mSlowUnknownEgg);
+	}
+
+	private int ToIntOr(string key, int current)
+	{
+		int value;
+		return int.TryParse(mResTable[key] as string, out value) ? value : current;
 	}
 
 	/// <summary>

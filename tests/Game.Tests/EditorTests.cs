@@ -110,6 +110,24 @@ public class EditorTests : IDisposable
 		}
 	}
 
+	// Starting resources (1234,18): the gold field (from 1044,105) emptied, then a digit typed after the stones.
+	[Fact]
+	public void AnEmptiedStartingResourceKeepsItsValueAndTheOthersUpdate()
+	{
+		using (GameRun run = OpenLevelOne())
+		{
+			Click(run, 1234, 18, null);
+			LevelDesigner designer = GameObject.Find("LevelDesigner").GetComponent<LevelDesigner>();
+			int gold = designer.mGold, stones = designer.mStones;
+			Type(run, 1150, 115, new string('\b', gold.ToString().Length), null);
+			Type(run, 1150, 139, "7", null);
+			run.Frames(2);
+			Assert.Equal(gold, designer.mGold);
+			Assert.Equal(stones * 10 + 7, designer.mStones);
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
 	// New building (a building site at 54,45), then its type chosen in the type list as the editor builds it (sorted
 	// names, 27 px a line from y 140, 250 px high), wheeled into view.
 	internal static void NewBuilding(GameRun run, string type)
@@ -123,6 +141,16 @@ public class EditorTests : IDisposable
 		Input.AddMouseScroll(-0.1f * notches);
 		run.Frames(1);
 		Click(run, 1250, 150 + line - 20 * notches, type + " 54,45 |");
+	}
+
+	// The editor started, level 1 loaded and locked for editing.
+	private static GameRun OpenLevelOne()
+	{
+		GameRun run = new GameRun().Start("LevelEditorLoader");
+		run.UntilLog("[Editor] levels: Level 1 (", 30);
+		Click(run, 1250, 90, "[Editor] level 1:");
+		Click(run, 1100, 165, "level 1 locked");
+		return run;
 	}
 
 	internal static void Click(GameRun run, float x, float y, string until)
