@@ -271,6 +271,7 @@ public class WPAndRoadState : LevelDesigner.ILevelDesignerState
 		}
 		
 		mSelectedWaypoint = null;
+		mSelectedPreviousWaypoint = null;
 		mWaypointItemList.Clear();
 		foreach( object obj in ld.mWaypointsList )
 		{
@@ -464,6 +465,7 @@ public class WPAndRoadState : LevelDesigner.ILevelDesignerState
 
 			wayItem.Destroy();
 			mSelectedWaypoint = null;
+			mIsDragging = false;
 			// The marker is already destroyed, so the previous selection is cleared to skip
 			// recolouring it in Update.
 			mSelectedPreviousWaypoint = null;

@@ -128,6 +128,23 @@ public class EditorTests : IDisposable
 		}
 	}
 
+	// Roads (1318,45): a new waypoint's label clicked to drag it, then Delete (1200,261) while it is dragged.
+	[Fact]
+	public void AWaypointDeletedWhileDraggedStopsTheDrag()
+	{
+		using (GameRun run = OpenLevelOne())
+		{
+			Click(run, 1318, 45, null);
+			Click(run, 1200, 165, ", New 57,49 |");
+			GameObject marker = GameObject.Find("Waypoint - New");
+			Click(run, marker.transform.position.x + 25, -marker.transform.position.y + 12, null);
+			Click(run, 1200, 261, null);
+			run.Frames(5);
+			Assert.DoesNotContain("New 57,49", run.Log.Substring(run.Log.LastIndexOf("[Editor]")));
+			Assert.DoesNotContain("[Exception]", run.Log);
+		}
+	}
+
 	// New building (a building site at 54,45), then its type chosen in the type list as the editor builds it (sorted
 	// names, 27 px a line from y 140, 250 px high), wheeled into view.
 	internal static void NewBuilding(GameRun run, string type)
