@@ -800,6 +800,7 @@ public class WorldMapGUI : MonoBehaviour
             // The previous medal sprite is freed before a new one is made, so at most one medal
             // exists.
             this.mMedalSprite.FreeSprite();
+            this.mMedalSprite = null;
         }
         if (!string.IsNullOrEmpty(sprite))
         {
@@ -837,7 +838,7 @@ public class WorldMapGUI : MonoBehaviour
         // A best time equal to the gold time without a gold medal is shown one second slower, so
         // it never reads as matching gold. For example, a best time of 180 against a gold time of
         // 180 shows 03'01.
-        if (SaveGameGlobals.Instance.CurrentProfile.CurrentEpisode.levelTime[level] == this.mGoldTime[level] &&
+        if (time == this.mGoldTime[Mathf.Min(level, this.mGoldTime.Length - 1)] &&
             !levelDone)
         {
             time += 1;
