@@ -44,6 +44,7 @@ public class MultipleTriggers : SingleTrigger {
 		if (this.save) {
 			AchievementManager.Instance.Serializer.SaveInt(this.ID + ".Count", this.count);
 		}
+		base.SaveToProfile();
 	}
 
 	protected override string Describe() {
