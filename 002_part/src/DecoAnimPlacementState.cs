@@ -593,9 +593,8 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
 	
 	/// <summary>
 	/// Runs every frame while a piece is selected and writes the form fields back into the
-	/// animation info. An empty field, or one that no longer parses as a whole number, makes
-	/// int.Parse or float.Parse throw, so every field must hold a valid number before the next
-	/// Update.
+	/// animation info. An empty field, or one that no longer parses as a number, keeps the
+	/// value it last held.
 	/// </summary>
 	private void UpdateSelectedDecorUI()
 	{
@@ -604,26 +603,34 @@ public class DecoAnimPlacementState : LevelDesigner.ILevelDesignerState
 		mSelectedDecorationPosX = mSelectedAnim.GetSprite().GetPosition().x.ToString();
 		mSelectedDecorationPosY = mSelectedAnim.GetSprite().GetPosition().y.ToString();
 	
-		mSelectedAnim.GetAnimInfo().destination.x = int.Parse(mSelectedDestX,CultureInfo.InvariantCulture);
-		mSelectedAnim.GetAnimInfo().destination.y = int.Parse(mSelectedDestY,CultureInfo.InvariantCulture);
+		mSelectedAnim.GetAnimInfo().destination.x = ToIntOr(mSelectedDestX, (int)mSelectedAnim.GetAnimInfo().destination.x);
+		mSelectedAnim.GetAnimInfo().destination.y = ToIntOr(mSelectedDestY, (int)mSelectedAnim.GetAnimInfo().destination.y);
 		
 		mSelectedAnim.GetAnimInfo().actionSoundName = mSelectedActionSound;
 		mSelectedAnim.GetAnimInfo().loopSoundName = mSelectedLoopSound; 
 		mSelectedAnim.GetAnimInfo().randomSoundName = mSelectedRandomSound;
 		
-		mSelectedAnim.GetAnimInfo().randomSoundMinFrequency = int.Parse(mSelectedRandomSoundMinFreq,CultureInfo.InvariantCulture);
-		mSelectedAnim.GetAnimInfo().randomSoundMaxFrequency = int.Parse(mSelectedRandomSoundMaxFreq,CultureInfo.InvariantCulture);
+		mSelectedAnim.GetAnimInfo().randomSoundMinFrequency = ToIntOr(mSelectedRandomSoundMinFreq, mSelectedAnim.GetAnimInfo().randomSoundMinFrequency);
+		mSelectedAnim.GetAnimInfo().randomSoundMaxFrequency = ToIntOr(mSelectedRandomSoundMaxFreq, mSelectedAnim.GetAnimInfo().randomSoundMaxFrequency);
 		
-		mSelectedAnim.GetAnimInfo().maxFrequency = int.Parse(mSelectedMaxFrequency,CultureInfo.InvariantCulture);
+		mSelectedAnim.GetAnimInfo().maxFrequency = ToIntOr(mSelectedMaxFrequency, mSelectedAnim.GetAnimInfo().maxFrequency);
 		
-		mSelectedAnim.GetAnimInfo().minFrequency = int.Parse(mSelectedMinFrequency,CultureInfo.InvariantCulture);
+		mSelectedAnim.GetAnimInfo().minFrequency = ToIntOr(mSelectedMinFrequency, mSelectedAnim.GetAnimInfo().minFrequency);
 		
-		int tempintloop = int.Parse(mSelectedLoop,CultureInfo.InvariantCulture);
+		int tempintloop = ToIntOr(mSelectedLoop, mSelectedAnim.GetAnimInfo().loop ? 1 : 0);
 		mSelectedAnim.GetAnimInfo().loop = (tempintloop > 0) ? true : false;
 		
-		mSelectedAnim.GetAnimInfo().layer = int.Parse(mSelectedLayer,CultureInfo.InvariantCulture);
+		mSelectedAnim.GetAnimInfo().layer = ToIntOr(mSelectedLayer, mSelectedAnim.GetAnimInfo().layer);
 		
-		mSelectedAnim.GetAnimInfo().speedVariation = float.Parse(mSelectedSpeed,CultureInfo.InvariantCulture);
+		float speed;
+		if (float.TryParse(mSelectedSpeed, NumberStyles.Float, CultureInfo.InvariantCulture, out speed))
+			mSelectedAnim.GetAnimInfo().speedVariation = speed;
+	}
+
+	private static int ToIntOr(string text, int current)
+	{
+		int value;
+		return int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out value) ? value : current;
 	}
 	
 	private bool isSelectionChanged()
