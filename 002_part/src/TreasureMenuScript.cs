@@ -54,12 +54,9 @@ public class TreasureMenuScript : InGameButtonBase
             else
             {
                 // With enough resources the button is enabled only when the building is
-                // accessible; otherwise its enabled state is left as it was.
-                if (building.IsAccessible())
-                {
-                    if (mButtonObject.mAssociatedAction == "upgrade")
-                        mButtonObject.SetEnabled(true);
-                }
+                // accessible.
+                if (mButtonObject.mAssociatedAction == "upgrade")
+                    mButtonObject.SetEnabled(building.IsAccessible());
             }
         }
         // This runs after the state checks, so the reward icon and count are shown even while the
