@@ -635,7 +635,7 @@ public partial class Building : MonoBehaviour
 		
 		public void StartSpruceUp(SpruceType SpruceType)
 		{
-			// SpruceType.None, and CharacterType.Unknown below, act as no-request values and leave
+			// SpruceType_None, and CharacterType_NotDefined below, act as no-request values and leave
 			// the state unchanged.
 			if(SpruceType != SpruceType.SpruceType_None)
 			{

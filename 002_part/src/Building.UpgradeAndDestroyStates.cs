@@ -112,7 +112,7 @@ public partial class Building : MonoBehaviour
 
         public void StartSpruceUpDuringStealing(SpruceType SpruceType)
         {
-            // Pending means no choice was made yet, so no state switch happens.
+            // SpruceType_None means no choice was made yet, so no state switch happens.
             if (SpruceType != SpruceType.SpruceType_None)
             {
                 MainBuildingTransitionData transitiondata = new MainBuildingTransitionData();

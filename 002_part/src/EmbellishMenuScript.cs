@@ -27,8 +27,8 @@ public class EmbellishMenuScript : InGameButtonBase
         {
             Building building = BuildingManager.Instance().GetBuildingByID(mMenu.GetCurrentBuildingID());
 
-            // Under the Clean flag, repair is hidden while the building is in
-            // Idle_EmbellishCivillization; under Clean_Tree, it is hidden in every state except
+            // Under the Civilization flag, repair is hidden while the building is in
+            // Idle_EmbellishCivillization; under Tree, it is hidden in every state except
             // Idle_EmbellishTree.
             if ((building.CurrentState.BuildingStateID == Building.BuildingStateID.Idle_EmbellishCivillization && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Civilization) ||
                 (building.CurrentState.BuildingStateID != Building.BuildingStateID.Idle_EmbellishTree && ConfigSwitcher.FeatureFlags.EmbellishFlag == ConfigSwitcher.EmbellishFeatureFlag.Tree))
