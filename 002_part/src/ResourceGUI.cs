@@ -252,7 +252,7 @@ public class ResourceGUI : MonoBehaviour {
 		
 		// Joy is shown only from level 6 on. This duplicates the rule in SetVisible, which applies
 		// it again when the HUD is shown.
-		if (LevelLoader.Instance.GetCurrentLevel() < 6)
+		if (LevelLoader.Instance.GetCurrentLevel() < GUIConstant.JOY_INDICATOR_UNLOCKED_LEVEL)
 		{
 			mJoySprite.hidden = true;
 			mJoyText.renderer.enabled = false;
@@ -263,7 +263,7 @@ public class ResourceGUI : MonoBehaviour {
 		{
 			// The egg counter is hidden before level 9. It only exists when the UseEgg flag was on
 			// during Init.
-			if (LevelLoader.Instance.GetCurrentLevel() < 9)
+			if (LevelLoader.Instance.GetCurrentLevel() < GUIConstant.EGG_INDICATOR_UNLOCKED_LEVEL)
 			{
 				mEggSprite.hidden = true;
 				mEggText.renderer.enabled = false;
@@ -345,7 +345,7 @@ public class ResourceGUI : MonoBehaviour {
 			// The egg icon and count are toggled only from level 9 on, so they stay as Init left
 			// them on earlier levels; their bar follows the HUD on every level.
 			mEggBackgroundSprite.hidden = !Value;
-			if (LevelLoader.Instance.GetCurrentLevel() >= 9)
+			if (LevelLoader.Instance.GetCurrentLevel() >= GUIConstant.EGG_INDICATOR_UNLOCKED_LEVEL)
 			{
 				mEggSprite.hidden = !Value;
 				mEggText.renderer.enabled = Value;
@@ -354,7 +354,7 @@ public class ResourceGUI : MonoBehaviour {
 		
 		// This is applied after the general toggle so that showing the HUD does not reveal joy on
 		// early levels.
-		if (LevelLoader.Instance.GetCurrentLevel() < 6 && Value)
+		if (LevelLoader.Instance.GetCurrentLevel() < GUIConstant.JOY_INDICATOR_UNLOCKED_LEVEL && Value)
 		{
 			mJoySprite.hidden = true;
 			mJoyText.renderer.enabled = false;
