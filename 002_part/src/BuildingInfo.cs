@@ -98,7 +98,7 @@ public class BuildingInfo
 	{
 		get
 		{
-			return (int)this.buildingTypeID >= (int)BuildingTypeID.special_buildings01_state1 && (int)this.buildingTypeID < (int)BuildingTypeID.special_building_max;
+			return this.buildingTypeID >= BuildingTypeID.special_buildings01_state1 && this.buildingTypeID < BuildingTypeID.special_building_max;
 		}
 	}
 

@@ -95,7 +95,7 @@ public class PortMenuScript : InGameButtonBase
                         // ostrich icon.
                         if (ConfigSwitcher.FeatureFlags.SpruceUpPriest == true)
                         {
-                            if ((int)CharacterManager.Instance().GetCurrentSpruceType() == (int)SpruceType.SpruceType_None)
+                            if (CharacterManager.Instance().GetCurrentSpruceType() == SpruceType.SpruceType_None)
                             {
                                 rightPart = "icon_tooltip_woman";
                             }

@@ -13,8 +13,7 @@ public class StoryTests
 		using (GameRun run = new GameRun().Start("AppInit"))
 		{
 			run.Until(() => LocalizationManager.IsLocaleInitialized(), 600, "locale loaded");
-			SaveGameProfile profile = new SaveGameProfile("Ann");
-			SaveGameGlobals.Instance.Profiles[0] = profile;
+			SaveGameGlobals.Instance.Profiles[0] = new SaveGameProfile("Ann");
 			SaveGames.SetCurrentProfile(0);
 			LoadLevelHelper.LoadWorldMap();
 			run.UntilLog("[Story] The river has given us a new valley.", 600);
