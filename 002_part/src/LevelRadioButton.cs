@@ -137,8 +137,8 @@ public class LevelRadioButton : MonoBehaviour
 		{
 			return;
 		}
-		float num = 1f;
-		float num2 = 0.9f;
+		float fullScale = 1f;
+		float pressedScale = 0.9f;
 		float delay = 0.65f;
 		Vector2 centerPosition = this.radio.DownButtonSprite.GetCenterPosition();
 		UnityTween unityTween = this.radio.DownButtonSprite.GetGameObject().AddComponent<UnityTween>();
@@ -155,8 +155,8 @@ public class LevelRadioButton : MonoBehaviour
 		tweenScaleObject.delay = 0f;
 		tweenScaleObject.ease = Ease.EaseOutSine;
 		tweenScaleObject.totalTime = delay;
-		tweenScaleObject.tweenValue.x = num2;
-		tweenScaleObject.tweenValue.y = num2;
+		tweenScaleObject.tweenValue.x = pressedScale;
+		tweenScaleObject.tweenValue.y = pressedScale;
 		tweenScaleObject.tweenValue.z = 0f;
 		unityTween.scales[0] = tweenScaleObject;
 		tweenPositionObject = new TweenPositionObject();
@@ -169,8 +169,8 @@ public class LevelRadioButton : MonoBehaviour
 		tweenScaleObject.delay = delay;
 		tweenScaleObject.ease = Ease.EaseOutSine;
 		tweenScaleObject.totalTime = delay;
-		tweenScaleObject.tweenValue.x = num;
-		tweenScaleObject.tweenValue.y = num;
+		tweenScaleObject.tweenValue.x = fullScale;
+		tweenScaleObject.tweenValue.y = fullScale;
 		tweenScaleObject.tweenValue.z = 0f;
 		unityTween.scales[1] = tweenScaleObject;
 		unityTween.loopArray = true;
@@ -182,8 +182,8 @@ public class LevelRadioButton : MonoBehaviour
 	/// </summary>
 	private void TweenText()
 	{
-		float num = 1f;
-		float num2 = 0.9f;
+		float fullScale = 1f;
+		float pressedScale = 0.9f;
 		float delay = 0.65f;
 		if (base.transform.gameObject.GetComponent<UnityTween>() != null)
 		{
@@ -191,43 +191,43 @@ public class LevelRadioButton : MonoBehaviour
 			// and the new one both exist.
 			UnityEngine.Object.Destroy(base.transform.gameObject.GetComponent<UnityTween>());
 		}
-		UnityTween oldTween = base.transform.gameObject.AddComponent<UnityTween>();
+		UnityTween textTween = base.transform.gameObject.AddComponent<UnityTween>();
 		Vector3 position = base.transform.position;
 		// The position and scale are saved before the tween moves anything, so StopTweens can put
 		// them back.
 		this.textPosBeforeTween = position;
 		this.textScaleBeforeTween = base.transform.localScale;
-		oldTween.scales = new TweenScaleObject[2];
-		oldTween.positions = new TweenPositionObject[2];
+		textTween.scales = new TweenScaleObject[2];
+		textTween.positions = new TweenPositionObject[2];
 		TweenPositionObject tweenPositionObject = new TweenPositionObject();
 		tweenPositionObject.delay = 0f;
 		tweenPositionObject.totalTime = delay;
 		tweenPositionObject.ease = Ease.EaseOutSine;
 		tweenPositionObject.tweenValue = new Vector3(position.x, position.y - 4f, -720f);
-		oldTween.positions[0] = tweenPositionObject;
+		textTween.positions[0] = tweenPositionObject;
 		TweenScaleObject tweenScaleObject = new TweenScaleObject();
 		tweenScaleObject.delay = 0f;
 		tweenScaleObject.ease = Ease.EaseOutSine;
 		tweenScaleObject.totalTime = delay;
-		tweenScaleObject.tweenValue.x = num2;
-		tweenScaleObject.tweenValue.y = num2;
+		tweenScaleObject.tweenValue.x = pressedScale;
+		tweenScaleObject.tweenValue.y = pressedScale;
 		tweenScaleObject.tweenValue.z = 0f;
-		oldTween.scales[0] = tweenScaleObject;
+		textTween.scales[0] = tweenScaleObject;
 		tweenPositionObject = new TweenPositionObject();
 		tweenPositionObject.delay = delay;
 		tweenPositionObject.totalTime = delay;
 		tweenPositionObject.ease = Ease.EaseOutSine;
 		tweenPositionObject.tweenValue = new Vector3(position.x, position.y, -720f);
-		oldTween.positions[1] = tweenPositionObject;
+		textTween.positions[1] = tweenPositionObject;
 		tweenScaleObject = new TweenScaleObject();
 		tweenScaleObject.delay = delay;
 		tweenScaleObject.ease = Ease.EaseOutSine;
 		tweenScaleObject.totalTime = delay;
-		tweenScaleObject.tweenValue.x = num;
-		tweenScaleObject.tweenValue.y = num;
+		tweenScaleObject.tweenValue.x = fullScale;
+		tweenScaleObject.tweenValue.y = fullScale;
 		tweenScaleObject.tweenValue.z = 0f;
-		oldTween.scales[1] = tweenScaleObject;
-		oldTween.loopArray = true;
+		textTween.scales[1] = tweenScaleObject;
+		textTween.loopArray = true;
 	}
 
 	private void OnButtonSelected()
@@ -302,8 +302,8 @@ public class LevelRadioButton : MonoBehaviour
 	public static GameObject CreateLoadLevelButton(int level, Vector2 pos, Transform parent, LevelRadioButton.LevelSelectedDelegate function)
 	{
 		GameObject gameObject = null;
-		bool flag = ProgressManager.Progress.IsLevelCompleted(level);
-		if (!flag)
+		bool levelCompleted = ProgressManager.Progress.IsLevelCompleted(level);
+		if (!levelCompleted)
 		{
 			gameObject = LevelRadioButton.LoadLevelPrefab(level);
 			LevelRadioButton.SetupButton(level, parent, pos, gameObject);

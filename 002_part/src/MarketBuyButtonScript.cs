@@ -24,15 +24,14 @@ public class MarketBuyButtonScript : MonoBehaviour
 				this.cam = gameObject.GetComponent<Camera>();
 			}
 			Ray ray = this.cam.ScreenPointToRay(Input.mousePosition);
-			RaycastHit[] array = Physics.RaycastAll(ray);
-			RaycastHit[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			RaycastHit[] hits = Physics.RaycastAll(ray);
+			for (int i = 0; i < hits.Length; i++)
 			{
-				RaycastHit raycastHit = array2[i];
-				GameObject gameObject2 = raycastHit.collider.gameObject;
-				if (gameObject2 == base.gameObject)
+				RaycastHit raycastHit = hits[i];
+				GameObject hitObject = raycastHit.collider.gameObject;
+				if (hitObject == base.gameObject)
 				{
-					gameObject2.SendMessage("OnHitByRayCast", array.Length, SendMessageOptions.DontRequireReceiver);
+					hitObject.SendMessage("OnHitByRayCast", hits.Length, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}

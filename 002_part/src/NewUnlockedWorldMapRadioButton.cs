@@ -94,8 +94,8 @@ public class NewUnlockedWorldMapRadioButton : MonoBehaviour
 			// The button is already at full size on later visits, so nothing waits on a scale
 			// tween.
 			TweenIsDone = true;
-			TextAsset textAsset2 = AssetLoader.Load<TextAsset>(WorldMapGUI.WorldMapEventsPath + component.Level + "-1", false);
-			if (!(textAsset2 == null))
+			TextAsset textAsset = AssetLoader.Load<TextAsset>(WorldMapGUI.WorldMapEventsPath + component.Level + "-1", false);
+			if (!(textAsset == null))
 			{
 				WorldmapEventManager.IsPaused = false;
 				WorldmapEventManager.RegisterCommand(OnWorldmapCommand);
@@ -161,161 +161,161 @@ public class NewUnlockedWorldMapRadioButton : MonoBehaviour
 		}
 		else if (simple != null && simple.Action.StartsWith("sprite:"))
 		{
-			string text = simple.Action.Split(':')[1];
-			if (mAnimaticSprite.ContainsKey(text))
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite.ContainsKey(spriteName))
 			{
-				mAnimaticSprite[text].FreeSprite();
+				mAnimaticSprite[spriteName].FreeSprite();
 			}
 			// A sprite starts out transparent, so it only shows after "spriteshow:" or
 			// "spritefadein:".
-			mAnimaticSprite[text] = SpriteSet.InstanciateSprite(text);
-			mAnimaticSprite[text].SetColor(new Color(0f, 0f, 0f, 0f));
-			mAnimaticSprite[text].SetDrawLayer(50);
+			mAnimaticSprite[spriteName] = SpriteSet.InstanciateSprite(spriteName);
+			mAnimaticSprite[spriteName].SetColor(new Color(0f, 0f, 0f, 0f));
+			mAnimaticSprite[spriteName].SetDrawLayer(50);
 		}
 		else if (simple != null && simple.Action.StartsWith("spriteanimated:"))
 		{
-			string text2 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite.ContainsKey(text2))
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite.ContainsKey(spriteName))
 			{
-				mAnimaticSprite[text2].FreeSprite();
+				mAnimaticSprite[spriteName].FreeSprite();
 			}
-			mAnimaticSprite[text2] = SpriteSet.InstanciateAnimatedSprite(text2);
-			mAnimaticSprite[text2].SetColor(new Color(0f, 0f, 0f, 0f));
-			mAnimaticSprite[text2].SetDrawLayer(50);
+			mAnimaticSprite[spriteName] = SpriteSet.InstanciateAnimatedSprite(spriteName);
+			mAnimaticSprite[spriteName].SetColor(new Color(0f, 0f, 0f, 0f));
+			mAnimaticSprite[spriteName].SetDrawLayer(50);
 		}
 		else if (simple != null && simple.Action.StartsWith("spriteplayanim:"))
 		{
-			string text3 = simple.Action.Split(':')[1];
+			string spriteName = simple.Action.Split(':')[1];
 			// Uses the dictionary indexer, so a name never created by "sprite:" or
 			// "spriteanimated:" throws instead of reaching the null check.
-			if (mAnimaticSprite[text3] != null)
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				mAnimaticSprite[text3].PlayAnim(simple.Action.Split(':')[2], bool.Parse(simple.Action.Split(':')[3]));
+				mAnimaticSprite[spriteName].PlayAnim(simple.Action.Split(':')[2], bool.Parse(simple.Action.Split(':')[3]));
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spriteshow:"))
 		{
-			string text4 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text4] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				mAnimaticSprite[text4].SetColor(new Color(0f, 0f, 0f, 1f));
+				mAnimaticSprite[spriteName].SetColor(new Color(0f, 0f, 0f, 1f));
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritefadein:"))
 		{
-			string text5 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text5] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
 				// Pauses the script until the fade finishes; OnSpriteActionCompleted unpauses it.
 				// The "_continue" variants leave the script running.
 				WorldmapEventManager.IsPaused = true;
-				AddShowTween(mAnimaticSprite[text5], float.Parse(simple.Action.Split(':')[2]), true);
+				AddShowTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), true);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritefadein_continue:"))
 		{
-			string text6 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text6] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				AddShowTween(mAnimaticSprite[text6], float.Parse(simple.Action.Split(':')[2]), false);
+				AddShowTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), false);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritepos:"))
 		{
-			string text7 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text7] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
 				// Positions are placed at z = -800, then z is set to -700.
-				mAnimaticSprite[text7].SetCenterPosition(new Vector3(float.Parse(simple.Action.Split(':')[2]), float.Parse(simple.Action.Split(':')[3]), -800f));
-				mAnimaticSprite[text7].SetZ(-700f);
-				mAnimaticSprite[text7].Transform();
+				mAnimaticSprite[spriteName].SetCenterPosition(new Vector3(float.Parse(simple.Action.Split(':')[2]), float.Parse(simple.Action.Split(':')[3]), -800f));
+				mAnimaticSprite[spriteName].SetZ(-700f);
+				mAnimaticSprite[spriteName].Transform();
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spriteposconfig:"))
 		{
-			string text8 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text8] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				Vector2 zero = new Vector2();
+				Vector2 position = new Vector2();
 				// The second field picks the position table: 0 for special buildings, 1 for roads,
 				// 2 for city names. The stored position is halved, so (400, 200) becomes (200,
 				// 100). Any other value leaves the sprite at (0, 0).
 				if (int.Parse(simple.Action.Split(':')[2]) == 0)
 				{
-					zero = WorldMapGUI.SpecialBuildingsPositions[simple.Action.Split(':')[3]] / 2f;
+					position = WorldMapGUI.SpecialBuildingsPositions[simple.Action.Split(':')[3]] / 2f;
 				}
 				else if (int.Parse(simple.Action.Split(':')[2]) == 1)
 				{
-					zero = WorldMapGUI.RoadsPositions[simple.Action.Split(':')[3]] / 2f;
+					position = WorldMapGUI.RoadsPositions[simple.Action.Split(':')[3]] / 2f;
 				}
 				else if (int.Parse(simple.Action.Split(':')[2]) == 2)
 				{
-					zero = WorldMapGUI.CityNamesPosition[simple.Action.Split(':')[3]] / 2f;
+					position = WorldMapGUI.CityNamesPosition[simple.Action.Split(':')[3]] / 2f;
 				}
-				mAnimaticSprite[text8].SetCenterPosition(new Vector3(zero.x, zero.y, -800f));
-				mAnimaticSprite[text8].SetZ(-700f);
-				mAnimaticSprite[text8].Transform();
+				mAnimaticSprite[spriteName].SetCenterPosition(new Vector3(position.x, position.y, -800f));
+				mAnimaticSprite[spriteName].SetZ(-700f);
+				mAnimaticSprite[spriteName].Transform();
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spriterot:"))
 		{
-			string text9 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text9] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				mAnimaticSprite[text9].GetGameObject().transform.localEulerAngles = new Vector3(0f, 0f, float.Parse(simple.Action.Split(':')[2]));
-				mAnimaticSprite[text9].Transform();
+				mAnimaticSprite[spriteName].GetGameObject().transform.localEulerAngles = new Vector3(0f, 0f, float.Parse(simple.Action.Split(':')[2]));
+				mAnimaticSprite[spriteName].Transform();
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritetranslate:"))
 		{
-			string text10 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text10] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
 				WorldmapEventManager.IsPaused = true;
 				// The y argument is negated, so "spritetranslate:name:2:100:50" moves the sprite
 				// to (100, -50) over 2 seconds.
-				AddTranslateTween(mAnimaticSprite[text10], float.Parse(simple.Action.Split(':')[2]), new Vector3(float.Parse(simple.Action.Split(':')[3]), 0f - float.Parse(simple.Action.Split(':')[4]), -800f), true);
+				AddTranslateTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), new Vector3(float.Parse(simple.Action.Split(':')[3]), 0f - float.Parse(simple.Action.Split(':')[4]), -800f), true);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritetranslate_continue:"))
 		{
-			string text11 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text11] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				AddTranslateTween(mAnimaticSprite[text11], float.Parse(simple.Action.Split(':')[2]), new Vector3(float.Parse(simple.Action.Split(':')[3]), 0f - float.Parse(simple.Action.Split(':')[4]), -800f), false);
+				AddTranslateTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), new Vector3(float.Parse(simple.Action.Split(':')[3]), 0f - float.Parse(simple.Action.Split(':')[4]), -800f), false);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritehide:"))
 		{
-			string text12 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text12] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				mAnimaticSprite[text12].SetColor(new Color(0f, 0f, 0f, 0f));
+				mAnimaticSprite[spriteName].SetColor(new Color(0f, 0f, 0f, 0f));
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritefadeout:"))
 		{
-			string text13 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text13] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
 				WorldmapEventManager.IsPaused = true;
-				AddHideTween(mAnimaticSprite[text13], float.Parse(simple.Action.Split(':')[2]), true);
+				AddHideTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), true);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritefadeout_continue:"))
 		{
-			string text14 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text14] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				AddHideTween(mAnimaticSprite[text14], float.Parse(simple.Action.Split(':')[2]), false);
+				AddHideTween(mAnimaticSprite[spriteName], float.Parse(simple.Action.Split(':')[2]), false);
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("spritedrawlayer:"))
 		{
-			string text15 = simple.Action.Split(':')[1];
-			if (mAnimaticSprite[text15] != null)
+			string spriteName = simple.Action.Split(':')[1];
+			if (mAnimaticSprite[spriteName] != null)
 			{
-				mAnimaticSprite[text15].SetDrawLayer(int.Parse(simple.Action.Split(':')[2]));
+				mAnimaticSprite[spriteName].SetDrawLayer(int.Parse(simple.Action.Split(':')[2]));
 			}
 		}
 		else if (simple != null && simple.Action.StartsWith("playsound:"))
@@ -323,12 +323,12 @@ public class NewUnlockedWorldMapRadioButton : MonoBehaviour
 			string clip = simple.Action.Split(':')[1];
 			// The fourth field picks the playback path. With true, the handle is destroyed after
 			// the number of seconds in the second field. The third field is not read.
-			bool flag = bool.Parse(simple.Action.Split(':')[4]);
-			float time = float.Parse(simple.Action.Split(':')[2]);
-			if (flag)
+			bool loop = bool.Parse(simple.Action.Split(':')[4]);
+			float duration = float.Parse(simple.Action.Split(':')[2]);
+			if (loop)
 			{
-				AudioSource audioSource = AudioManager.PlaySFXWithHandle(clip, false, flag);
-				UnityEngine.Object.Destroy(audioSource, time);
+				AudioSource audioSource = AudioManager.PlaySFXWithHandle(clip, false, loop);
+				UnityEngine.Object.Destroy(audioSource, duration);
 			}
 			else
 			{
@@ -337,9 +337,9 @@ public class NewUnlockedWorldMapRadioButton : MonoBehaviour
 		}
 		else if (simple != null && simple.Action.StartsWith("playpersistentsound:"))
 		{
-			string clip2 = simple.Action.Split(':')[1];
+			string clip = simple.Action.Split(':')[1];
 			// The handle is kept so "stoppersistentsound:" can later stop it by clip name.
-			sources.Add(AudioManager.PlaySFXWithHandle(clip2, false, true));
+			sources.Add(AudioManager.PlaySFXWithHandle(clip, false, true));
 		}
 		else if (simple != null && simple.Action.StartsWith("stoppersistentsound:"))
 		{

@@ -626,20 +626,19 @@ public class WorldMapGUI : MonoBehaviour
     /// </summary>
     private int ExtractGoldTime(List<Node> config_array)
     {
-        Hashtable node = new Hashtable();
-        foreach (Node node2 in config_array)
+        Hashtable values = new Hashtable();
+        foreach (Node node in config_array)
         {
-            if ((node2 is EndSectionNode) && (node2.name != "LEVEL"))
+            if ((node is EndSectionNode) && (node.name != "LEVEL"))
             {
-                if (node2.name == "STARTINGRESOURCES")
+                if (node.name == "STARTINGRESOURCES")
                 {
-                    int num3 = System.Convert.ToInt32(node["LEVELTIMEINSECOND"]);
-                    return num3;
+                    return System.Convert.ToInt32(values["LEVELTIMEINSECOND"]);
                 }
             }
-            else if (node2 is ValueNode)
+            else if (node is ValueNode)
             {
-                node[node2.name] = (node2 as ValueNode).value;
+                values[node.name] = (node as ValueNode).value;
             }
         }
         return 0;
@@ -655,13 +654,13 @@ public class WorldMapGUI : MonoBehaviour
             if (File.Exists("SVN/Levels/" + level + ".txt"))
             {
                 List<Node> configArray = ConfigManager.getConfig(File.ReadAllText("SVN/Levels/" + level + ".txt"));
-                foreach (Node node2 in configArray)
+                foreach (Node node in configArray)
                 {
-                    if (node2.name == "LEVELTIMEINSECONDBEST")
+                    if (node.name == "LEVELTIMEINSECONDBEST")
                     {
                         // The SVN level file overrides the packaged list, using its
                         // LEVELTIMEINSECONDBEST value.
-                        this.mGoldTime[level] = (node2 as IntNode).intValue;
+                        this.mGoldTime[level] = (node as IntNode).intValue;
                     }
                 }
             }
@@ -674,38 +673,38 @@ public class WorldMapGUI : MonoBehaviour
 
     private void InitText()
     {
-        GameObject text1 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text1.layer = LayerMask.NameToLayer("WorldmapMenu");
+        GameObject levelTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        levelTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
         StringSizePair txtLevel =
         LocalizationManager.GetLocalizedText("WORLD_MAP_LEVEL_ID");
-        this.mLevelText = text1.GetComponent<TextMesh>();
+        this.mLevelText = levelTextObject.GetComponent<TextMesh>();
         this.mLevelText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mLevelText.renderer.material.color = GUIConstant.DARK_GRAY;
         this.mLevelText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
         this.mLevelText.transform.localScale = new Vector3(1f, 1f, 1f) * txtLevel.FontScale();
         this.mLevelText.text = txtLevel.str;
-        GameObject text2 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text2.layer = LayerMask.NameToLayer("WorldmapMenu");
+        GameObject moneyCountTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        moneyCountTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
         txtLevel = LocalizationManager.GetLocalizedText("WORLD_MAP_LEVEL_ID");
-        this.mMoneyCountText = text2.GetComponent<TextMesh>();
+        this.mMoneyCountText = moneyCountTextObject.GetComponent<TextMesh>();
         this.mMoneyCountText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mMoneyCountText.renderer.material.color = GUIConstant.DARK_GRAY;
         this.mMoneyCountText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
         this.mMoneyCountText.characterSize = 5f;
         this.mMoneyCountText.text = SaveGameGlobals.Instance.CurrentProfile.InGameMoney.ToString();
-        GameObject text3 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text3.layer = LayerMask.NameToLayer("WorldmapMenu");
+        GameObject goldTimeLabelObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        goldTimeLabelObject.layer = LayerMask.NameToLayer("WorldmapMenu");
         txtLevel = LocalizationManager.GetLocalizedText("WORLD_MAP_GOLD_TIME");
-        this.mGoldTimeLabelText = text3.GetComponent<TextMesh>();
+        this.mGoldTimeLabelText = goldTimeLabelObject.GetComponent<TextMesh>();
         this.mGoldTimeLabelText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mGoldTimeLabelText.renderer.material.color = GUIConstant.RED_GOLD_TIME;
         this.mGoldTimeLabelText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
         this.mGoldTimeLabelText.transform.localScale = new Vector3(1f, 1f, 1f) * txtLevel.FontScale();
         this.mGoldTimeLabelText.text = txtLevel.str;
-        GameObject text4 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text4.layer = LayerMask.NameToLayer("WorldmapMenu");
+        GameObject bestTimeLabelObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        bestTimeLabelObject.layer = LayerMask.NameToLayer("WorldmapMenu");
         txtLevel = LocalizationManager.GetLocalizedText("WORLD_MAP_BEST_TIME");
-        this.mBestTimeLabelText = text4.GetComponent<TextMesh>();
+        this.mBestTimeLabelText = bestTimeLabelObject.GetComponent<TextMesh>();
         this.mBestTimeLabelText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mBestTimeLabelText.renderer.material.color = GUIConstant.RED_WORLDMAP;
         this.mBestTimeLabelText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
@@ -716,27 +715,27 @@ public class WorldMapGUI : MonoBehaviour
             // Cheat builds add a "Last time" row. Here SECOND_MAP_UNLOCK_LEVEL is used only as the
             // size passed to StringSizePair.
             StringSizePair LastTime = new StringSizePair("Last time", SECOND_MAP_UNLOCK_LEVEL);
-            GameObject text5 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-            text5.layer = LayerMask.NameToLayer("WorldmapMenu");
-            this.mLastTimeLabelText = text5.GetComponent<TextMesh>();
+            GameObject lastTimeLabelObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+            lastTimeLabelObject.layer = LayerMask.NameToLayer("WorldmapMenu");
+            this.mLastTimeLabelText = lastTimeLabelObject.GetComponent<TextMesh>();
             this.mLastTimeLabelText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
             this.mLastTimeLabelText.renderer.material.color = GUIConstant.RED_WORLDMAP;
             this.mLastTimeLabelText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
             this.mLastTimeLabelText.transform.localScale = new Vector3(1f, 1f, 1f) * txtLevel.FontScale();
             this.mLastTimeLabelText.text = LastTime.str;
         }
-        GameObject text6 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text6.layer = LayerMask.NameToLayer("WorldmapMenu");
-        this.mGoldTimeText = text6.GetComponent<TextMesh>();
+        GameObject goldTimeTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        goldTimeTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
+        this.mGoldTimeText = goldTimeTextObject.GetComponent<TextMesh>();
         this.mGoldTimeText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mGoldTimeText.renderer.material.color = GUIConstant.DARK_GRAY;
         this.mGoldTimeText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
         this.mGoldTimeText.transform.localScale = new Vector3(1f, 1f, 1f) * txtLevel.FontScale();
         // These are placeholder texts until a level or cinematic is clicked.
         this.mGoldTimeText.text = "03'00";
-        GameObject text7 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text7.layer = LayerMask.NameToLayer("WorldmapMenu");
-        this.mBestTimeText = text7.GetComponent<TextMesh>();
+        GameObject bestTimeTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        bestTimeTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
+        this.mBestTimeText = bestTimeTextObject.GetComponent<TextMesh>();
         this.mBestTimeText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mBestTimeText.renderer.material.color = GUIConstant.DARK_GRAY;
         this.mBestTimeText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
@@ -744,9 +743,9 @@ public class WorldMapGUI : MonoBehaviour
         this.mBestTimeText.text = "04'27";
         if (ConfigSwitcher.IsCheatEnabled)
         {
-            GameObject text8 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-            text8.layer = LayerMask.NameToLayer("WorldmapMenu");
-            this.mLastTimeText = text8.GetComponent<TextMesh>();
+            GameObject lastTimeTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+            lastTimeTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
+            this.mLastTimeText = lastTimeTextObject.GetComponent<TextMesh>();
             this.mLastTimeText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
             this.mLastTimeText.renderer.material.color = GUIConstant.DARK_GRAY;
             this.mLastTimeText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
@@ -754,10 +753,10 @@ public class WorldMapGUI : MonoBehaviour
             this.mLastTimeText.text = "04'27";
         }
 
-        GameObject text9 = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
-        text9.layer = LayerMask.NameToLayer("WorldmapMenu");
+        GameObject cinematicTextObject = Instantiate(AssetLoader.Load<GameObject>("Prefabs/ButtonText")) as GameObject;
+        cinematicTextObject.layer = LayerMask.NameToLayer("WorldmapMenu");
         txtLevel = LocalizationManager.GetLocalizedText("WORLD_MAP_CINEMATIQUE");
-        this.mCinematicText = text9.GetComponent<TextMesh>();
+        this.mCinematicText = cinematicTextObject.GetComponent<TextMesh>();
         this.mCinematicText.renderer.material = AssetLoader.Load<Material>("GUI/RedLithosFontBlack");
         this.mCinematicText.renderer.material.color = GUIConstant.RED_WORLDMAP;
         this.mCinematicText.font = (AssetLoader.Load<Font>("GUI/LithosPro-Black"));
