@@ -360,20 +360,20 @@ public class ResourceManager {
 	public void UpdateJoyAmount()
 	{
 		List<Building> LOBuilding = BuildingManager.Instance().GetListOfActiveEmbelishments();
-		int Jay = 0;
+		int totalJoy = 0;
 		for(int x = 0; x < LOBuilding.Count; x++)
 		{
-			Jay += LOBuilding[x].GetBuildingInfo().JoyPerHouse;
+			totalJoy += LOBuilding[x].GetBuildingInfo().JoyPerHouse;
 		}
 		// The achievement is only updated when joy rises; joy is then set to the active
 		// embellishments' sum, discarding earlier changes.
-		if(Jay - mJoy > 0)
+		if(totalJoy - mJoy > 0)
 		{
-			AchievementManager.Instance.Get<CountAchievement>("TopJoy").SetCount(Jay);
+			AchievementManager.Instance.Get<CountAchievement>("TopJoy").SetCount(totalJoy);
 		}
 
 		UpdateTotalJoy();
-		mJoy = Jay;
+		mJoy = totalJoy;
 	}
 	
 	public int GetBuilders()

@@ -50,24 +50,24 @@ public class StartingResourcesState : LevelDesigner.ILevelDesignerState
 	{
 		GUILayout.BeginArea(new Rect(ld.DockingPoint.x + 20f, ld.DockingPoint.y + 105f, 250f, 550f));
 		{
-			BldldResourceGUI("Gold");
-			BldldResourceGUI("Stones");
-			BldldResourceGUI("Joy");
-			BldldResourceGUI("Builders");
-			BldldResourceGUI("Priests");
-			BldldResourceGUI("LevelTimeInSecond");
-			BldldResourceGUI("LevelTimeInSecondBest");
-			BldldResourceGUI("LevelTimeInSecondMiddle");
-			BldldResourceGUI("TimerSoundThreshold");
-			BldldResourceGUI("FoodEgg");
-			BldldResourceGUI("RockEgg");
-			BldldResourceGUI("FastUnknownEgg");
-			BldldResourceGUI("SlowUnknownEgg");
+			BuildResourceGUI("Gold");
+			BuildResourceGUI("Stones");
+			BuildResourceGUI("Joy");
+			BuildResourceGUI("Builders");
+			BuildResourceGUI("Priests");
+			BuildResourceGUI("LevelTimeInSecond");
+			BuildResourceGUI("LevelTimeInSecondBest");
+			BuildResourceGUI("LevelTimeInSecondMiddle");
+			BuildResourceGUI("TimerSoundThreshold");
+			BuildResourceGUI("FoodEgg");
+			BuildResourceGUI("RockEgg");
+			BuildResourceGUI("FastUnknownEgg");
+			BuildResourceGUI("SlowUnknownEgg");
 		}
 		GUILayout.EndArea();
 	}
 
-	void BldldResourceGUI(string key)
+	void BuildResourceGUI(string key)
 	{
 		GUILayout.BeginHorizontal();
 		{
