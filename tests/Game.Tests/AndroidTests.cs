@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The game started on Android (issue 23): the sprite data is found on the mobile search list, so the menu comes up, and
+// The game started on Android: the sprite data is found on the mobile search list, so the menu comes up, and
 // the map's Market button opens the market with the client config's three android bundles.
 public class AndroidTests
 {

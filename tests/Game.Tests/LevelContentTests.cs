@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The shipped levels' content (issue 23, item 6): levels 6 and 8 offer the bonus choices not offered elsewhere, level 6
+// The shipped levels' content: levels 6 and 8 offer the bonus choices not offered elsewhere, level 6
 // stocks every egg kind, and the second mount set opens at level 8. Each level started as the world map does, its
 // scenario off (a bonus is then bought on OK).
 public class LevelContentTests

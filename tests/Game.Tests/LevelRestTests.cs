@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The rest of a level (issue 13), each group from a level of its own (Levels/3..7) started as the world map does, its
+// The rest of a level, each group from a level of its own (Levels/3..7) started as the world map does, its
 // scenario off: obstacles, trading, the smoker and its thieves, eggs/plant/treasure/mummy, the bonus bought before it.
 public class LevelRestTests
 {

@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Plain slips on the jobs' paths (issue 20), each driven through the game's own code after the boot.
+// Plain slips on the jobs' paths, each driven through the game's own code after the boot.
 public class SlipTests
 {
 	// The save's and the resume's own steps for collectables (private parts of SceneSerializer.Save and the level load).
@@ -57,7 +57,7 @@ public class SlipTests
 		{
 			// A stone extractor from the prefab CreateBuilding uses, its BuildingInfo as BuildingsInfoLoader builds one, its
 			// functionality as SetCorrespondingFunctionnality makes it (without the config rates InitFunctionnality reads).
-			Building building = ((GameObject)UnityEngine.Object.Instantiate(AssetLoader.Load<GameObject>("Prefabs/Building"))).GetComponent<Building>();
+			Building building = UnityEngine.Object.Instantiate(AssetLoader.Load<GameObject>("Prefabs/Building")).GetComponent<Building>();
 			Building.EaterFunctionnality eater = new Building.EaterFunctionnality(building);
 			typeof(Building).GetProperty("BuildingFunctionnality").SetValue(building, eater);
 			building.SetBuildingInfo(new BuildingInfo { buildingTypeID = BuildingTypeID.stone_extractor01_state1, buildingType = "stone_extractor01_state1", StoneCost = 500, GoldCost = 100 }, false);

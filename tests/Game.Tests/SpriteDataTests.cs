@@ -1,6 +1,6 @@
 using Xunit;
 
-// The sprite sheets hold the names the code asks for (issue 23): the magnifying glass bought before level 7 puts its
+// The sprite sheets hold the names the code asks for: the magnifying glass bought before level 7 puts its
 // bouncing arrow over the treasure once the level clock starts (a priest sent to the house's rent).
 public class SpriteDataTests
 {

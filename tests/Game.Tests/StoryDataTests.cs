@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The story data beside cinematic 1 and scenario 100 (issue 23): a cinematic past the first, and the world-map
+// The story data beside cinematic 1 and scenario 100: a cinematic past the first, and the world-map
 // tutorial that follows level 1.
 public class StoryDataTests
 {
