@@ -133,7 +133,7 @@ public class SceneSerializer : MonoBehaviour
 											sb.Append(mymember.Name);
 											sb.Append("=");
 											// Written with the value's ToString; on load it is
-											// converted back to the member's current runtime type.
+											// converted back to the member's declared type.
 											sb.Append(mymember.GetValue(t));
 											sb.Append(":::");
 										}
@@ -324,9 +324,9 @@ public class SceneSerializer : MonoBehaviour
 								{
 									if(ht.Contains(mymember.Name))
 									{
-										// The target type comes from the current value, so a null
-										// member throws here.
-										var value = TypeConverter.ConvertType(ht[mymember.Name], mymember.GetValue(obj).GetType());
+										// The target type is the field's declared type, so a member
+										// that was null when saved still loads.
+										var value = TypeConverter.ConvertType(ht[mymember.Name], mymember.FieldType);
 										mymember.SetValue(obj, value); //assuming it can't be null at this point since the generic type will cast properly
 									}
 								}
@@ -393,7 +393,7 @@ public class SceneSerializer : MonoBehaviour
 								{
 									if(ht.Contains(mymember.Name))
 									{
-										var value = TypeConverter.ConvertType(ht[mymember.Name], mymember.GetValue(obj, null).GetType());
+										var value = TypeConverter.ConvertType(ht[mymember.Name], mymember.PropertyType);
 										mymember.SetValue(obj, value, null); //assuming it can't be null at this point since the reference should exist since it was just serialized
 									}
 								}
