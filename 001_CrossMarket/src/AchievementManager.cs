@@ -114,8 +114,8 @@ public class AchievementManager : MonoBehaviour, AchievementManagerInstance, Deb
     }
     
     /// <summary>
-    /// Used when Init gets no serializer; every load returns zero or false whatever default is
-    /// passed, and saves are dropped.
+    /// Used when Init gets no serializer; every load returns the default passed, and saves are
+    /// dropped.
     /// </summary>
     private class NullAchievementSerializer : AchievementSerializer
     {
@@ -123,28 +123,28 @@ public class AchievementManager : MonoBehaviour, AchievementManagerInstance, Deb
 
         public int LoadInt(string ID, int defaultValue)
         {
-            return 0;
+            return defaultValue;
         }
 
         public void SaveFloat(string ID, float value) {}
 
         public float LoadFloat(string ID, float defaultValue)
         {
-            return 0.0f;
+            return defaultValue;
         }
 
         public void SaveBool(string ID, bool value) {}
 
         public bool LoadBool(string ID, bool defaultValue)
         {
-            return false;
+            return defaultValue;
         }
 
         public void SaveLong(string ID, long value) {}
 
         public long LoadLong(string ID, long defaultValue)
         {
-            return 0L;
+            return defaultValue;
         }
     }
 
