@@ -121,10 +121,10 @@ public class RadioButtonGeneric : MonoBehaviour
 	{
 		Camera mainCamera = Camera.mainCamera;
 		Vector3 vector = mainCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, mainCamera.nearClipPlane));
-		// Screen y is flipped so it matches the button's position. The transform's scale is
-		// treated as the half-size of the hit box.
+		// The pointer's y is flipped into screen space, and so is the button's world y (placed at
+		// minus its screen y). The transform's scale is treated as the half-size of the hit box.
 		vector.y = 0f - vector.y;
-		if (vector.x >= base.gameObject.transform.position.x - base.gameObject.transform.localScale.x && vector.x <= base.gameObject.transform.position.x + base.gameObject.transform.localScale.x && vector.y >= base.gameObject.transform.position.y - base.gameObject.transform.localScale.y && vector.y <= base.gameObject.transform.position.y + base.gameObject.transform.localScale.y)
+		if (vector.x >= base.gameObject.transform.position.x - base.gameObject.transform.localScale.x && vector.x <= base.gameObject.transform.position.x + base.gameObject.transform.localScale.x && vector.y >= 0f - base.gameObject.transform.position.y - base.gameObject.transform.localScale.y && vector.y <= 0f - base.gameObject.transform.position.y + base.gameObject.transform.localScale.y)
 		{
 			return true;
 		}
